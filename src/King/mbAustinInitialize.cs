@@ -22,7 +22,7 @@ namespace King {
 		/// <summary>
 		/// Ends at once without calling retryCallback.
 		/// </summary>
-		public override IEnumerator showDialog(Network.eDialogMode mode, System.Action<bool> retryCallback)
+		public override IEnumerator showDialog(TallaVio.AUSTIN.Network.eDialogMode mode, System.Action<bool> retryCallback)
 		{
 			yield break;
 		}

@@ -4,11 +4,8 @@
 using UnityEngine;
 
 using TallaVio.AUSTIN;
-using TallaVio.AUSTIN.NetWork;
 using TallaVio.AUSTIN.AssetBundle;
 using TallaVio.AUSTIN.Binary;
-using TallaVio.Localize;
-using TallaVio.AUSTIN.Sound;
 
 using TallaVio.MechanicsBuilder;
 

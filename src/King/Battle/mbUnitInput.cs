@@ -269,7 +269,7 @@ namespace King.Battle
             //バトル開始時は防衛ラインよりちょっと右で立っている
             m_LeftWall = m_EmemyMan.FrontLine + 20f;
 
-            if (m_MoveState == eMoveState.none)
+            if (m_MoveState == eMoveState.None)
                 m_MoveState = eMoveState.Wait;
 
             //攻撃範囲用カスタムプロパティ

@@ -134,4 +134,13 @@ namespace King.Common
 		Priest,
 		Max,
 	}
+
+	// ユニットの部隊
+	public enum eUnitPartyType : int
+	{
+		/// <summary>
+		/// Party ids are 0 to 4; Boss is 5 (cUnitParty.PARTY_MAX) and marks "no party given".
+		/// </summary>
+		Boss = 5,
+	}
 }

@@ -133,8 +133,8 @@ namespace King.Common
 
 		public void SetTeam( eTeam team )
 		{
-			// Experience and Max cannot be assigned as owners; such calls are ignored.
-			if( team == eTeam.Experience || team == eTeam.Max )
+			// Max cannot be assigned as an owner; such calls are ignored.
+			if( team == eTeam.Max )
 			{
 				// 変更できない.
 				return;

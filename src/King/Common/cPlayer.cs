@@ -127,7 +127,7 @@ namespace King.Common
 		{
 			get
 			{
-				mbParamManager paramManager = King.Common.mbGameManager.getInstance().ParamManager;
+				mbParamManager paramManager = mbGameManager.getInstance().ParamManager;
 				// The count doubles as the table key, so the next reward depends on how many were
 				// already taken.
 				cAdsRewardData data = paramManager.GetAdsRewardData( (uint)AdsRewardCount );

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using King.Battle.UI;
 namespace King.Common{
 /// <summary>
 /// Drives an open or close effect by counting m_timer down from m_directionTime_sec to 0 in

@@ -7,7 +7,6 @@ namespace King.Home
 	using UnityEngine.EventSystems;
 	using TallaVio.AUSM;
 	using TallaVio.AUSTIN.AssetBundle;
-	using TallaVio.AUSTIN.String;
 	using TallaVio.AUSTIN.Development;
 	using King.Common;
 	using King.Battle;

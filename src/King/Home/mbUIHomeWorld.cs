@@ -369,10 +369,10 @@ namespace King.Home
             while (dir.isRunDirection()) { yield return null; }
 
             // The tutorial text is shown only once, and the flag is saved right after.
-            if( !param_mng.Player.IsShowTuto[(int)eTutoType.Tuto_WorldMap] )
+            if( !param_mng.Player.IsShowTuto[(int)eTutorialType.FirstWorld] )
             {
                 yield return text_dlg.Exec( param_mng.GetLocalizeText( "HomeHelp_WorldMap" ) );
-                param_mng.Player.IsShowTuto[(int)eTutoType.Tuto_WorldMap] = true;
+                param_mng.Player.IsShowTuto[(int)eTutorialType.FirstWorld] = true;
                 param_mng.SaveData.Save();
             }
 
@@ -405,7 +405,7 @@ namespace King.Home
                 // whether any pairing exists.
                 if (mini_navi.is_Finish)
                 {
-                    eNaviMode mode = m_SelectCount > 0 ? eNaviMode.WorldMap_Set : eNaviMode.WorldMap_Select;
+                    eNaviMode mode = m_SelectCount > 0 ? eNaviMode.WorldMap_SelectOK : eNaviMode.WorldMap_Top;
                     StartCoroutine(mini_navi.ExecTipsLoop(mode));
                 }
 
@@ -500,7 +500,7 @@ namespace King.Home
                     mini_navi.is_Finish = true;
                     yield return null;
                     // アイコンの状況で変化
-                    eNaviMode mode = m_SelectCount > 0 ? eNaviMode.WorldMap_Set : eNaviMode.WorldMap_Select;
+                    eNaviMode mode = m_SelectCount > 0 ? eNaviMode.WorldMap_SelectOK : eNaviMode.WorldMap_Top;
                     StartCoroutine(mini_navi.ExecTipsLoop(mode));
 
                     cost = this.CalcCost();
@@ -537,7 +537,7 @@ namespace King.Home
                     mini_navi.is_Finish = true;
                     yield return null;
                     // アイコンの状況で変化
-                    eNaviMode mode = m_SelectCount > 0 ? eNaviMode.WorldMap_Set : eNaviMode.WorldMap_Select;
+                    eNaviMode mode = m_SelectCount > 0 ? eNaviMode.WorldMap_SelectOK : eNaviMode.WorldMap_Top;
                     StartCoroutine(mini_navi.ExecTipsLoop(mode));
 
                     cost = this.CalcCost();

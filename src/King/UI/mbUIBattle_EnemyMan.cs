@@ -385,7 +385,7 @@ public class mbUIBattle_EnemyMan : MonoBehaviour
 			{
 				if(data == null){ continue; }
 				// パターン: 即座なら
-				if(data._timing != eTalkTiming.Immediate){ continue; }
+				if(data._timing != eTalkTiming.Entry){ continue; }
 				
 				string text = data._talk;
 				if(!cBattleTalkMan.isTalked(text))

@@ -15,7 +15,7 @@ namespace King.UI
 		public GameObject m_Parent;
 
 		/// <summary>
-		/// This is indexed by eShotKind, so every kind below None must be less than 7.
+		/// This is indexed by eShotKind, so every kind below Max must be less than 7.
 		/// </summary>
 		private GameObject[] m_Shot = new GameObject[7];
 
@@ -26,8 +26,8 @@ namespace King.UI
 			
 			foreach(eShotKind kind in Enum.GetValues(typeof(eShotKind)))
 			{
-				// Noneはスキップ
-				if((int)kind >= (int)eShotKind.None)
+				// Maxはスキップ
+				if((int)kind >= (int)eShotKind.Max)
 				{
 					continue;
 				}

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GoogleMobileAds.Api;
 
-using TallaVio.AUSTIN.Extensions;
 
 namespace TallaVio.GoogleMobileAds
 {

@@ -20,4 +20,27 @@ namespace TallaVio.MechanicsBuilder
 		public float							value;          // 値
 		public string							infix_formula;  // 中置記法の数式
 	}
+
+	// 数式計算ワーク
+	public struct sMathExpressionCalculatorWork
+	{
+		/// <summary>
+		/// is_ident turns true once value_float is set. A default struct reads an empty formula
+		/// from value_str, never null.
+		/// </summary>
+		private float		m_value_float;
+		private cFormula	m_value_str;
+
+		public bool is_ident { get; private set; }	// 値が確定したか
+		public float value_float	// 値
+		{
+			get { return m_value_float; }
+			set { m_value_float = value; is_ident = true; }
+		}
+		public cFormula value_str	// 参照する数式
+		{
+			get { return m_value_str ?? new cFormula(string.Empty); }
+			set { m_value_str = value; }
+		}
+	}
 }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using BaseExtensions;
-using ExecutorRPN;
 
 namespace TallaVio.MechanicsBuilder{
 	/// <summary>
@@ -438,7 +436,7 @@ namespace TallaVio.MechanicsBuilder{
 		/// matters for non-commutative overlap expressions.
 		/// </summary>
 		public void updateParams( ){
-			cUtility.WrappingProfile( "cActorParams.updateBuffValue()", ( )=>{
+			TallaVio.AUSTIN.Utility.cUtility.profileBlock( "cActorParams.updateBuffValue()", ( )=>{
 				if(m_BaseParamList == null ){ return ; }
 				if( m_Updated ){ return ; }
 				if(m_OverlapParamList == null ){

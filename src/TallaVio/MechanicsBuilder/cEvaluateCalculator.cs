@@ -1307,14 +1307,14 @@ namespace TallaVio.MechanicsBuilder
 			try{
 
 				bool logic_a = false;
-				// In None mode the RPN is converted once and a copy is kept on the formula for
+				// In RPN_Recycle mode the RPN is converted once and a copy is kept on the formula for
 				// reuse. In RPN_NoneRecycle mode it is converted again on every call.
 				if(formula.rpn == null || (formula.mode == eFormulaMode.RPN_NoneRecycle))
 				{
 					logic_a = convertRPN(formula.ToString(), out output_rpn);
 
 					//cache = none でないとき（＝RPNリサイクル使用時）
-					if(logic_a && formula.mode == eFormulaMode.None)
+					if(logic_a && formula.mode == eFormulaMode.RPN_Recycle)
 					{
 						//現在のＲＰＮをフォーミュラに記録しておく
 						formula.rpn = new cEvaluateCalculator.cRPN(output_rpn);
@@ -1443,7 +1443,7 @@ namespace TallaVio.MechanicsBuilder
 		{
 			decimal result = 0;
 
-			cUtility.WrappingProfile("cEvalCalculator.Evaluate() ... " + formula, ()=>{
+			TallaVio.AUSTIN.Utility.cUtility.profileBlock("cEvalCalculator.Evaluate() ... " + formula, ()=>{
 
 				if(formula.Length >= 1)
 				{

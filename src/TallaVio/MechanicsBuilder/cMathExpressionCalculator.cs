@@ -152,7 +152,7 @@ namespace TallaVio.MechanicsBuilder {
 			}
 			// ret is assigned inside the lambda, so the returned value relies on the wrapper
 			// running it before it returns.
-			cUtility.WrappingProfile("cBattleFormulaCalculator.calculateRecursive() " + formula, () => {
+			TallaVio.AUSTIN.Utility.cUtility.profileBlock("cBattleFormulaCalculator.calculateRecursive() " + formula, () => {
 
 
 

@@ -622,15 +622,15 @@ namespace TallaVio.AUSTIN.AssetBundle
 
 				if (downloadHandler == null)
 				{
-					// The handler type comes from the ABT record, defaulting to Dlc. Manifests
+					// The handler type comes from the ABT record, defaulting to DlcOnMemory. Manifests
 					// override it by whether they are DLC or built-in. LoadHanderFactory is
 					// indexed by the enum value.
-					var handertype = loader.ABTManifest == null ? eLoadHandlerType.Dlc
+					var handertype = loader.ABTManifest == null ? eLoadHandlerType.DlcOnMemory
 						: loader.ABTManifest.loadhandlerType;
 
 					if (loader.isManifest)
 					{
-						handertype = loader.isManifestOfDLC ? eLoadHandlerType.Dlc : eLoadHandlerType.StreamingAssets;
+						handertype = loader.isManifestOfDLC ? eLoadHandlerType.DlcOnMemory : eLoadHandlerType.StreamingAssets;
 					}
 
 					downloadHandler = LoadHanderFactory[(Int32)handertype].Invoke(loader);

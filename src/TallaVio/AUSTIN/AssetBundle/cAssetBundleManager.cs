@@ -314,10 +314,10 @@ namespace TallaVio.AUSTIN.AssetBundle
 				ArrayList corList = new ArrayList();
 
 				// manifest
-				cCoroutine.pool( loadManifest( isDLC ? eLoadType.DirectoryDlc : eLoadType.Directory ), corList );
+				cCoroutine.pool( loadManifest( isDLC ? eLoadType.ManifestDLC : eLoadType.Manifest ), corList );
 
 				// download
-				cCoroutine.pool( loadABTManifest( isDLC ? eLoadType.LocalStorageDlc : eLoadType.LocalStorage ), corList );
+				cCoroutine.pool( loadABTManifest( isDLC ? eLoadType.ABTManifestDLC : eLoadType.ABTManifest ), corList );
 
 				// Both loaders run side by side; isInitialize turns true only after both have
 				// finished.

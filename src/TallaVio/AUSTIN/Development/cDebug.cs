@@ -298,7 +298,7 @@ namespace TallaVio.AUSTIN.Development
         {
             if (hasTTY(tty))
             {
-                Log("[disp]" + WrapColorTag(g_ttyLabels[tty], "[" + tty + "]" + message), context);
+                Log("[disp]" + WrapColorTag(g_ttyLabels[tty], "[" + tty + "]" + message), context: context);
             }
         }
 
@@ -494,7 +494,7 @@ namespace TallaVio.AUSTIN.Development
         {
             if (hasTTY(tty))
             {
-                LogWarning("[" + tty + "]" + message, context);
+                LogWarning("[" + tty + "]" + message, context: context);
             }
         }
 

@@ -11,6 +11,7 @@ namespace TallaVio.AUSTIN.Network
 		Usually,	// 中断
 		DataBroken,	// データ損傷復帰用
 		StrageAvailableShortage,	// 空き容量不足
-		Invalid		// 無効
+		Invalid,	// 無効
+		NetworkNowSituation	// 通信状況
 	}
 }

@@ -101,7 +101,7 @@ namespace TallaVio.AUSTIN.Utility
 			if( m_sections == null ) {
 				return string.Empty;
 			}
-			return m_sections.ToStringDict();
+			return m_sections.ToStringDict(null);
 		}
 
 		public static string ToStringOut()
@@ -224,7 +224,7 @@ namespace TallaVio.AUSTIN.Utility
 
 			public override string ToString()
 			{
-				return m_CriticalSection.ToStringDict();
+				return m_CriticalSection.ToStringDict(null);
 			}
 		}
 	}

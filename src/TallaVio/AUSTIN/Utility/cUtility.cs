@@ -1,4 +1,3 @@
-using CustomLibrary;
 
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,7 +6,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 
-using TallaVio.AUSTIN.Extensions;
 using TallaVio.AUSTIN.Development;
 
 namespace TallaVio.AUSTIN.Utility

@@ -237,7 +237,7 @@ namespace TallaVio.AUSTIN.AssetBundle.LoadHandler
 			byte[] resultBytes = null;
 			// A size of 0 is passed when there is no manifest entry.
 			long filesize = (assetLoader.ABTManifest != null) ? assetLoader.ABTManifest.fileSize : 0;
-			this.www = cWWWFactory.createForDLCDownload(url, localUrl, filesize);
+			this.www = cWWWFactory.createForDLCDownload(url, localUrl, filesize, false);
 			this.www.permanently = permanentlyCallback();
 			var errorHandler = new cErrorHandler(eDialogMode.Usually);
 			www.determineName = assetLoader.abname;

@@ -4,7 +4,6 @@ using TallaVio.AUSTIN.AssetBundle.Loader;
 using TallaVio.AUSTIN.Coroutine;
 using TallaVio.AUSTIN.Development;
 using TallaVio.AUSTIN.ExtensionMethod;
-using TallaVio.AUSTIN.Manifest;
 using TallaVio.AUSTIN.Network;
 using TallaVio.AUSTIN.Utility;
 
