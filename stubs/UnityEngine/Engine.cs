@@ -217,7 +217,7 @@ namespace UnityEngine
 			{
 				if (co.m_done || co.m_stepFrame == s_frameCount) continue;
 				if (co.m_owner.m_destroyed) { co.finish(); continue; }
-				if (co.m_waitFor != null && !co.m_waitFor.m_done) continue;
+				if (co.m_waitFor != null && (!co.m_waitFor.m_done || co.m_waitFor.m_failed)) continue;
 				if (co.m_resumeTime > s_time) continue;
 				co.step();
 			}
@@ -297,6 +297,8 @@ namespace UnityEngine
 		internal float m_resumeTime;
 		internal int m_stepFrame;
 		internal bool m_done;
+		// Ended by an exception: whoever waits on it waits for ever, as in Unity.
+		internal bool m_failed;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
@@ -314,14 +316,14 @@ namespace UnityEngine
 				IEnumerator e = m_stack.Peek();
 				bool more;
 				try { more = e.MoveNext(); }
-				catch (Exception ex) { Debug.LogException(ex); finish(); return; }
+				catch (Exception ex) { Debug.LogException(ex); m_failed = true; finish(); return; }
 				if (m_done) return;
 				if (!more) { m_stack.Pop(); continue; }
 				object y = e.Current;
 				if (y is WaitForSeconds w) { m_resumeTime = Engine.s_time + w.m_Seconds; return; }
 				if (y is Coroutine c)
 				{
-					if (c.m_done) continue;
+					if (c.m_done && !c.m_failed) continue;
 					m_waitFor = c;
 					return;
 				}
@@ -337,6 +339,7 @@ namespace UnityEngine
 			m_done = true;
 			m_stack.Clear();
 			Engine.s_coroutines.Remove(this);
+			if (m_failed) return;
 			foreach (var co in Engine.s_coroutines.ToArray()) if (co.m_waitFor == this && !co.m_done) co.step();
 		}
 	}

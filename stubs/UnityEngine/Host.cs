@@ -105,6 +105,7 @@ namespace UnityEngine.Hosting
 		{
 			GameObject go = Find(p);
 			if (go == null || !go.activeInHierarchy) return "no active object " + p + "\n";
+			if (!Array.Exists(Object.FindObjectsOfType(typeof(EventSystem)), e => ((EventSystem)e).enabled)) return "input is off: no enabled EventSystem\n";
 			Button button = go.GetComponent<Button>();
 			if (button != null && (!button.interactable || !button.enabled)) return "not interactable " + p + "\n";
 			var data = new PointerEventData();

@@ -16,9 +16,11 @@ namespace King.Tests
 			return Path.Combine(Path.GetTempPath(), "king-tests", Guid.NewGuid().ToString("N"));
 		}
 
-		public static string Boot(string saveDir = null)
+		/// <summary>Starts the game; prefs are saved progress written before the start.</summary>
+		public static string Boot(string saveDir = null, params (string key, int value)[] prefs)
 		{
 			Scenes.Setup(saveDir ?? NewSaveDir(), 1);
+			foreach (var p in prefs) UnityEngine.PlayerPrefs.SetInt(p.key, p.value);
 			return Host.Start();
 		}
 
