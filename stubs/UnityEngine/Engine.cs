@@ -31,6 +31,7 @@ namespace UnityEngine
 			s_behaviours.Clear();
 			s_coroutines.Clear();
 			s_destroyQueue.Clear();
+			Collider2D.s_touching.Clear();
 			s_pendingScene = null;
 			s_sceneName = "";
 			s_frameCount = 0;
@@ -42,7 +43,7 @@ namespace UnityEngine
 
 		internal static object send(Component c, string message, object arg = null)
 		{
-			if (!(c is MonoBehaviour)) return null;
+			if (!(c is MonoBehaviour) || c.m_destroyed) return null;
 			Type type = c.GetType();
 			string key = type.FullName + "." + message;
 			MethodInfo m;

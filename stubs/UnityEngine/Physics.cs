@@ -9,7 +9,7 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 		[SerializeField] private Vector2 m_Offset;
-		private static HashSet<(Collider2D, Collider2D)> s_touching = new HashSet<(Collider2D, Collider2D)>();
+		internal static HashSet<(Collider2D, Collider2D)> s_touching = new HashSet<(Collider2D, Collider2D)>();
 
 		public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
 
@@ -44,8 +44,8 @@ namespace UnityEngine
 
 		private static void send((Collider2D a, Collider2D b) pair, string message)
 		{
-			foreach (var c in pair.a.gameObject.m_components.ToArray()) if (pair.b) Engine.send(c, message, pair.b);
-			foreach (var c in pair.b.gameObject.m_components.ToArray()) if (pair.a) Engine.send(c, message, pair.a);
+			if (pair.a) foreach (var c in pair.a.gameObject.m_components.ToArray()) Engine.send(c, message, pair.b);
+			if (pair.b) foreach (var c in pair.b.gameObject.m_components.ToArray()) Engine.send(c, message, pair.a);
 		}
 	}
 
