@@ -283,7 +283,7 @@ namespace King
 			PlayerPrefs.SetInt("PlayerMoney", param.Player.Money);
 
 			//ターン数
-			int turn = PlayerPrefs.GetInt("PlayerTurn", m_Player.Turn);
+			PlayerPrefs.SetInt("PlayerTurn", param.Player.Turn);
 
 
 			//雇える数
