@@ -212,6 +212,13 @@ namespace UnityEngine
 			foreach (var co in s_coroutines.ToArray()) if (co.m_owner == owner) co.finish();
 		}
 
+		// Whether some coroutine waits for a time to pass (it will go on by itself).
+		internal static bool timedWait()
+		{
+			foreach (var co in s_coroutines) if (!co.m_done && (co.m_resumeTime > s_time || co.waitsRealtime)) return true;
+			return false;
+		}
+
 		private static void stepCoroutines()
 		{
 			foreach (var co in s_coroutines.ToArray())
@@ -306,6 +313,8 @@ namespace UnityEngine
 			m_owner = owner;
 			m_stack.Push(routine);
 		}
+
+		internal bool waitsRealtime { get { return m_stack.Count > 0 && m_stack.Peek() is WaitForSecondsRealtime w && w.keepWaiting; } }
 
 		internal void step()
 		{

@@ -14,7 +14,8 @@ namespace UnityEngine.Hosting
 {
 	public static class Host
 	{
-		// A line runs frames until the screen has not changed for this many frames, or at most MaxFrames.
+		// A line runs frames until the screen has not changed for this many frames while no coroutine
+		// waits out a time, or at most MaxFrames.
 		public const int QuietFrames = 90;
 		public const int MaxFrames = 60 * 600;
 
@@ -54,7 +55,7 @@ namespace UnityEngine.Hosting
 			{
 				Engine.frame();
 				string now = Screen();
-				quiet = now == screen ? quiet + 1 : 0;
+				quiet = now == screen && !Engine.timedWait() ? quiet + 1 : 0;
 				screen = now;
 			}
 			return screen;

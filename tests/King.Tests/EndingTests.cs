@@ -30,8 +30,6 @@ namespace King.Tests
 				screen = Host.Execute("tap " + Main + "TapScreen");
 			}
 			Assert.DoesNotContain(Main, screen);
-
-			screen = Host.Settle();
 			for (int i = 1; i <= 22; i++)
 			{
 				Assert.Contains("text " + Epilogue + "Message = " + Game.Param.GetLocalizeText($"EndingText{i:00}") + "\n", screen);
