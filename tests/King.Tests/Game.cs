@@ -20,6 +20,8 @@ namespace King.Tests
 		public static string Boot(string saveDir = null, params (string key, int value)[] prefs)
 		{
 			Scenes.Setup(saveDir ?? NewSaveDir(), 1);
+			// A static outlives the scenes but not the program: a new start has no battle.
+			King.Home.mbSceneControllerHome.BattleData = null;
 			foreach (var p in prefs) UnityEngine.PlayerPrefs.SetInt(p.key, p.value);
 			return Host.Start();
 		}

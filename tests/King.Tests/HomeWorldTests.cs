@@ -143,5 +143,139 @@ namespace King.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("UnitPartyIndex_000"));
 			Assert.Equal(0, PlayerPrefs.GetInt("UnitOrderIndex_000"));
 		}
+
+		[Fact]
+		public void InvestingPaysAndTheLevelRisesAtTheTurnEnd()
+		{
+			Home();
+			Tap(Top + "City");
+			string screen = Tap(City + "Facilities/Market/Invest");
+			Assert.Contains(string.Format(Text("HomeInvestConfirmText_Market"), Text("FacilityName_000"), 1000), screen);
+			Tap(Confirm + "Yes");
+			screen = Tap(Confirm + "OK");
+			Assert.Equal(9000, Player.Money);
+			Assert.Contains("text " + City + "Header/Money = 9000", screen);
+			Assert.Contains("text " + City + "Facilities/Market/Investing/Label = ", screen);
+			Assert.DoesNotContain(City + "Facilities/Market/Invest ", screen);
+			Assert.Equal(1, PlayerPrefs.GetInt("FacilityExecInvest_000"));
+
+			// The weapon list greys what the shop's level does not sell yet.
+			screen = Tap(City + "Weapons");
+			Assert.Contains(Text("WeaponName_10101") + "  200G\\n<color=#4C4D4DFF>" + Text("WeaponName_10102") + "  400G</color>", screen);
+			Tap("Canvas/UICommonScrollTextDlg(Clone)/Panel/Close");
+
+			Tap(City + "Header/Back");
+			Assert.Contains(Line("ResultReport_Facility01", Text("FacilityName_000")), EndTurn());
+			Assert.Equal(2, Player.Market.Level);
+			Assert.Equal(2, PlayerPrefs.GetInt("FacilityLevel_000"));
+			screen = Tap(Top + "City");
+			Assert.Contains("text " + City + "Facilities/Market/Level = " + string.Format(Text("CommonLevel"), 2), screen);
+			Assert.Contains("button " + City + "Facilities/Market/Invest (on)", screen);
+		}
+
+		[Fact]
+		public void ASortieChecksTheCostThenStoresTheBattleAndLoadsIt()
+		{
+			Home(("PlayerMoney", 500));
+			cUnitParty party = Player.GetUnitParty(0);
+			Tap(Top + "Combat");
+			Tap(World + "Parties/Party1");
+			string screen = Tap(World + "Map/Point1");
+			Assert.Contains("text " + World + "Map/Point1/Flag/Num = 1", screen);
+			Assert.Contains("text " + World + "Header/Cost = " + party.GetCost(), screen);
+			Assert.True(party.GetCost() > 500);
+			screen = Tap(World + "Sortie");
+			Assert.Contains("text " + Confirm + "Message = " + Text("CommonShortageMoney"), screen);
+			Tap(Confirm + "OK");
+			Assert.Null(mbSceneControllerHome.BattleData);
+			Tap(World + "Header/Back");
+
+			// The gift from the gods pays for the sortie.
+			Tap(Top + "MovieAds");
+			Tap(Confirm + "OK");
+			Tap(Top + "Combat");
+			Tap(World + "Map/Point1");
+			Tap(World + "Parties/Party1");
+			Host.Tap(World + "Sortie");
+			for (int i = 0; i < 600 && Host.SceneName != "Battle"; i++) Host.Frames(1);
+			Assert.Equal("Battle", Host.SceneName);
+			cBattleData data = mbSceneControllerHome.BattleData;
+			Assert.Equal(1001u, data.BattlePointID(0));
+			Assert.Same(party, data.m_EntryParty[0]);
+			Assert.Null(data.m_EntryParty[1]);
+			Assert.Equal(1001u, data.m_EntryEnemy[0].m_BattlePointID);
+		}
+
+		[Fact]
+		public void AWonPointTurnsToThePlayerAtTheTurnEnd()
+		{
+			Home();
+			int cost = Player.GetUnitParty(0).GetCost();
+			string report = Report(Won((0, 1001)));
+
+			Assert.Contains(Line("ResultReport_BattlePoint02", Text("BattlePointName_1001")), report);
+			Assert.Contains(Line("ResultReport_Booty", 1, 600), report);
+			Assert.Contains(Line("ResultReport_tax", 300 + 500), report);
+			Assert.Equal(eTeam.Player, Game.Param.GetBattlePoint(1001).Team);
+			Assert.Equal((int)eTeam.Player, PlayerPrefs.GetInt("BattlePointTeam_000"));
+			Assert.Equal(10000 - cost + 800, Player.Money);
+			Assert.Equal(200, Player.GetUnitList(false)[0].Money);
+			Assert.Equal(2, Player.Turn);
+			Assert.Null(mbSceneControllerHome.BattleData);
+
+			// A held point is no longer a target.
+			string screen = Tap(Top + "Combat");
+			Assert.Contains("button " + World + "Map/Point1 (off)", screen);
+			Assert.Contains("button " + World + "Map/Point2 (on)", screen);
+		}
+
+		[Fact]
+		public void TakingTheLastPointOpensTheBossCastleAndItsTalkPlaysOnce()
+		{
+			Home(("BattlePointTeam_000", 1), ("BattlePointTeam_001", 1));
+			string screen = Report(Won((0, 1003)));
+			Assert.Contains(Line("ResultReport_OpenBossCastle"), screen);
+			Assert.Contains(Line("ResultReport_end_satan"), screen);
+			Assert.Contains("text " + Talk + "Message = " + Text("BattleTalk_03_000") + "\n", screen);
+			screen = Tap(Talk + "Screen");
+			Assert.Contains("text " + Talk + "Message = " + Text("BattleTalk_03_001") + "\n", screen);
+			screen = Tap(Talk + "Screen");
+			Assert.DoesNotContain(Talk, screen);
+			Assert.True(Game.Param.IsOpenBossCastle);
+			Assert.Equal(1, PlayerPrefs.GetInt("OpenBossCastle"));
+			Assert.True(King.Battle.cBattleTalkMan.isTalked("BattleTalk_03_"));
+			Assert.NotEqual(0, PlayerPrefs.GetInt("BattleEventFlag") & 2);
+
+			screen = EndTurn();
+			Assert.DoesNotContain(Talk, screen);
+			screen = Tap(Top + "Combat");
+			Assert.Contains("button " + World + "Map/Castle (on)", screen);
+		}
+
+		[Fact]
+		public void WinningTheBossCastleClearsTheDifficultyAndGoesToTheEnding()
+		{
+			Home(("PlayerTurn", 7), ("OpenBossCastle", 1), ("BattlePointTeam_000", 1), ("BattlePointTeam_001", 1), ("BattlePointTeam_002", 1));
+			string screen = Won((0, 1011));
+			screen = Report(screen);
+			Assert.Contains(Line("ResultReport_BattlePoint02", Text("BattlePointName_1011")), screen);
+			Assert.StartsWith("scene Ending", Host.Screen());
+
+			Assert.True(Player.IsOpenDiff[(int)eDiff.Normal]);
+			Assert.True(Player.IsNewDiff);
+			Assert.Equal(1, PlayerPrefs.GetInt("OpenDiffNormal"));
+			Assert.Equal(0, PlayerPrefs.GetInt("StageDiff"));
+			Assert.Equal(1, PlayerPrefs.GetInt("Record_000"));
+			Assert.Equal(7, Game.Param.Record.GetRecord(eRecord.ClearTurnMin));
+			Assert.Equal(7, PlayerPrefs.GetInt("Record_007"));
+			// The map and the turn start again and the boss castle is closed; the heroes stay.
+			Assert.All(Game.Param.GetBattlePointListAll(), p => Assert.Equal(eTeam.Enemy, p.Team));
+			Assert.Equal((int)eTeam.Enemy, PlayerPrefs.GetInt("BattlePointTeam_000"));
+			Assert.Equal(0, PlayerPrefs.GetInt("OpenBossCastle"));
+			Assert.Equal(3, Player.GetUnitList(false).Count);
+			Assert.Equal(0, PlayerPrefs.GetInt("ShowPrologue"));
+			Assert.Equal(0, PlayerPrefs.GetInt("PlayerTurn"));
+			Assert.Null(mbSceneControllerHome.BattleData);
+		}
 	}
 }
