@@ -57,13 +57,20 @@ namespace King.Tests
 			return Report(Tap(World + "Sortie"));
 		}
 
-		// The battle's end as it leaves it: each party won its point, then Home loads.
-		static string Won(params (int party, uint point)[] wins)
+		// Taps the sortie and runs the frames up to the battle's scene, not into the battle.
+		static void Sortie()
 		{
-			foreach (var (party, point) in wins) Player.GetUnitParty(party).CombatPointID = point;
+			Host.Tap(World + "Sortie");
+			for (int i = 0; i < 600 && Host.SceneName != "Battle"; i++) Host.Frames(1);
+		}
+
+		// The first party sent to the point, and the battle's end as it leaves it: then Home loads.
+		static string Fought(uint point, bool won = true)
+		{
+			Player.GetUnitParty(0).CombatPointID = point;
 			var data = new cBattleData();
 			data.SetData();
-			for (int i = 0; i < wins.Length; i++) data.m_isWin[i] = true;
+			data.m_isWin[0] = won;
 			mbSceneControllerHome.BattleData = data;
 			SceneManager.LoadScene("Home");
 			return Host.Settle();
@@ -196,8 +203,7 @@ namespace King.Tests
 			Tap(Top + "Combat");
 			Tap(World + "Map/Point1");
 			Tap(World + "Parties/Party1");
-			Host.Tap(World + "Sortie");
-			for (int i = 0; i < 600 && Host.SceneName != "Battle"; i++) Host.Frames(1);
+			Sortie();
 			Assert.Equal("Battle", Host.SceneName);
 			cBattleData data = mbSceneControllerHome.BattleData;
 			Assert.Equal(1001u, data.BattlePointID(0));
@@ -211,7 +217,7 @@ namespace King.Tests
 		{
 			Home();
 			int cost = Player.GetUnitParty(0).GetCost();
-			string report = Report(Won((0, 1001)));
+			string report = Report(Fought(1001));
 
 			Assert.Contains(Line("ResultReport_BattlePoint02", Text("BattlePointName_1001")), report);
 			Assert.Contains(Line("ResultReport_Booty", 1, 600), report);
@@ -233,7 +239,7 @@ namespace King.Tests
 		public void TakingTheLastPointOpensTheBossCastleAndItsTalkPlaysOnce()
 		{
 			Home(("BattlePointTeam_000", 1), ("BattlePointTeam_001", 1));
-			string screen = Report(Won((0, 1003)));
+			string screen = Report(Fought(1003));
 			Assert.Contains(Line("ResultReport_OpenBossCastle"), screen);
 			Assert.Contains(Line("ResultReport_end_satan"), screen);
 			Assert.Contains("text " + Talk + "Message = " + Text("BattleTalk_03_000") + "\n", screen);
@@ -256,7 +262,7 @@ namespace King.Tests
 		public void WinningTheBossCastleClearsTheDifficultyAndGoesToTheEnding()
 		{
 			Home(("PlayerTurn", 7), ("OpenBossCastle", 1), ("BattlePointTeam_000", 1), ("BattlePointTeam_001", 1), ("BattlePointTeam_002", 1));
-			string screen = Won((0, 1011));
+			string screen = Fought(1011);
 			screen = Report(screen);
 			Assert.Contains(Line("ResultReport_BattlePoint02", Text("BattlePointName_1011")), screen);
 			Assert.StartsWith("scene Ending", Host.Screen());
@@ -276,6 +282,46 @@ namespace King.Tests
 			Assert.Equal(0, PlayerPrefs.GetInt("ShowPrologue"));
 			Assert.Equal(0, PlayerPrefs.GetInt("PlayerTurn"));
 			Assert.Null(mbSceneControllerHome.BattleData);
+		}
+
+		[Fact]
+		public void ALostBattleStillCostsThePartyAndLeavesThePointToTheEnemy()
+		{
+			Home();
+			int cost = Player.GetUnitParty(0).GetCost();
+			string report = Report(Fought(1001, false));
+
+			Assert.DoesNotContain(Line("ResultReport_BattlePoint02", Text("BattlePointName_1001")), report);
+			// A sortie collects the market's tax even with no point held.
+			Assert.Contains(Line("ResultReport_tax", 500), report);
+			Assert.Equal(eTeam.Enemy, Game.Param.GetBattlePoint(1001).Team);
+			Assert.Equal(10000 - cost + 500, Player.Money);
+			Assert.Equal(0, Player.GetUnitList(false)[0].Money);
+			Assert.Equal(2, Player.Turn);
+		}
+
+		[Fact]
+		public void CancellingAPairingKeepsTheOthersPairedForTheSortie()
+		{
+			// The third hero leads the second party.
+			Home(("UnitPartyIndex_002", 1), ("UnitOrderIndex_002", 0));
+			Tap(Top + "Combat");
+			Tap(World + "Parties/Party1");
+			Tap(World + "Map/Point1");
+			Tap(World + "Parties/Party2");
+			string screen = Tap(World + "Map/Point2");
+			Assert.Contains("text " + World + "Map/Point2/Flag/Num = 2", screen);
+			Assert.Contains("text " + World + "Header/Cost = " + (Player.GetUnitParty(0).GetCost() + Player.GetUnitParty(1).GetCost()), screen);
+
+			screen = Tap(World + "Map/Point1");
+			Assert.DoesNotContain(World + "Map/Point1/Flag", screen);
+			Assert.Contains("text " + World + "Map/Point2/Flag/Num = 2", screen);
+			Assert.Contains("text " + World + "Header/Cost = " + Player.GetUnitParty(1).GetCost(), screen);
+			Sortie();
+			cBattleData data = mbSceneControllerHome.BattleData;
+			Assert.Equal(1002u, data.BattlePointID(0));
+			Assert.Same(Player.GetUnitParty(1), data.m_EntryParty[0]);
+			Assert.Null(data.m_EntryParty[1]);
 		}
 	}
 }
