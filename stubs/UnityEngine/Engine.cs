@@ -26,6 +26,7 @@ namespace UnityEngine
 
 		internal static void reset()
 		{
+			Collider2D.s_touching.Clear();
 			foreach (var go in s_roots.ToArray()) destroyNow(go);
 			s_roots.Clear();
 			s_behaviours.Clear();
@@ -93,6 +94,7 @@ namespace UnityEngine
 			if (!b.m_enabledCalled) return;
 			b.m_enabledCalled = false;
 			send(b, "OnDisable");
+			if (b is Collider2D c) c.leave();
 		}
 
 		internal static void activate(GameObject go)

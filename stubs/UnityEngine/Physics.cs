@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: 2D trigger colliders (boxes that send OnTriggerEnter2D and
-// OnTriggerExit2D when they start and stop overlapping), the Animator (a state lasts 1 s of its
+// OnTriggerExit2D when they start and stop overlapping, and OnTriggerExit2D when one of them is
+// disabled, deactivated or destroyed, as Physics2D.callbacksOnDisable does), the Animator (a state lasts 1 s of its
 // placeholder clip, then goes on to the state the data names next, if any) and RectTransformUtility.
 using System;
 using System.Collections.Generic;
@@ -9,7 +10,7 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 		[SerializeField] private Vector2 m_Offset;
-		private static HashSet<(Collider2D, Collider2D)> s_touching = new HashSet<(Collider2D, Collider2D)>();
+		internal static HashSet<(Collider2D, Collider2D)> s_touching = new HashSet<(Collider2D, Collider2D)>();
 
 		public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
 
@@ -40,6 +41,17 @@ namespace UnityEngine
 			foreach (var pair in now) if (!s_touching.Contains(pair)) send(pair, "OnTriggerEnter2D");
 			foreach (var pair in s_touching) if (!now.Contains(pair)) send(pair, "OnTriggerExit2D");
 			s_touching = now;
+		}
+
+		// Called while the collider and its object are still whole, before they are destroyed.
+		internal void leave()
+		{
+			foreach (var pair in new List<(Collider2D, Collider2D)>(s_touching))
+			{
+				if (pair.Item1 != this && pair.Item2 != this) continue;
+				s_touching.Remove(pair);
+				send(pair, "OnTriggerExit2D");
+			}
 		}
 
 		private static void send((Collider2D a, Collider2D b) pair, string message)

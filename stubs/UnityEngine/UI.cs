@@ -10,26 +10,45 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 
-	// A call set in the editor: the method of that name on the target object's components.
+	// A call set in the editor: the method of that name on the target object's components or on the
+	// object itself (as GameObject.SetActive), with no argument or, in Bool mode, with m_Arguments'
+	// bool.
 	[Serializable]
 	public sealed class PersistentCall
 	{
 		public GameObject m_Target;
 		public string m_MethodName;
+		public PersistentListenerMode m_Mode = PersistentListenerMode.Void;
+		public ArgumentCache m_Arguments = new ArgumentCache();
 
 		internal void invoke()
 		{
 			if (m_Target == null) return;
-			foreach (var c in m_Target.m_components.ToArray())
+			bool withBool = m_Mode == PersistentListenerMode.Bool;
+			var targets = new List<object>(m_Target.m_components) { m_Target };
+			foreach (var c in targets)
 			{
-				MethodInfo m = c.GetType().GetMethod(m_MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+				MethodInfo m = c.GetType().GetMethod(m_MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, withBool ? new[] { typeof(bool) } : Type.EmptyTypes, null);
 				if (m == null) continue;
-				try { m.Invoke(c, null); }
+				try { m.Invoke(c, withBool ? new object[] { m_Arguments.m_BoolArgument } : null); }
 				catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 				return;
 			}
 			Debug.LogError("no method " + m_MethodName + " on " + m_Target.name);
 		}
+	}
+
+	// The two modes the scenes use, with Unity's numbers.
+	public enum PersistentListenerMode
+	{
+		Void = 1,
+		Bool = 6,
+	}
+
+	[Serializable]
+	public sealed class ArgumentCache
+	{
+		public bool m_BoolArgument;
 	}
 
 	[Serializable]
