@@ -32,6 +32,7 @@ namespace UnityEngine
 			s_behaviours.Clear();
 			s_coroutines.Clear();
 			s_destroyQueue.Clear();
+			Collider2D.s_touching.Clear();
 			s_pendingScene = null;
 			s_sceneName = "";
 			s_frameCount = 0;
@@ -43,7 +44,7 @@ namespace UnityEngine
 
 		internal static object send(Component c, string message, object arg = null)
 		{
-			if (!(c is MonoBehaviour)) return null;
+			if (!(c is MonoBehaviour) || c.m_destroyed) return null;
 			Type type = c.GetType();
 			string key = type.FullName + "." + message;
 			MethodInfo m;
@@ -213,13 +214,20 @@ namespace UnityEngine
 			foreach (var co in s_coroutines.ToArray()) if (co.m_owner == owner) co.finish();
 		}
 
+		// Whether some coroutine waits for a time to pass (it will go on by itself).
+		internal static bool timedWait()
+		{
+			foreach (var co in s_coroutines) if (!co.m_done && (co.m_resumeTime > s_time || co.waitsRealtime)) return true;
+			return false;
+		}
+
 		private static void stepCoroutines()
 		{
 			foreach (var co in s_coroutines.ToArray())
 			{
 				if (co.m_done || co.m_stepFrame == s_frameCount) continue;
 				if (co.m_owner.m_destroyed) { co.finish(); continue; }
-				if (co.m_waitFor != null && !co.m_waitFor.m_done) continue;
+				if (co.m_waitFor != null && (!co.m_waitFor.m_done || co.m_waitFor.m_failed)) continue;
 				if (co.m_resumeTime > s_time) continue;
 				co.step();
 			}
@@ -299,12 +307,16 @@ namespace UnityEngine
 		internal float m_resumeTime;
 		internal int m_stepFrame;
 		internal bool m_done;
+		// Ended by an exception: whoever waits on it waits for ever, as in Unity.
+		internal bool m_failed;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_owner = owner;
 			m_stack.Push(routine);
 		}
+
+		internal bool waitsRealtime { get { return m_stack.Count > 0 && m_stack.Peek() is WaitForSecondsRealtime w && w.keepWaiting; } }
 
 		internal void step()
 		{
@@ -316,14 +328,14 @@ namespace UnityEngine
 				IEnumerator e = m_stack.Peek();
 				bool more;
 				try { more = e.MoveNext(); }
-				catch (Exception ex) { Debug.LogException(ex); finish(); return; }
+				catch (Exception ex) { Debug.LogException(ex); m_failed = true; finish(); return; }
 				if (m_done) return;
 				if (!more) { m_stack.Pop(); continue; }
 				object y = e.Current;
 				if (y is WaitForSeconds w) { m_resumeTime = Engine.s_time + w.m_Seconds; return; }
 				if (y is Coroutine c)
 				{
-					if (c.m_done) continue;
+					if (c.m_done && !c.m_failed) continue;
 					m_waitFor = c;
 					return;
 				}
@@ -339,6 +351,7 @@ namespace UnityEngine
 			m_done = true;
 			m_stack.Clear();
 			Engine.s_coroutines.Remove(this);
+			if (m_failed) return;
 			foreach (var co in Engine.s_coroutines.ToArray()) if (co.m_waitFor == this && !co.m_done) co.step();
 		}
 	}

@@ -56,8 +56,8 @@ namespace UnityEngine
 
 		private static void send((Collider2D a, Collider2D b) pair, string message)
 		{
-			foreach (var c in pair.a.gameObject.m_components.ToArray()) if (pair.b) Engine.send(c, message, pair.b);
-			foreach (var c in pair.b.gameObject.m_components.ToArray()) if (pair.a) Engine.send(c, message, pair.a);
+			if (pair.a) foreach (var c in pair.a.gameObject.m_components.ToArray()) Engine.send(c, message, pair.b);
+			if (pair.b) foreach (var c in pair.b.gameObject.m_components.ToArray()) Engine.send(c, message, pair.a);
 		}
 	}
 
