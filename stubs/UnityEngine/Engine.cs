@@ -26,7 +26,6 @@ namespace UnityEngine
 
 		internal static void reset()
 		{
-			Collider2D.s_touching.Clear();
 			foreach (var go in s_roots.ToArray()) destroyNow(go);
 			s_roots.Clear();
 			s_behaviours.Clear();

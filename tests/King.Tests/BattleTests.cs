@@ -1,5 +1,8 @@
+using System;
+using King.Battle;
 using King.Common;
 using King.Home;
+using UnityEngine;
 using UnityEngine.Hosting;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -8,7 +11,7 @@ namespace King.Tests
 {
 	public class BattleTests
 	{
-		// Sorties the parties as Home does: each party gets its point, then the battle data and "Battle".
+		// Sorties parties 0, 1 ... to the points as Home does, then loads "Battle".
 		private static cBattleData Sortie(params uint[] points)
 		{
 			cPlayer player = Game.Param.Player;
@@ -21,7 +24,7 @@ namespace King.Tests
 			return data;
 		}
 
-		// Hires a unit of the level into the party, as the audition and the party screen do.
+		// Hires a unit of that level into the party, as the audition and the party screen do.
 		private static void Hire(int party, eUnitJob job, int level)
 		{
 			cPlayer player = Game.Param.Player;
@@ -31,9 +34,15 @@ namespace King.Tests
 			player.GetUnitParty(party, false).AddUnit(unit);
 		}
 
-		private static void PlayToHome()
+		private static void Until(Func<bool> done)
 		{
-			for (int i = 0; i < 100 && Host.SceneName != "Home"; i++) Host.Frames(60);
+			for (int i = 0; i < 6000 && !done(); i++) Host.Frames(1);
+			Assert.True(done());
+		}
+
+		private static mbEnemyInput[] Enemies()
+		{
+			return Array.ConvertAll(UnityEngine.Object.FindObjectsOfType(typeof(mbEnemyInput)), o => (mbEnemyInput)o);
 		}
 
 		[Fact]
@@ -42,14 +51,62 @@ namespace King.Tests
 			Game.Boot();
 			foreach (var job in new[] { eUnitJob.Warrior, eUnitJob.Warrior, eUnitJob.Magician, eUnitJob.Priest }) Hire(1, job, 30);
 			cUnit[] starters = (cUnit[])Game.Param.Player.GetUnitParty(0, false).m_UnitList.Clone();
+			cUnit[] hired = (cUnit[])Game.Param.Player.GetUnitParty(1, false).m_UnitList.Clone();
 			cBattleData data = Sortie(1011, 1001);
 
-			PlayToHome();
+			Until(() => Host.Screen().Contains("StageName = Demon King's Castle (East)"));
+			Until(() => Host.SceneName == "Home");
 
-			Assert.Equal("Home", Host.SceneName);
 			Assert.False(data.m_isWin[0]);
-			Assert.True(data.m_isWin[1]);
 			Assert.All(starters, u => Assert.True(u == null || u.isDead));
+			Assert.True(data.m_isWin[1]);
+			Assert.All(hired, u => Assert.False(u.isDead));
+		}
+
+		[Fact]
+		public void TheBombHitsEveryEnemyAndSpendsTheTicketAndDoesNothingWithout()
+		{
+			Game.Boot();
+			Game.Param.Player.addAdsReward();
+			Sortie(1001);
+			Until(() => Enemies().Length == 2);
+
+			Assert.Contains("button Canvas/BombButton (on)", Host.Screen());
+			mbEnemyInput[] enemies = Enemies();
+			Assert.Null(Host.Tap("Canvas/BombButton"));
+			Host.Frames(90);
+
+			Assert.All(enemies, e => Assert.Equal(0, e.HP));
+			Assert.False(Game.Param.Player.BombTicket);
+			Assert.Contains("button Canvas/BombButton (off)", Host.Screen());
+
+			Game.Boot();
+			Sortie(1001);
+			Until(() => Enemies().Length == 2);
+
+			Assert.DoesNotContain("BombButton", Host.Screen());
+			Assert.Equal("no active object Canvas/BombButton\n", Host.Tap("Canvas/BombButton"));
+			Host.Frames(90);
+			Assert.All(Enemies(), e => Assert.Equal(e.MaxHP, e.HP));
+		}
+
+		[Fact]
+		public void FastForwardAndNormalSpeedSetTheTimeScaleAndKeepTheChoice()
+		{
+			Game.Boot();
+			Sortie(1001);
+			Until(() => Host.Screen().Contains("StageName = East Village"));
+			Until(() => Array.Exists(UnityEngine.Object.FindObjectsOfType(typeof(mbUnitInput)), u => ((mbUnitInput)u).transform.localPosition.x < 150f));
+
+			Assert.Null(Host.Tap("Canvas/FastForwardButton"));
+			Assert.Equal(2f, Time.timeScale);
+			Assert.True(Game.Param.Player.IsFastForward);
+			Assert.DoesNotContain("FastForwardButton", Host.Screen());
+
+			Assert.Null(Host.Tap("Canvas/NormalSpeedButton"));
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(Game.Param.Player.IsFastForward);
+			Assert.Contains("button Canvas/FastForwardButton (on)", Host.Screen());
 		}
 	}
 }

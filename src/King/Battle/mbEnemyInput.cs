@@ -280,6 +280,7 @@ namespace King.Battle
 				Vector3 pos = Params.Actor.gameObject.transform.position;
 				m_BossAura.transform.position = effMan.CalculationEffPos( new Vector2( pos.x, pos.y ));
 				m_BossAura.transform.localPosition = new Vector3( m_BossAura.transform.localPosition.x, m_BossAura.transform.localPosition.y, 0.0f );
+				( FindObjectOfType( typeof( King.UI.mbUIBattle_HpGaugeMan ) ) as King.UI.mbUIBattle_HpGaugeMan ).EntryBoss( this );
 			}
 		}
 

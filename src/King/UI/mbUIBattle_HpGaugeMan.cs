@@ -59,6 +59,7 @@ public class mbUIBattle_HpGaugeMan : MonoBehaviour
 		{
 			m_HpGaugeList[i].transform.SetSiblingIndex(drowNum[i] - 1);
 		}
+		InitBossHpGauge(abUI);
 
 		UpdatePos();
 	}
