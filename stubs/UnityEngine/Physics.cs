@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: 2D trigger colliders (boxes that send OnTriggerEnter2D and
 // OnTriggerExit2D when they start and stop overlapping, and OnTriggerExit2D when one of them is
 // disabled, deactivated or destroyed, as Physics2D.callbacksOnDisable does), the Animator (a state
-// lasts 1 s of its placeholder clip, then goes on to the state the data names next, if any) and RectTransformUtility.
+// lasts 1 s of its placeholder clip, then goes on to the state the data names next, if any) and
+// RectTransformUtility.
 using System;
 using System.Collections.Generic;
 

@@ -91,11 +91,11 @@ namespace King.Tests
 		}
 
 		[Fact]
-		public void FastForwardAndNormalSpeedSetTheTimeScaleAndKeepTheChoice()
+		public void FastForwardAndNormalSpeedSetTheTimeScaleAndTheNextStageKeepsTheChoice()
 		{
 			Game.Boot();
-			Sortie(1001);
-			Until(() => Host.Screen().Contains("StageName = East Village"));
+			Hire(1, eUnitJob.Warrior, 30);
+			Sortie(1001, 1001);
 			Until(() => Array.Exists(UnityEngine.Object.FindObjectsOfType(typeof(mbUnitInput)), u => ((mbUnitInput)u).transform.localPosition.x < 150f));
 
 			Assert.Null(Host.Tap("Canvas/FastForwardButton"));
@@ -103,6 +103,9 @@ namespace King.Tests
 			Assert.True(Game.Param.Player.IsFastForward);
 			Assert.DoesNotContain("FastForwardButton", Host.Screen());
 
+			Until(() => Time.timeScale == 1f);
+			Until(() => Time.timeScale == 2f);
+			Assert.Equal("Battle", Host.SceneName);
 			Assert.Null(Host.Tap("Canvas/NormalSpeedButton"));
 			Assert.Equal(1f, Time.timeScale);
 			Assert.False(Game.Param.Player.IsFastForward);
