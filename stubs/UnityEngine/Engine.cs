@@ -289,6 +289,10 @@ namespace UnityEngine
 			s_loading = true;
 			try { maker(); }
 			finally { s_loading = false; }
+			foreach (var go in s_roots.GetRange(before, s_roots.Count - before))
+			{
+				foreach (var c in go.GetComponentsInChildren<Component>(true)) Serialization.fillDefaults(c, 0);
+			}
 			foreach (var go in s_roots.GetRange(before, s_roots.Count - before)) activate(go);
 		}
 	}
