@@ -38,14 +38,12 @@ namespace King.Player
 			Set(effMan, "m_Canvas", canvas);
 			var unitMan = new GameObject("UnitMan").AddComponent<mbUIBattle_UnitMan>();
 			Set(unitMan, "m_UnitStartPointList", new[] { new Vector3(150f, 0f), new Vector3(220f, 0f), new Vector3(290f, 0f), new Vector3(360f, 0f) });
-			Set(unitMan, "m_UnitInfo", new cUnitInfomation[0]);
 			Set(unitMan, "m_UnitParent", units);
 			var enemyMan = new GameObject("EnemyMan").AddComponent<mbUIBattle_EnemyMan>();
 			Set(enemyMan, "m_EnemyStartPointList", new[] { new Vector3(-200f, 0f), new Vector3(-260f, 0f), new Vector3(-320f, 0f), new Vector3(-380f, 0f) });
 			Set(enemyMan, "m_WarriorStartPoint", new Vector3(-300f, 0f));
 			Set(enemyMan, "m_MagicianStartPoint", new Vector3(-360f, 0f));
 			Set(enemyMan, "m_BossStartPoint", new Vector3(-400f, 0f));
-			Set(enemyMan, "m_EnemyInfo", new cEnemyInfomation[0]);
 			Set(enemyMan, "m_EnemyParent", enemies);
 			var hpMan = new GameObject("HpGaugeMan").AddComponent<mbUIBattle_HpGaugeMan>();
 			Set(hpMan, "m_UnitParent", units);

@@ -9,8 +9,14 @@ using Xunit;
 
 namespace King.Tests
 {
-	public class BattleTests
+	public class BattleTests : IDisposable
 	{
+		// Home takes the battle data when it has run; a battle left halfway must not hand it on.
+		public void Dispose()
+		{
+			mbSceneControllerHome.BattleData = null;
+		}
+
 		// Sorties parties 0, 1 ... to the points as Home does, then loads "Battle".
 		private static cBattleData Sortie(params uint[] points)
 		{
