@@ -26,12 +26,12 @@ namespace UnityEngine
 
 		internal static void reset()
 		{
+			Collider2D.s_touching.Clear();
 			foreach (var go in s_roots.ToArray()) destroyNow(go);
 			s_roots.Clear();
 			s_behaviours.Clear();
 			s_coroutines.Clear();
 			s_destroyQueue.Clear();
-			Collider2D.s_touching.Clear();
 			s_pendingScene = null;
 			s_sceneName = "";
 			s_frameCount = 0;

@@ -42,13 +42,21 @@ namespace King.Tests
 
 		private static void Until(Func<bool> done)
 		{
-			for (int i = 0; i < 6000 && !done(); i++) Host.Frames(1);
-			Assert.True(done());
+			for (int i = 0; !done(); i++)
+			{
+				Assert.True(i < 6000);
+				Host.Frames(1);
+			}
 		}
 
 		private static mbEnemyInput[] Enemies()
 		{
 			return Array.ConvertAll(UnityEngine.Object.FindObjectsOfType(typeof(mbEnemyInput)), o => (mbEnemyInput)o);
+		}
+
+		private static mbUnitInput[] Units()
+		{
+			return Array.ConvertAll(UnityEngine.Object.FindObjectsOfType(typeof(mbUnitInput)), o => (mbUnitInput)o);
 		}
 
 		[Fact]
@@ -67,6 +75,28 @@ namespace King.Tests
 			Assert.All(starters, u => Assert.True(u == null || u.isDead));
 			Assert.True(data.m_isWin[1]);
 			Assert.All(hired, u => Assert.False(u.isDead));
+		}
+
+		[Fact]
+		public void TheBossShowsItsGaugeAndBombsEveryUnitBelowItsMark()
+		{
+			Game.Boot();
+			foreach (var job in new[] { eUnitJob.Warrior, eUnitJob.Warrior, eUnitJob.Magician, eUnitJob.Priest }) Hire(1, job, 30);
+			Sortie(0, 1011);
+
+			Until(() => Host.Screen().Contains("UIBattle_UnitHpBar(Clone)#4/Name = 魔王"));
+			mbEnemyInput boss = Array.Find(Enemies(), e => e.Info.m_Job == eEnemyType.Boss);
+			mbUnitInput[] units = Units();
+			int[] last = Array.ConvertAll(units, u => u.HP);
+			Until(() =>
+			{
+				int[] now = Array.ConvertAll(units, u => u.HP);
+				bool all = true;
+				for (int i = 0; i < now.Length; i++) all &= now[i] <= last[i] - 2 * boss.Int;
+				last = now;
+				return all;
+			});
+			Assert.True(boss.HP * 100 < boss.MaxHP * 60);
 		}
 
 		[Fact]
