@@ -2,6 +2,7 @@ using System;
 using King.Battle;
 using King.Common;
 using King.Home;
+using TallaVio.AUSM;
 using UnityEngine;
 using UnityEngine.Hosting;
 using UnityEngine.SceneManagement;
@@ -69,6 +70,9 @@ namespace King.Tests
 			cBattleData data = Sortie(1011, 1001);
 
 			Until(() => Host.Screen().Contains("StageName = Demon King's Castle (East)"));
+			Until(() => Host.Screen().Contains("UIBattle_Talk(Clone)/Message = " + Game.Param.GetLocalizeText("BattleTalk_01_000")));
+			Until(() => cSoundSource.LoadJingle("jingle_lose").Find("jingle_lose").isPlaying);
+			Until(() => cSoundSource.LoadJingle("jingle_victory").Find("jingle_victory").isPlaying);
 			Until(() => Host.SceneName == "Home");
 
 			Assert.False(data.m_isWin[0]);
