@@ -26,12 +26,12 @@ namespace UnityEngine
 
 		internal static void reset()
 		{
+			Collider2D.s_touching.Clear();
 			foreach (var go in s_roots.ToArray()) destroyNow(go);
 			s_roots.Clear();
 			s_behaviours.Clear();
 			s_coroutines.Clear();
 			s_destroyQueue.Clear();
-			Collider2D.s_touching.Clear();
 			s_pendingScene = null;
 			s_sceneName = "";
 			s_frameCount = 0;
@@ -94,6 +94,7 @@ namespace UnityEngine
 			if (!b.m_enabledCalled) return;
 			b.m_enabledCalled = false;
 			send(b, "OnDisable");
+			if (b is Collider2D c) c.leave();
 		}
 
 		internal static void activate(GameObject go)
@@ -289,6 +290,10 @@ namespace UnityEngine
 			s_loading = true;
 			try { maker(); }
 			finally { s_loading = false; }
+			foreach (var go in s_roots.GetRange(before, s_roots.Count - before))
+			{
+				foreach (var c in go.GetComponentsInChildren<Component>(true)) Serialization.fillDefaults(c, 0);
+			}
 			foreach (var go in s_roots.GetRange(before, s_roots.Count - before)) activate(go);
 		}
 	}
