@@ -213,6 +213,15 @@ namespace King.Tests
 		}
 
 		[Fact]
+		public void TheMapShowsThePointsOfTheDifficulty()
+		{
+			Home(("StageDiff", 3));
+			string screen = Tap(Top + "Combat");
+			Assert.Contains("text " + World + "Map/Point1/Name = " + Text("BattlePointName_3001"), screen);
+			Assert.Contains("text " + World + "Map/Castle/Name = " + Text("BattlePointName_3011"), screen);
+		}
+
+		[Fact]
 		public void AWonPointTurnsToThePlayerAtTheTurnEnd()
 		{
 			Home();
