@@ -86,6 +86,7 @@ namespace UnityEngine
 		{
 			if (b.m_enabledCalled) return;
 			b.m_enabledCalled = true;
+			if (b is Animator a) a.restart();
 			send(b, "OnEnable");
 		}
 

@@ -128,6 +128,13 @@ namespace UnityEngine
 			}
 		}
 
+		// An animator that is enabled again starts over from its default state, as in Unity.
+		internal void restart()
+		{
+			m_state = null;
+			m_startTime = Time.time;
+		}
+
 		private State find(string name) { return m_States.Find(s => s.m_Name == name); }
 
 		public void Play(string stateName) { Play(stateName, -1, 0f); }

@@ -18,7 +18,7 @@ namespace King.Tests
 		{
 			// Progress as Home leaves it after clearing Easy: OpenNextDiff, the clear record, cSaveData.Reset.
 			Game.Boot(null, ("NEWGAME", 0), ("StageDiff", 0), ("OpenDiffEasy", 1), ("OpenDiffNormal", 1), ("OpenDiffHard", 0),
-				("UnitCount", 0), ("ShowFirstPrologue", 1), ("ShowPrologue", 0), ("OpenBossCastle", 0), ("Record_000", 1));
+				("ShowFirstPrologue", 1), ("ShowPrologue", 0), ("OpenBossCastle", 0), ("Record_000", 1));
 			SceneManager.LoadScene("Ending");
 			string screen = Host.Settle();
 
