@@ -210,6 +210,11 @@ namespace King.Tests
 			Assert.Same(party, data.m_EntryParty[0]);
 			Assert.Null(data.m_EntryParty[1]);
 			Assert.Equal(1001u, data.m_EntryEnemy[0].m_BattlePointID);
+
+			// The battle is fought to its end and Home's report shows the point taken.
+			for (int i = 0; i < 36000 && Host.SceneName != "Home"; i++) Host.Frames(1);
+			Assert.True(data.m_isWin[0]);
+			Assert.Contains(Line("ResultReport_BattlePoint02", Text("BattlePointName_1001")), Report(Host.Settle()));
 		}
 
 		[Fact]
