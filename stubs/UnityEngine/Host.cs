@@ -77,8 +77,6 @@ namespace UnityEngine.Hosting
 			return sb.ToString();
 		}
 
-		public static string Path(GameObject go) { return path(go); }
-
 		private static string path(GameObject go)
 		{
 			Transform t = go.transform;
@@ -93,7 +91,7 @@ namespace UnityEngine.Hosting
 			return t.m_parent == null ? name : path(t.m_parent.gameObject) + "/" + name;
 		}
 
-		public static GameObject Find(string p)
+		private static GameObject Find(string p)
 		{
 			foreach (var go in Engine.allObjects()) if (path(go) == p) return go;
 			return null;

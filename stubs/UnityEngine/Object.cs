@@ -229,7 +229,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isActiveAndEnabled { get { return m_Enabled && m_gameObject != null && m_gameObject.activeInHierarchy; } }
+		internal bool isActiveAndEnabled { get { return m_Enabled && m_gameObject != null && m_gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -255,7 +255,7 @@ namespace UnityEngine
 
 		public Transform parent { get { return m_parent; } set { SetParent(value); } }
 
-		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
+		internal Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 
 		public int childCount { get { return m_children.Count; } }
 

@@ -97,7 +97,7 @@ namespace UnityEngine
 	{
 		private float m_x, m_y, m_width, m_height;
 
-		public Rect(float x, float y, float width, float height) { m_x = x; m_y = y; m_width = width; m_height = height; }
+		internal Rect(float x, float y, float width, float height) { m_x = x; m_y = y; m_width = width; m_height = height; }
 
 		public float xMin { get { return m_x; } }
 
