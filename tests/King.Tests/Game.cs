@@ -26,6 +26,17 @@ namespace King.Tests
 			return Host.Start();
 		}
 
+		/// <summary>Starts the game with that saved progress and taps the title: Home's first screen.</summary>
+		public static string Home(string saveDir, params (string key, int value)[] prefs)
+		{
+			Boot(saveDir, prefs);
+			return Tap("Canvas/UITitle(Clone)/Title/TapScreen");
+		}
+
+		public static string Tap(string path) { return Host.Execute("tap " + path); }
+
+		public static string Text(string key) { return Param.GetLocalizeText(key); }
+
 		public static mbParamManager Param { get { return mbGameManager.getInstance().ParamManager; } }
 	}
 }

@@ -20,17 +20,16 @@ namespace King.Tests
 		// Saved progress past the prologue and every help page but the ones a test looks at.
 		static readonly (string, int)[] Seen = { ("ShowFirstPrologue", 1), ("ShowPrologue", 1), ("ShowTuto_0", 1), ("ShowTuto_1", 1), ("ShowTuto_3", 1) };
 
-		static string Text(string key) { return Game.Param.GetLocalizeText(key); }
+		static string Text(string key) { return Game.Text(key); }
 
 		static cPlayer Player { get { return Game.Param.Player; } }
 
 		static string Home(string dir = null, params (string, int)[] prefs)
 		{
-			Game.Boot(dir, Seen.Concat(prefs).ToArray());
-			return Host.Execute("tap Canvas/UITitle(Clone)/Title/TapScreen");
+			return Game.Home(dir, Seen.Concat(prefs).ToArray());
 		}
 
-		static string Tap(string path) { return Host.Execute("tap " + path); }
+		static string Tap(string path) { return Game.Tap(path); }
 
 		// Answers the confirm dialog and closes the message that follows.
 		static string Yes() { Tap(Confirm + "Yes"); return Tap(Confirm + "OK"); }

@@ -24,7 +24,7 @@ namespace King.Tests
 		static readonly (string, int)[] Seen = { ("ShowFirstPrologue", 1), ("ShowPrologue", 1), ("ShowTuto_0", 1), ("ShowTuto_1", 1),
 			("ShowTuto_2", 1), ("ShowTuto_3", 1), ("ShowTuto_4", 1), ("ShowTuto_5", 1) };
 
-		static string Text(string key) { return Game.Param.GetLocalizeText(key); }
+		static string Text(string key) { return Game.Text(key); }
 
 		static string Line(string key, params object[] args) { return "text " + Result + "Message = " + string.Format(Text(key), args) + "\n"; }
 
@@ -32,11 +32,10 @@ namespace King.Tests
 
 		static string Home(params (string, int)[] prefs)
 		{
-			Game.Boot(null, Seen.Concat(prefs).ToArray());
-			return Tap("Canvas/UITitle(Clone)/Title/TapScreen");
+			return Game.Home(null, Seen.Concat(prefs).ToArray());
 		}
 
-		static string Tap(string path) { return Host.Execute("tap " + path); }
+		static string Tap(string path) { return Game.Tap(path); }
 
 		// Taps through the turn-end report; returns every screen it showed.
 		static string Report(string screen)
