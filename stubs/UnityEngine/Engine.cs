@@ -86,7 +86,7 @@ namespace UnityEngine
 		{
 			if (b.m_enabledCalled) return;
 			b.m_enabledCalled = true;
-			if (b is Animator a) a.restart();
+			b.enabling();
 			send(b, "OnEnable");
 		}
 
@@ -95,7 +95,7 @@ namespace UnityEngine
 			if (!b.m_enabledCalled) return;
 			b.m_enabledCalled = false;
 			send(b, "OnDisable");
-			if (b is Collider2D c) c.leave();
+			b.disabled();
 		}
 
 		internal static void activate(GameObject go)

@@ -229,6 +229,11 @@ namespace UnityEngine
 			}
 		}
 
+		// What an engine component does itself when it is enabled or has been disabled.
+		internal virtual void enabling() { }
+
+		internal virtual void disabled() { }
+
 		internal bool isActiveAndEnabled { get { return m_Enabled && m_gameObject != null && m_gameObject.activeInHierarchy; } }
 	}
 

@@ -45,7 +45,7 @@ namespace UnityEngine
 		}
 
 		// Called while the collider and its object are still whole, before they are destroyed.
-		internal void leave()
+		internal override void disabled()
 		{
 			foreach (var pair in new List<(Collider2D, Collider2D)>(s_touching))
 			{
@@ -129,7 +129,7 @@ namespace UnityEngine
 		}
 
 		// An animator that is enabled again starts over from its default state, as in Unity.
-		internal void restart()
+		internal override void enabling()
 		{
 			m_state = null;
 			m_startTime = Time.time;
