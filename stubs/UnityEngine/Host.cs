@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine: the host loop that plays the device's part. It reads lines
 // (`tap PATH`, `hold PATH SECONDS`, `frames N`, `screen`, `quit`), runs frames, and prints the screen:
-// the active scene, every active Text and every active Button with its path and whether it can be
-// pressed. A path is the chain of object names from the root; a name shared by earlier siblings gets
-// "#n" (its place among them, from 1).
+// the active scene, every active Text, every active Button with its path and whether it can be
+// pressed, and every active Slider with its value. A path is the chain of object names from the
+// root; a name shared by earlier siblings gets "#n" (its place among them, from 1).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,8 +15,11 @@ namespace UnityEngine.Hosting
 	public static class Host
 	{
 		// A line runs frames until the screen has not changed for this many frames while no coroutine
-		// waits out a time, or at most MaxFrames.
+		// waits out a time, or at most MaxFrames. After WaitFrames a pending timed wait ends the line
+		// too while a button can be pressed: in a battle some coroutine always waits, and the player
+		// acts while it runs.
 		public const int QuietFrames = 90;
+		public const int WaitFrames = 60;
 		public const int MaxFrames = 60 * 600;
 
 		// The scenes in build order; scene 0 is loaded first.
@@ -55,7 +58,9 @@ namespace UnityEngine.Hosting
 			{
 				Engine.frame();
 				string now = Screen();
-				quiet = now == screen && !Engine.timedWait() ? quiet + 1 : 0;
+				bool waits = Engine.timedWait();
+				if (waits && n >= WaitFrames && now.Contains(" (on)\n")) return now;
+				quiet = now == screen && !waits ? quiet + 1 : 0;
 				screen = now;
 			}
 			return screen;
@@ -72,6 +77,7 @@ namespace UnityEngine.Hosting
 				{
 					if (c is Text t && t.enabled && t.text.Length > 0) sb.Append("text ").Append(path(go)).Append(" = ").Append(t.text.Replace("\n", "\\n")).Append('\n');
 					if (c is Button b && b.enabled) sb.Append("button ").Append(path(go)).Append(b.interactable ? " (on)" : " (off)").Append('\n');
+					if (c is Slider sl && sl.enabled) sb.Append("slider ").Append(path(go)).Append(" = ").Append(sl.value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture)).Append('\n');
 				}
 			}
 			return sb.ToString();

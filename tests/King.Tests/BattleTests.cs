@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Linq;
 using King.Battle;
 using King.Common;
 using King.Home;
@@ -12,6 +14,9 @@ namespace King.Tests
 {
 	public class BattleTests : IDisposable
 	{
+		const string Top = "Canvas/UIHomeTop(Clone)/Buttons/";
+		const string World = "Canvas/UIHomeWorld(Clone)/";
+
 		// Home takes the battle data when it has run; a battle left halfway must not hand it on.
 		public void Dispose()
 		{
@@ -39,6 +44,25 @@ namespace King.Tests
 			player.AddUnit(unit);
 			player.EmployUnit(unit, true, false);
 			player.GetUnitParty(party, false).AddUnit(unit);
+		}
+
+		// Home past the prologue and the help pages, the parties paired with the points in order and the
+		// sortie tapped, as the player types them; with the ticket, the gift from the gods comes first.
+		private static string SortieFromHome(bool ticket, params (string, int)[] prefs)
+		{
+			Game.Home(null, Game.Seen.Concat(prefs).ToArray());
+			if (ticket)
+			{
+				Game.Tap(Top + "MovieAds");
+				Game.Tap("Canvas/UICommonConfirmDlg(Clone)/Panel/OK");
+			}
+			string screen = Game.Tap(Top + "Combat");
+			for (int i = 1; screen.Contains("button " + World + "Parties/Party" + i + " (on)"); i++)
+			{
+				Game.Tap(World + "Parties/Party" + i);
+				Game.Tap(World + "Map/Point" + i);
+			}
+			return Game.Tap(World + "Sortie");
 		}
 
 		private static void Until(Func<bool> done)
@@ -101,55 +125,52 @@ namespace King.Tests
 				return all;
 			});
 			Assert.True(boss.HP * 100 < boss.MaxHP * 60);
+			Host.Frames(1);
+			Assert.Contains("slider Canvas/HpGauges/UIBattle_UnitHpBar(Clone)#4/Gauge = " + ((float)boss.HP / boss.MaxHP).ToString("0.###", CultureInfo.InvariantCulture) + "\n", Host.Screen());
 		}
 
 		[Fact]
 		public void TheBombHitsEveryEnemyAndSpendsTheTicketAndDoesNothingWithout()
 		{
-			Game.Boot();
-			Game.Param.Player.addAdsReward();
-			Sortie(1001);
-			Until(() => Enemies().Length == 2);
-
-			Assert.Contains("button Canvas/BombButton (on)", Host.Screen());
+			string screen = SortieFromHome(true);
 			mbEnemyInput[] enemies = Enemies();
-			Assert.Null(Host.Tap("Canvas/BombButton"));
-			Host.Frames(90);
+			Assert.StartsWith("scene Battle", screen);
+			Assert.Contains("button Canvas/BombButton (on)", screen);
+			Assert.Equal(2, enemies.Length);
 
+			screen = Host.Execute("tap Canvas/BombButton");
+			Assert.StartsWith("scene Battle", screen);
+			Assert.Contains("button Canvas/BombButton (off)", screen);
 			Assert.All(enemies, e => Assert.Equal(0, e.HP));
 			Assert.False(Game.Param.Player.BombTicket);
-			Assert.Contains("button Canvas/BombButton (off)", Host.Screen());
+			Assert.StartsWith("scene Home", Host.Execute("frames 7200"));
 
-			Game.Boot();
-			Sortie(1001);
-			Until(() => Enemies().Length == 2);
-
-			Assert.DoesNotContain("BombButton", Host.Screen());
-			Assert.Equal("no active object Canvas/BombButton\n", Host.Tap("Canvas/BombButton"));
-			Host.Frames(90);
+			screen = SortieFromHome(false);
+			Assert.DoesNotContain("BombButton", screen);
+			Assert.StartsWith("no active object Canvas/BombButton\nscene Battle", Host.Execute("tap Canvas/BombButton"));
 			Assert.All(Enemies(), e => Assert.Equal(e.MaxHP, e.HP));
 		}
 
 		[Fact]
 		public void FastForwardAndNormalSpeedSetTheTimeScaleAndTheNextStageKeepsTheChoice()
 		{
-			Game.Boot();
-			Hire(1, eUnitJob.Warrior, 30);
-			Sortie(1001, 1001);
-			Until(() => Array.Exists(UnityEngine.Object.FindObjectsOfType(typeof(mbUnitInput)), u => ((mbUnitInput)u).transform.localPosition.x < 150f));
+			// The third hero leads the second party.
+			SortieFromHome(false, ("UnitPartyIndex_002", 1), ("UnitOrderIndex_002", 0));
 
-			Assert.Null(Host.Tap("Canvas/FastForwardButton"));
+			string screen = Host.Execute("tap Canvas/FastForwardButton");
+			Assert.StartsWith("scene Battle", screen);
+			Assert.Contains("button Canvas/NormalSpeedButton (on)", screen);
 			Assert.Equal(2f, Time.timeScale);
 			Assert.True(Game.Param.Player.IsFastForward);
-			Assert.DoesNotContain("FastForwardButton", Host.Screen());
 
 			Until(() => Time.timeScale == 1f);
 			Until(() => Time.timeScale == 2f);
-			Assert.Equal("Battle", Host.SceneName);
-			Assert.Null(Host.Tap("Canvas/NormalSpeedButton"));
+			screen = Host.Execute("tap Canvas/NormalSpeedButton");
+			Assert.StartsWith("scene Battle", screen);
+			Assert.Contains("button Canvas/FastForwardButton (on)", screen);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.False(Game.Param.Player.IsFastForward);
-			Assert.Contains("button Canvas/FastForwardButton (on)", Host.Screen());
+			Assert.StartsWith("scene Home", Host.Execute("frames 7200"));
 		}
 	}
 }

@@ -11,6 +11,10 @@ namespace King.Tests
 	/// <summary>Starts the game as player/ does, each time with a new save folder.</summary>
 	public static class Game
 	{
+		// Saved progress past the prologue and every help page.
+		public static readonly (string, int)[] Seen = { ("ShowFirstPrologue", 1), ("ShowPrologue", 1), ("ShowTuto_0", 1), ("ShowTuto_1", 1),
+			("ShowTuto_2", 1), ("ShowTuto_3", 1), ("ShowTuto_4", 1), ("ShowTuto_5", 1) };
+
 		public static string NewSaveDir()
 		{
 			return Path.Combine(Path.GetTempPath(), "king-tests", Guid.NewGuid().ToString("N"));

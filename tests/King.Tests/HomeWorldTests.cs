@@ -20,10 +20,6 @@ namespace King.Tests
 		const string Confirm = "Canvas/UICommonConfirmDlg(Clone)/Panel/";
 		const string Talk = "Canvas/UIBattle_Talk(Clone)/";
 
-		// Saved progress past the prologue and every help page.
-		static readonly (string, int)[] Seen = { ("ShowFirstPrologue", 1), ("ShowPrologue", 1), ("ShowTuto_0", 1), ("ShowTuto_1", 1),
-			("ShowTuto_2", 1), ("ShowTuto_3", 1), ("ShowTuto_4", 1), ("ShowTuto_5", 1) };
-
 		static string Text(string key) { return Game.Text(key); }
 
 		static string Line(string key, params object[] args) { return "text " + Result + "Message = " + string.Format(Text(key), args) + "\n"; }
@@ -32,7 +28,7 @@ namespace King.Tests
 
 		static string Home(params (string, int)[] prefs)
 		{
-			return Game.Home(null, Seen.Concat(prefs).ToArray());
+			return Game.Home(null, Game.Seen.Concat(prefs).ToArray());
 		}
 
 		static string Tap(string path) { return Game.Tap(path); }

@@ -123,6 +123,11 @@ public class mbUIBattle_HpGaugeMan : MonoBehaviour
 				// ユニットの座標へ
 				m_HpGaugeList[i].transform.localPosition = new Vector3(pos.x,pos.y,0f);
 			}
+			else if (m_BossInput != null)
+			{
+				Vector3 pos = m_BossInput.transform.localPosition;
+				m_HpGaugeList[i].transform.localPosition = new Vector3(pos.x,pos.y,0f);
+			}
 		}
 	}
 
@@ -145,6 +150,10 @@ public class mbUIBattle_HpGaugeMan : MonoBehaviour
 				// MaxHP must be non-zero, otherwise the slider receives NaN or infinity.
 				float value = (float)m_UnitInputs[i].HP / (float)m_UnitInputs[i].MaxHP;
 				slider.value = value;
+			}
+			else if (m_BossInput != null)
+			{
+				m_HpGaugeList[i].GetComponentInChildren<Slider>().value = (float)m_BossInput.HP / (float)m_BossInput.MaxHP;
 			}
 		}
 	}
