@@ -1,5 +1,9 @@
+using King.Common;
+using King.Title;
+using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
+using Effect = King.Common.mbUICommonDirection.eDirectionType;
 
 namespace King.Tests
 {
@@ -43,6 +47,37 @@ namespace King.Tests
 			screen = Host.Execute("tap Canvas/UICommonConfirmDlg(Clone)/Panel/Yes");
 			Assert.Equal(2, Game.Param.Player.StageDiff);
 			Assert.StartsWith("scene Home", screen);
+		}
+
+		[Fact]
+		public void TheDifficultyPanelsDirectionKeepsItsArgumentsAndLeavesInputOn()
+		{
+			Game.Boot(null, ("StageDiff", 0), ("OpenDiffEasy", 1), ("OpenDiffNormal", 1), ("OpenDiffHard", 0));
+			Host.Execute("tap " + Title + "Title/TapScreen");
+			GameObject diff = Object.FindObjectOfType<mbUITitle>().m_DiffParentObj;
+			var dir = diff.GetComponent<mbUICommonDirection>();
+			Transform panel = diff.transform.GetChild(0);
+
+			dir.delayRunDirection(true, false, 0.5f, false);
+			Assert.Equal(0f, panel.localPosition.x);
+			Host.Execute("frames 60");
+
+			dir.setDirectionFirstState(false);
+			Assert.True(cEventSystemManager.enableEventSystem);
+			dir.setDirectionParam(Effect.なし, Effect.なし);
+			dir.skipDirection(true);
+			Host.Execute("frames 1");
+			Assert.True(cEventSystemManager.enableEventSystem);
+
+			dir.setDirectionParam(Effect.スライド_透明, Effect.スライド_透明, 0f);
+			dir.setDirectionFirstState(true);
+			Assert.Equal(0f, panel.localPosition.x);
+
+			dir.setDirectionParam(Effect.スライド_透明, Effect.スライド_透明, 0.15f);
+			dir.delayRunDirection(false, true, 0.1f);
+			string screen = Host.Execute("frames 30");
+			Assert.False(diff.activeSelf);
+			Assert.DoesNotContain(Title + "DiffSelect/", screen);
 		}
 	}
 }

@@ -150,6 +150,8 @@ public class mbUICommonDirection : MonoBehaviour {
 
 	public void resetDirection() {
 		resetStatus();
+		m_state = eDirectionState.None;
+		m_timer = 0.0f;
 	}
 	
 	/// <summary>
@@ -162,9 +164,7 @@ public class mbUICommonDirection : MonoBehaviour {
 			return;
 		}
 		
-		// The setFirstState argument is dropped here, so the coroutine always snaps to the first
-		// state before it waits.
-		StartCoroutine( delayCoroutine(isInDirection, closeFinishDirection, delayTime_sec, true));
+		StartCoroutine( delayCoroutine(isInDirection, closeFinishDirection, delayTime_sec, setFirstState));
 	}
 
 	IEnumerator delayCoroutine(bool isInDirection, bool closeFinishDirection, float delayTime_sec, bool setFirstState = true){
@@ -183,7 +183,7 @@ public class mbUICommonDirection : MonoBehaviour {
 		}
 		
 		if (!isRunDirection ()) {
-			startDirection (isInDirection, false, true);
+			startDirection (isInDirection, closeFinishDirection, true);
 		}
 	}
 
@@ -309,7 +309,8 @@ public class mbUICommonDirection : MonoBehaviour {
 		// 指定状態の一番最初の状態に設定する
 		//--------------------------------------------------------------------------------------
 
-		if( !enabled ){
+		// A duration of 0 means no effect (see startDirection), so there is no first state either.
+		if( !enabled || m_directionTime_sec == 0.0f ){
 			return;
 		}
 		
@@ -348,8 +349,10 @@ public class mbUICommonDirection : MonoBehaviour {
 		}
 		
 		// 演出中は、EventSystemを無効にして誤動作しない様に
+		// Only a running In or Out effect turns it off, since only its end below turns it back on.
         if (m_inDirectionType != eDirectionType.アニメーション &&
-            m_outDirectionType != eDirectionType.アニメーション) {
+            m_outDirectionType != eDirectionType.アニメーション &&
+            (m_state == eDirectionState.InDirection || m_state == eDirectionState.OutDirection)) {
             cEventSystemManager.enableEventSystem = false;
         }
 		
