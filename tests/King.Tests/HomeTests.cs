@@ -1,6 +1,9 @@
 using System.Linq;
+using System.Reflection;
 using King.Common;
+using King.Home;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.Hosting;
 using Xunit;
 
@@ -100,6 +103,25 @@ namespace King.Tests
 			Assert.Contains("text " + List + "PopUp/UIHomeUnitListItem(Clone)/Status/HP = 体力 " + unit.FixdHP, screen);
 			screen = Tap(List + "PopUp/Close");
 			Assert.DoesNotContain(List + "PopUp/", screen);
+		}
+
+		[Fact]
+		public void TapHandlersAddedAtRunTimeGetTheShortAndTheLongPress()
+		{
+			Home();
+			Tap(Top + "Buttons/Unit");
+			Tap(List + "ListMode/Parties");
+			var tap = Object.FindObjectOfType<mbUIHomeUnitListItem>().GetComponentInChildren<mbUICommonLongAndShortTap>();
+			// No persistent short-tap call, as a prefab without one gives.
+			typeof(mbUICommonLongAndShortTap).GetField("m_ShortTapevent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tap, new UnityEvent());
+			int shortTaps = 0, longTaps = 0;
+			tap.AddShortTapEvent(() => shortTaps++);
+
+			Tap(Item + "/Thumb");
+			Assert.Equal(1, shortTaps);
+			tap.AddLongTapEvent(() => longTaps++);
+			Host.Execute("hold " + Item + "/Thumb 1");
+			Assert.Equal((1, 1), (shortTaps, longTaps));
 		}
 
 		[Fact]

@@ -23,6 +23,8 @@ namespace King.Common{
 
 		private Button m_Button = null;
 		private bool m_isEvent = false;
+		// AddListener calls are not persistent, so GetPersistentEventCount does not count them.
+		private bool m_isAddLongTapEvent = false;
 
 		//押されているかどうか
 		private bool m_IsDown = false;
@@ -30,6 +32,7 @@ namespace King.Common{
 		public void AddLongTapEvent( UnityAction call )
 		{
 			this.m_LongTapEvent.AddListener( call );
+			this.m_isAddLongTapEvent = true;
 		}
 
 		public void AddShortTapEvent(UnityAction call)
@@ -55,7 +58,7 @@ namespace King.Common{
 				}
 			}
 			
-			if(m_LongTapEvent.GetPersistentEventCount() == 0 ){
+			if(m_LongTapEvent.GetPersistentEventCount() == 0 && !m_isAddLongTapEvent ){
 				return;
 			}
 			// A timer of -1 means the pointer is not pressed, so counting only runs between down
@@ -89,10 +92,10 @@ namespace King.Common{
 		
 		public void OnPointerUp(PointerEventData eventData){
 			//長押しのイベントが登録されているかどうか
-			if(m_LongTapEvent.GetPersistentEventCount() == 0 ){
+			if(m_LongTapEvent.GetPersistentEventCount() == 0 && !m_isAddLongTapEvent ){
 				if (m_IsDown){
 					//短押しのイベントが登録されているかどうか
-					if (m_ShortTapevent.GetPersistentEventCount() > 0){
+					if (m_ShortTapevent != null){
 						m_ShortTapevent.Invoke();
 					}
 					m_IsDown = false;
