@@ -29,5 +29,14 @@ namespace King.Tests
 			Assert.Equal(2u, pm.GetAdsRewardData(99)._count);
 			Assert.Equal("The gods granted you {0}G!", pm.GetLocalizeText("HomeAdsRewardText"));
 		}
+
+		[Fact]
+		public void ANewRecordTakesTheFirstClearTurnAsItsMinimum()
+		{
+			var record = new cRecord();
+			record.SetRecord(eRecord.ClearTurnMin, 12);
+			record.SetRecord(eRecord.ClearTurnMin, 15);
+			Assert.Equal(12, record.GetRecord(eRecord.ClearTurnMin));
+		}
 	}
 }

@@ -14,8 +14,10 @@ namespace King.Common
 		//! コンストラクタ
 		public cRecord()
 		{
-			// Eight slots indexed by eRecord; every value starts at 0.
+			// Eight slots indexed by eRecord; every value starts at 0 but the minimum clear turn,
+			// which starts unset (-1) as SetRecord expects.
 			m_Record = new int[ 8 ];
+			m_Record[ (int)eRecord.ClearTurnMin ] = -1;
 		}
 
 		//! 指定した統計の値を取得
@@ -50,8 +52,7 @@ namespace King.Common
 				}
 				break;
 			case eRecord.ClearTurnMin:
-				// -1 means no clear recorded yet; with the default 0 a minimum is never set unless
-				// loaded data supplied -1.
+				// -1 means no clear recorded yet.
 				if( m_Record[ (int)record ] == -1 || m_Record[ (int)record ] > value )
 				{
 					m_Record[ (int)record ] = value;
