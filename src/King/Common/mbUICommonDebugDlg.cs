@@ -490,10 +490,9 @@ namespace King.Common
                     break;
 
                 case eUpDownBtn.HobbyDown:
-                    // uint: 0 - 1 wraps round to uint.MaxValue, which is caught by the "> 100"
-                    // checks of later steps, not by this "< 1" check.
+                    // uint: 0 - 1 wraps round to uint.MaxValue, so the "> 100" check catches it.
                     m_HobbyID--;
-                    if( m_HobbyID < 1 )
+                    if( m_HobbyID < 1 || m_HobbyID > 100 )
                     {
                         m_HobbyID = 100;
                     }
@@ -540,7 +539,7 @@ namespace King.Common
 
                 case eUpDownBtn.SkillDown:
                     m_SkillID--;
-                    if( m_SkillID < 1 )
+                    if( m_SkillID < 1 || m_SkillID > 100 )
                     {
                         m_SkillID = 100;
                     }
@@ -639,7 +638,7 @@ namespace King.Common
                 int employ_count = pm.Record.GetRecord( eRecord.TotalEmployUnitCount );
                 // Pre-increment: the record is written as the old count plus one.
                 pm.Record.SetRecord( eRecord.TotalEmployUnitCount, ++employ_count );
-                // Written as this unit's level whatever value the record already holds.
+                // SetRecord keeps the larger of this unit's level and the level already recorded.
                 pm.Record.SetRecord( eRecord.TotalEmployUnitLvMax, unit.Level );
                 // Saved before the confirmation is shown, so the new unit is stored even if the
                 // message is never closed.
