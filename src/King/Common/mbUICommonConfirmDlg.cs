@@ -149,6 +149,7 @@ namespace King.Common
                 // first match wins.
                 if( m_isPressOK )
                 {
+                    m_isSelectYes = false;
                     break;
                 }
 

@@ -52,6 +52,8 @@ using UnityEngine.UI;
 	    {
 	        this.m_TextBaseObj.GetComponent<Animator>().enabled = false;
 			this.m_TextBaseObj.SetActive(false);
+			// The text is hidden, so the next loop loads and shows it again even for the same mode.
+			this.m_Mode = eNaviMode.None;
 		}
 		
 		private void UpdateText ()
