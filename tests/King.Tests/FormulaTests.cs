@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using TallaVio.MechanicsBuilder;
 using UnityEngine;
@@ -19,15 +20,20 @@ namespace King.Tests
 			return def;
 		}
 
+		static cConstantsDefinition Constants(int rate)
+		{
+			return Definition<cConstantsDefinition>("m_ConstList", new List<cConstantsDefinition.cConst> {
+				new cConstantsDefinition.cConst("Rate") { Identifier = "Rate", Value = rate },
+			});
+		}
+
 		static cActorParams Actor(string name, int atk, int def)
 		{
 			var paramsDef = Definition<cParamsDefinition>("m_ParamList", new List<cParamsDefinition.cParam> {
 				new cParamsDefinition.cParam("Atk") { Identifier = "Atk" },
 				new cParamsDefinition.cParam("Def") { Identifier = "Def" },
 			});
-			var constants = Definition<cConstantsDefinition>("m_ConstList", new List<cConstantsDefinition.cConst> {
-				new cConstantsDefinition.cConst("Rate") { Identifier = "Rate", Value = 3 },
-			});
+			var constants = Constants(3);
 			var formulas = Definition<cFormulasDefinition>("m_FormulaList", new List<cFormulasDefinition.cFormula> {
 				new cFormulasDefinition.cFormula("Guard") { Identifier = "Guard", Formula = "TGT#Def / 2" },
 			});
@@ -70,6 +76,62 @@ namespace King.Tests
 			// Other numbers or another cFormula miss and evaluate: 40*3 - 6 + 6 = 120.
 			Assert.Equal(120f, calc.calculate(formula, new cMathExpressionCalculatorParams(act, tgt, 6f)));
 			Assert.Equal(119f, calc.calculate(new cFormula(Damage), new cMathExpressionCalculatorParams(act, tgt, 5f)));
+		}
+
+		[Fact]
+		public void TheCacheKeepsEachCalculatorsConstantsAndGivesTheInfixEachTime()
+		{
+			cMathExpressionCalculator.ClearRecycle();
+			var formula = new cFormula("C#Rate * 2 + P#0");
+			var p = new cMathExpressionCalculatorParams(null, null, 1f);
+			string infix = null;
+
+			Assert.Equal(7f, new cMathExpressionCalculator(Constants(3)).calculate(formula, p, s => infix = s));
+			Assert.Equal("((3*2)+1)", infix);
+			infix = null;
+			var calc = new cMathExpressionCalculator(Constants(4));
+			Assert.Equal(9f, calc.calculate(formula, p));
+			Assert.Equal(9f, calc.calculate(formula, new cMathExpressionCalculatorParams(null, null, 1f), s => infix = s));
+			Assert.Equal("((4*2)+1)", infix);
+		}
+
+		[Fact]
+		public void ASignBeforeAGroupOrACallNegatesAllOfIt()
+		{
+			var calc = new cMathExpressionCalculator();
+			Assert.Equal(-3f, calc.calculateSimple("-(1 + 2)"));
+			Assert.Equal(2f, calc.calculateSimple("-(-2)"));
+			Assert.Equal(-3f, calc.calculateSimple("-max(abs(-3), 1)"));
+			Assert.Equal(string.Empty, calc.ErrorLog);
+		}
+
+		[Fact]
+		public void DotsAreDecimalPointsWhateverTheCulture()
+		{
+			var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			culture.NumberFormat.NumberDecimalSeparator = ",";
+			culture.NumberFormat.NumberGroupSeparator = ".";
+			CultureInfo before = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = culture;
+			try
+			{
+				var calc = new cMathExpressionCalculator();
+				Assert.Equal(2.5f, calc.calculateSimple("2.5"));
+				Assert.Equal(3f, calc.calculateSimple("1.5 * P#0", 2f));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = before;
+			}
+		}
+
+		[Fact]
+		public void ANullFormulaComparesWithStrings()
+		{
+			cFormula none = null;
+			Assert.True(none == (string)null);
+			Assert.True(none != "1");
+			Assert.False(new cFormula("1") == (string)null);
 		}
 	}
 }

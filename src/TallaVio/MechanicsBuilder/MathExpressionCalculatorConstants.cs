@@ -14,11 +14,12 @@ namespace TallaVio.MechanicsBuilder
 	public struct sMathExpressionCalculatorBuffer
 	{
 		/// <summary>
-		/// A default struct holds null in param and infix_formula, and 0 in value.
+		/// A default struct holds null in param, infix_formula and calculator, and 0 in value.
 		/// </summary>
 		public cMathExpressionCalculatorParams	param;          // パラメータ
 		public float							value;          // 値
 		public string							infix_formula;  // 中置記法の数式
+		public cMathExpressionCalculator		calculator;     // 計算した計算機
 	}
 
 	// 数式計算ワーク

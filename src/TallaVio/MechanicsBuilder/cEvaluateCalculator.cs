@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -209,6 +210,7 @@ namespace TallaVio.MechanicsBuilder
 			// stale.
 			if(AfterRPNCallback != null) return false;
 			if(RPNFormulaCallback != null) return false;
+			if(InfixFormulaCallback != null) return false;
 
 			foreach(var kv in c_function)
 			{
@@ -638,6 +640,18 @@ namespace TallaVio.MechanicsBuilder
 			{
 				tokens[m_token_position].code = code;
 			}
+			/// <summary>
+			/// Puts a sign on the last finished token, the one that yields a closed group's value,
+			/// so -(1+2) gives -3 and -(-2) gives 2.
+			/// </summary>
+			public void setCodeLast(byte code)
+			{
+				if(code == Code_Minus)
+				{
+					var last = tokens[m_token_position - 1];
+					last.code = last.code == Code_Minus ? Code_Plus : Code_Minus;
+				}
+			}
 		}
 
 		static decimal[] _allay_floor(decimal[] param)
@@ -1030,6 +1044,7 @@ namespace TallaVio.MechanicsBuilder
 
 			//作業用機能
 			char[] tmpansi = new char[STACK_SIZE];
+			byte[] tmpansc = new byte[STACK_SIZE];
 			uint tmpansi_ = 0;
 			char[] buff = new char[BUFF_SIZE];
 			
@@ -1209,6 +1224,10 @@ namespace TallaVio.MechanicsBuilder
 
 					Next(tmpansq, ref now_code);
 
+					// A sign held for a function name, or written right before a bare '(', waits
+					// beside the '(' until its ')' puts it on the whole call or group.
+					tmpansc[tmpansi_] = now_code != Code_None ? now_code : next_code;
+					now_code = next_code = Code_None;
 					tmpansi[tmpansi_++] = _c;
 					
 					if(tmpansi_ >= tmpansi.Length)
@@ -1237,6 +1256,9 @@ namespace TallaVio.MechanicsBuilder
 					}
 					if(left_bracket_exists == false)
 						throw new ArgumentException("cEvaluateCalculator[error]:括弧の不一致");
+					byte group_code = tmpansc[tmpansi_];
+					if(tmpansi_ == 0 || !isFunction(tmpansi[tmpansi_ - 1]))
+						tmpansq.setCodeLast(group_code);
 
 					// If a function name sits just under the '(' just removed, this ')' closes a
 					// call. The name is popped and emitted after its arguments.
@@ -1259,7 +1281,7 @@ namespace TallaVio.MechanicsBuilder
 							Next(tmpansq, ref now_code);
 
 							//カッコ前の項目はコードを直接与える
-							tmpansq.setCodeDirect(next_code);
+							tmpansq.setCodeDirect(group_code);
 							next_code = Code_None;
 
 							tmpansq.append_array(buff, index);
@@ -1382,7 +1404,7 @@ namespace TallaVio.MechanicsBuilder
 								}
 								else
 								{
-									stack_tmp[st] = code * floor_callback(decimal.Parse(new string(tmp).Trim()));
+									stack_tmp[st] = code * floor_callback(decimal.Parse(new string(tmp).Trim(), CultureInfo.InvariantCulture));
 									st++;
 								}
 
@@ -1450,7 +1472,7 @@ namespace TallaVio.MechanicsBuilder
 					// Shortcut for plain numbers such as "-12.5": no conversion, no cache and no
 					// callbacks.
 					if((formula[0] >= '0' && formula[0] <= '9') || (formula[0] == '-' || formula[0] == '+'))
-					if(decimal.TryParse(formula.ToString(), out result))
+					if(decimal.TryParse(formula.ToString(), NumberStyles.Number, CultureInfo.InvariantCulture, out result))
 						return;
 				}
 
@@ -1482,7 +1504,7 @@ namespace TallaVio.MechanicsBuilder
 			{
 				// Floors the literal, so "-1.5" gives -2, not -1.
 				if((formula[0] >= '0' && formula[0] <= '9') || (formula[0] == '-' || formula[0] == '+'))
-				if(decimal.TryParse(formula.ToString(), out result))
+				if(decimal.TryParse(formula.ToString(), NumberStyles.Number, CultureInfo.InvariantCulture, out result))
 					return (int)Math.Floor(result);
 			}
 

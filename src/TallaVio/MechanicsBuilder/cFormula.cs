@@ -53,11 +53,11 @@ namespace TallaVio.MechanicsBuilder {
 		#region public operators
         // 비교 연산자 오버로딩
 		public static bool operator == (cFormula a, string b) {
-			return a.Equals( b );
+			return ( (object)a == null ) ? ( b == null ) : a.Equals( b );
 		}
 
 		public static bool operator != (cFormula a, string b) {
-			return !a.Equals( b );
+			return !( a == b );
 		}
 
 		/// <summary>

@@ -1,6 +1,7 @@
 using TallaVio.MechanicsBuilder;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -97,23 +98,22 @@ namespace TallaVio.MechanicsBuilder {
 		/// </summary>
 		public float calculate(cFormula formula, cMathExpressionCalculatorParams param, Action<string> InfixFormulaCallback = null) {
 
-			// The cache is static and keyed by the formula alone, then matched on parameters. This
-			// instance's constants, formulas and supervisor are not part of the key, so instances
-			// with different definitions share results.
+			// The cache is static and keyed by the formula, then matched on parameters and on the
+			// calculator that stored it, so its constants, formulas and supervisor are this one's.
 			bool exist_in_recycle = false;
+			var recycle_value = new sMathExpressionCalculatorBuffer();
 			lock (g_Recycle) {
-				exist_in_recycle = g_Recycle.ContainsKey(formula) &&
-							   g_Recycle[formula].param.Equals(param);
+				exist_in_recycle = g_Recycle.TryGetValue(formula, out recycle_value) &&
+							   recycle_value.param.Equals(param) && recycle_value.calculator == this;
 			}
 			if (exist_in_recycle) {
-				lock (g_Recycle) {
-					var recycle_value = g_Recycle[formula];
-					return recycle_value.value;
-
+				if (InfixFormulaCallback != null) {
+					InfixFormulaCallback(recycle_value.infix_formula);
 				}
+				return recycle_value.value;
 			}
 			string infix = string.Empty;
-			Action<string> c = null;
+			Action<string> c = s => infix = s;
 			// Evaluation runs in decimal, and the result is narrowed to float on return.
 			float ret = (float)calculateRecursive(formula,
 									param,
@@ -124,10 +124,13 @@ namespace TallaVio.MechanicsBuilder {
 				g_Recycle[formula] = new sMathExpressionCalculatorBuffer() {
 					value = ret,
 					param = param,
-					infix_formula = infix
+					infix_formula = infix,
+					calculator = this
 				};
 			}
-
+			if (InfixFormulaCallback != null) {
+				InfixFormulaCallback(infix);
+			}
 
 
 			return ret;
@@ -143,7 +146,7 @@ namespace TallaVio.MechanicsBuilder {
 			decimal ret = (decimal)0;
 
 			// A plain number skips the evaluator, e.g. "2.5" returns 2.5.
-			if (decimal.TryParse(formula.ToString(), out ret)) {
+			if (decimal.TryParse(formula.ToString(), NumberStyles.Number, CultureInfo.InvariantCulture, out ret)) {
 				if (InfixFormulaCallback != null) {
 					InfixFormulaCallback(ret.ToString("0.########"));
 				}
@@ -158,6 +161,7 @@ namespace TallaVio.MechanicsBuilder {
 
 				var evaluate = new cEvaluateCalculator();
 				evaluate.isNoErrorOut = isNoErrorOut;
+				evaluate.InfixFormulaCallback = InfixFormulaCallback;
 
 				evaluate.IsIdentParamaterCallback = (
 					cEvaluateCalculator.cReadonlyStream input
@@ -252,12 +256,14 @@ namespace TallaVio.MechanicsBuilder {
 
 				// The index is parsed once per label and cached. An unparsable index becomes 0 and
 				// is cached as 0, e.g. "P#3" maps to 3 and "P#x" to 0.
-				if (m_ParamDict.ContainsKey(label)) {
-					param_no = m_ParamDict[label];
-				} else {
-					String trim_label = MyRegex.trimParam(label);
-					int.TryParse(trim_label, out param_no);
-					m_ParamDict[label] = param_no;
+				lock (m_ParamDict) {
+					if (m_ParamDict.ContainsKey(label)) {
+						param_no = m_ParamDict[label];
+					} else {
+						String trim_label = MyRegex.trimParam(label);
+						int.TryParse(trim_label, out param_no);
+						m_ParamDict[label] = param_no;
+					}
 				}
 				// An index beyond the supplied numbers leaves the value unset.
 				if (param.Numbers != null && param_no < param.Numbers.Length) {
