@@ -43,6 +43,17 @@ namespace King.Tests
 		}
 
 		[Fact]
+		public void AnSeNamedByPrefabAndSoundPlaysAndSeAssetsUnload()
+		{
+			Game.Boot();
+			cSe.Play("pub", "ui_back");
+			Assert.True(cSoundSource.GetSe("se_pub").Find("se_ui_back").isPlaying);
+
+			cSoundSource.UnloadSeAsset();
+			Assert.Null(cSoundSource.GetSe("se_pub"));
+		}
+
+		[Fact]
 		public void AJinglePlaysOnceAndEnds()
 		{
 			Game.Boot();

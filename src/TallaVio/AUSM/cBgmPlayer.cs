@@ -88,6 +88,7 @@ namespace TallaVio.AUSM
                 }
                 m_audio0.loop = false;
                 m_audio0.Play();
+                changeVolume();
             }
             else
             {

@@ -98,10 +98,7 @@ namespace TallaVio.AUSM
             eSeId seId = cSys.EnumParse(seIdStr, eSeId.None);
             Stop(seId);
         }
-        /// <summary>
-        /// Despite its name, this stops the effect it finds.
-        /// </summary>
-        public static void Play(string prefabName, string seName)
+        public static void Stop(string prefabName, string seName)
         {
             AudioSource se = GetAudioSource(prefabName, seName);
             if (se != null)

@@ -67,9 +67,8 @@ namespace TallaVio.AUSM
 			List<string> delList = new List<string>();
 			foreach (string str in s_entry.Keys)
 			{
-				// These keys have the form "Ausm/..." so the prefix shown never matches them, and
-				// nothing is unloaded.
-				if (str.IndexOf("Assets/ABResources/Sound/Se") == 0)
+				// Sound effect keys have the form "Ausm/Se/...".
+				if (str.IndexOf(getResourcePath("Se", string.Empty)) == 0)
 				{
 					delList.Add(str);
 				}
