@@ -196,11 +196,11 @@ namespace TallaVio.GoogleMobileAds
 			}
 
 
+			// Set before LoadAd, so a failure reported during the load reaches the handler, which
+			// only acts in Standby.
+			m_movieState = eMovieState.Standby;
 			// Load the reward based video ad with our request.
 			m_videoAd.LoadAd(makeRequest(), unitId);
-			// Set after LoadAd, so a failure reported in between leaves the state unchanged
-			// because the handler only acts in Standby.
-			m_movieState = eMovieState.Standby;
 		}
 
 		public void playMovie()
@@ -208,6 +208,8 @@ namespace TallaVio.GoogleMobileAds
 			if( m_videoAd != null ) {
 				// Cleared before showing so a reward from an earlier video is not carried over.
 				m_rewarded = false;
+				// Leaves Standby before showing, so Update does not show the same video again.
+				m_movieState = eMovieState.Start;
 				m_videoAd.Show();
 				m_movieShow = true;
 			}
