@@ -828,7 +828,7 @@ ExitLoop:
 
 		private IEnumerator _loadAssetAsyncPrecheck(int myCount, Action<bool> okCallback)
 		{
-			if (loader.ABTManifest != null && !mng.editorMode && cAssetBundleUtility.isDownloadUsed() && null == www)
+			if (null != loader && loader.ABTManifest != null && !mng.editorMode && cAssetBundleUtility.isDownloadUsed() && null == www)
 			{
 				// ウェブ接続でマネイフェストを取得出来てなきゃそもそもほげほげ.
 				load();
@@ -892,7 +892,7 @@ ExitLoop:
 				yield break;
 			}
 
-            if (loader.ABTManifest != null
+            if (loader != null && loader.ABTManifest != null
                && !mng.editorMode
                && cAssetBundleUtility.isDownloadUsed())
 			{
