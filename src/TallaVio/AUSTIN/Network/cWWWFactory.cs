@@ -46,7 +46,7 @@ namespace TallaVio.AUSTIN.Network
 		public static cWWW createForDLCCacheOrDownload(string url, int version)
 		{
 #pragma warning disable 618
-            var www = WWW.LoadFromCacheOrDownload(url, 0);
+            var www = WWW.LoadFromCacheOrDownload(url, version);
 #pragma warning restore 618
             return new cWWW(www);
 		}
