@@ -261,6 +261,7 @@ namespace TallaVio.AUSTIN.AssetBundle.LoadHandler
 						}
 						else
 						{
+							url = m_localUrl;
 							break;
 						}
 					}
