@@ -177,6 +177,8 @@ namespace TallaVio.AUSTIN.AssetBundle.LoadHandler
 										this.abort = true;
 										yield break;
 									}
+									unloadWWW();
+									continue;
 								}
 
 								// 書き込み
