@@ -732,6 +732,8 @@ namespace TallaVio.AUSTIN.AssetBundle
 				catch (Exception)
 				{
 					cDebug.LogWarning("cAssetBundle.ReleaseAssetLoader:During data reading, it was called the release procedure! : " + url);
+					unloadAssetBundle(false);
+					downloadHandler.release();
 					goto ExitLoop;
 				}
 
