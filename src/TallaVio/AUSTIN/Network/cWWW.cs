@@ -315,7 +315,7 @@ namespace TallaVio.AUSTIN.Network
         {
             if (m_AssetBundle != null)
             {
-                m_AssetBundle.Unload(false); //アセットバンドル本体のみ破棄する
+                m_AssetBundle.Unload(unloadAllLoadedObjects); //true の時は読み込んだアセットも破棄する
                 m_AssetBundle = null;
             }
 
