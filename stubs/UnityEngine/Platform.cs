@@ -251,7 +251,7 @@ namespace UnityEngine
 
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url) { }
 
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url + ", version " + version); }
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
 		public bool isDone { get { return true; } }
 

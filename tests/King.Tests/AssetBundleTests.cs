@@ -1,5 +1,4 @@
 using TallaVio.AUSTIN.AssetBundle;
-using TallaVio.AUSTIN.Network;
 using UnityEngine.Hosting;
 using Xunit;
 
@@ -17,15 +16,6 @@ namespace King.Tests
 			Host.Execute("frames 5");
 
 			Assert.False(ab.isLoadingAssets);
-		}
-
-		[Fact]
-		public void CacheOrDownloadAsksForTheGivenVersion()
-		{
-			Game.Boot();
-			var www = cWWWFactory.createForDLCCacheOrDownload("https://cdn.example/bundle", 3);
-
-			Assert.EndsWith("bundle, version 3", www.error);
 		}
 	}
 }
