@@ -732,6 +732,8 @@ namespace TallaVio.AUSTIN.AssetBundle
 				catch (Exception)
 				{
 					cDebug.LogWarning("cAssetBundle.ReleaseAssetLoader:During data reading, it was called the release procedure! : " + url);
+					unloadAssetBundle(false);
+					downloadHandler.release();
 					goto ExitLoop;
 				}
 
@@ -828,7 +830,7 @@ ExitLoop:
 
 		private IEnumerator _loadAssetAsyncPrecheck(int myCount, Action<bool> okCallback)
 		{
-			if (loader.ABTManifest != null && !mng.editorMode && cAssetBundleUtility.isDownloadUsed() && null == www)
+			if (null != loader && loader.ABTManifest != null && !mng.editorMode && cAssetBundleUtility.isDownloadUsed() && null == www)
 			{
 				// ウェブ接続でマネイフェストを取得出来てなきゃそもそもほげほげ.
 				load();
@@ -892,7 +894,7 @@ ExitLoop:
 				yield break;
 			}
 
-            if (loader.ABTManifest != null
+            if (loader != null && loader.ABTManifest != null
                && !mng.editorMode
                && cAssetBundleUtility.isDownloadUsed())
 			{

@@ -177,6 +177,8 @@ namespace TallaVio.AUSTIN.AssetBundle.LoadHandler
 										this.abort = true;
 										yield break;
 									}
+									unloadWWW();
+									continue;
 								}
 
 								// 書き込み
@@ -261,6 +263,7 @@ namespace TallaVio.AUSTIN.AssetBundle.LoadHandler
 						}
 						else
 						{
+							url = m_localUrl;
 							break;
 						}
 					}
