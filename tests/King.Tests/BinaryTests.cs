@@ -29,6 +29,39 @@ namespace King.Tests
 		}
 
 		[Fact]
+		public void StreamerReadsOneByteCharactersUpToTheirZeroAndIsNotAtEndOnceClosed()
+		{
+			byte[] text = Encoding.UTF8.GetBytes("manifest_01");
+			var data = new byte[text.Length + 5];
+			text.CopyTo(data, 0);
+			data[text.Length + 1] = 7;
+
+			var bs = new cBinaryStreamer(data);
+			bs.stringEncodeCallback = (buf) => Encoding.UTF8.GetString(buf);
+			bs.multiByteCount = 1;
+			Assert.Equal("manifest_01", bs.getString());
+			Assert.Equal(7, bs.getInt());
+			bs.close();
+			Assert.False(bs.isEndOfFile);
+		}
+
+		class BytesReader : cBinaryReader
+		{
+			public BytesReader(byte[] data) { reader = new BinaryReader(baseStream = new MemoryStream(data)); }
+		}
+
+		[Fact]
+		public void ReaderIsAtEndOnlyOnceEveryByteIsRead()
+		{
+			var r = new BytesReader(new byte[] { 0xF0, 0x9F, 0x98, 0x80, 0xE3, 0x81 });
+			Assert.False(r.isEndOfFile);
+			Assert.Equal(0x80989FF0u, r.getUInt());
+			Assert.False(r.isEndOfFile);
+			Assert.Equal((ushort)0x81E3, r.getUShort());
+			Assert.True(r.isEndOfFile);
+		}
+
+		[Fact]
 		public void XorEncodeThenDecodeGivesTheBytesBackWithANonZeroKey()
 		{
 			var key = new uint[16];

@@ -55,9 +55,9 @@ namespace TallaVio.AUSTIN.Binary
 					return true;
 				}
 
-				// PeekChar decodes with the reader's encoding; once end is seen the flag sticks
-				// until close or open resets it.
-				if ( this.reader != null && this.reader.PeekChar() == -1 )
+				// The stream position is compared, as the data is not text; once end is seen the
+				// flag sticks until close or open resets it.
+				if ( this.reader != null && this.reader.BaseStream.Position >= this.reader.BaseStream.Length )
 				{
 					m_endOfFile = true;
 					return true;
@@ -72,9 +72,11 @@ namespace TallaVio.AUSTIN.Binary
 		#region ~
 
 		//解放漏れが無いようにデストラクタを記述
+		// It runs on the finalizer thread, so it only closes the stream; the package is released
+		// by Dispose or unload on the main thread, as the manager's lists are not thread-safe.
 		~cBinaryReader()
 		{
-			this.Dispose();
+			this.close();
 		}
 
 		/// <summary>
@@ -202,7 +204,7 @@ namespace TallaVio.AUSTIN.Binary
 		}
 
 		/// <summary>
-		/// Closes the stream and releases the package; Dispose and the finalizer both end here.
+		/// Closes the stream and releases the package; Dispose ends here.
 		/// </summary>
 		public void unload()
 		{

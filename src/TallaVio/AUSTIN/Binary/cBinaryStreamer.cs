@@ -41,8 +41,8 @@ namespace TallaVio.AUSTIN.Binary
 					return true;
 				}
 
-				// Throws if the streamer was closed, since m_Data is then null.
-				if ( this.m_DataIndex >= this.m_Data.Length )
+				// A closed streamer has no data and, like cBinaryReader, is not at end of file.
+				if ( this.m_Data != null && this.m_DataIndex >= this.m_Data.Length )
 				{
 					this.m_endOfFile = true;
 					return true;
@@ -119,8 +119,7 @@ namespace TallaVio.AUSTIN.Binary
 				}
 				else
 				{
-					// The getString loop below assumes multiByteCount of 2; each step writes two
-					// bytes.
+					// count is in characters of multiByteCount bytes each.
 					count *= this.multiByteCount;
 					byte[] buf = new byte[count];
 					for ( int cnt = 0; cnt < count; cnt++ )
@@ -164,13 +163,17 @@ namespace TallaVio.AUSTIN.Binary
 					byte[] strBuf = new byte[ ReadBufSize ];
 					while ( true )
 					{
-						// Steps by multiByteCount but always copies two bytes and checks for a
-						// two-byte terminator.
-						for ( int cnt = 0; cnt < ReadBufSize; cnt += this.multiByteCount )
+						// Each step copies one character of multiByteCount bytes; a character of
+						// zero bytes only is the terminator.
+						for ( int cnt = 0; cnt <= ReadBufSize - this.multiByteCount; cnt += this.multiByteCount )
 						{
-							strBuf[ cnt ] = this.m_Data[ this.m_DataIndex++ ];
-							strBuf[ cnt + 1 ] = this.m_Data[ this.m_DataIndex++ ];
-							if ( strBuf[ cnt ] == 0 && strBuf[ cnt + 1 ] == 0 )
+							bool terminator = true;
+							for ( int b = 0; b < this.multiByteCount; b++ )
+							{
+								strBuf[ cnt + b ] = this.m_Data[ this.m_DataIndex++ ];
+								terminator &= strBuf[ cnt + b ] == 0;
+							}
+							if ( terminator )
 							{
 								string o = this.stringEncodeCallback( strBuf );
 								str = str == null ? o : str + o;
