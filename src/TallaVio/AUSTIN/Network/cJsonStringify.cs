@@ -215,9 +215,9 @@ namespace TallaVio.AUSTIN.Network
                     {
                         char_list.Add(c);
                         // An array of objects is handled by a nested pass starting at its first
-                        // '{', one indent level deeper. The nested result is appended to what came
-                        // before.
-                        var js = new cJsonStringify(m_cpos + 1, this.m_json_char, m_indent + 1, true);
+                        // '{', one indent level deeper with the same indent width. The nested
+                        // result is appended to what came before.
+                        var js = new cJsonStringify(m_cpos + 1, this.m_json_char, m_indent + 1, true, m_tabcount);
                         char[] subdata = js.process();
                         string workstr = new string(char_list.ToArray());
 

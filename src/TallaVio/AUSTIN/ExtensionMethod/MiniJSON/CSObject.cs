@@ -110,9 +110,9 @@ namespace TallaVio.AUSTIN.ExtensionMethod.MiniJSON
             {
                 if (!kp.Key.StartsWith("//"))
                 {
-                    // This is a direct cast, so a value that is not already a string[] (for
-                    // example a MiniJSON List<object>) throws InvalidCastException.
-                    var stArray = (string[])kp.Value;
+                    // A parsed JSON array is a List<object>, read as the string arrays above are
+                    // (entries beginning with "//" skipped); a string[] is taken as it is.
+                    var stArray = kp.Value as string[] ?? kp.Value.castJsonToStringArrayFromListString();
                     result.Add(kp.Key, stArray);
                     ++index;
                 }
