@@ -243,7 +243,8 @@ namespace TallaVio.AUSTIN.Network
                 if (splitIndex != -1)
                 {
 					var split = new[] { line.Substring(0, splitIndex).Trim(), line.Substring(splitIndex + 1).Trim() };
-					responseHeaders.Add(line.Substring(0, splitIndex).Trim(), line.Substring(splitIndex + 1).Trim());
+					// A repeated header name (several Set-Cookie lines) keeps its last value.
+					responseHeaders[split[0]] = split[1];
                 }
 
                 DebugExceptionCheck("response Header Processing.");
@@ -324,11 +325,16 @@ namespace TallaVio.AUSTIN.Network
                         leftFileSize -= readed;
                         var progress = (float)(totalFileSize - leftFileSize + startPos) / (float)fileSize;
                         Interlocked.Exchange(ref m_progress, progress);
-                        timer.initTime();
                     }
+                    timer.initTime();
                 }
                 else
                 {
+                    // The connection closed before the expected size arrived: the download failed.
+                    if (leftFileSize > 0L)
+                    {
+                        throw new EndOfStreamException("connection closed with " + leftFileSize + " bytes left");
+                    }
 					Interlocked.Exchange(ref m_progress, 1.0f);
                     break;
                 }
