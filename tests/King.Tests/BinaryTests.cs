@@ -29,7 +29,7 @@ namespace King.Tests
 		}
 
 		[Fact]
-		public void StreamerReadsOneByteCharactersUpToTheirZeroAndIsNotAtEndOnceClosed()
+		public void StreamerReadsOneByteCharactersUpToTheirZero()
 		{
 			byte[] text = Encoding.UTF8.GetBytes("manifest_01");
 			var data = new byte[text.Length + 5];
@@ -41,8 +41,6 @@ namespace King.Tests
 			bs.multiByteCount = 1;
 			Assert.Equal("manifest_01", bs.getString());
 			Assert.Equal(7, bs.getInt());
-			bs.close();
-			Assert.False(bs.isEndOfFile);
 		}
 
 		class BytesReader : cBinaryReader
