@@ -183,6 +183,7 @@ namespace TallaVio.AUSTIN.Utility
 				}
 				// Counts stack: two locks need two unlocks before waiters resume.
 				m_CriticalSection[section].count += 1;
+				m_CriticalSection[section].lastLogBody.Push( lastLogBody );
 			}
 
 			public void unlockSection( Enum section )
@@ -191,6 +192,9 @@ namespace TallaVio.AUSTIN.Utility
 					return;
 				}
 				m_CriticalSection[section].count -= 1;
+				if( m_CriticalSection[section].lastLogBody.Count > 0 ) {
+					m_CriticalSection[section].lastLogBody.Pop();
+				}
 				// Clamped at zero so extra unlocks cannot leave a negative count that would later
 				// need more locks to become held.
 				if( m_CriticalSection[section].count <= 0 ) {
@@ -201,21 +205,27 @@ namespace TallaVio.AUSTIN.Utility
 
 			public IEnumerator Wait( Enum section, bool arrowSameSection )
 			{
-				// Keys are copied because lockSection can add entries while this coroutine is
-				// suspended, and the dictionary must not change during enumeration.
-				List<Enum> Keys = new List<Enum>();
-				m_CriticalSection.Keys.ForEach( k => {
-					Keys.Add( k );
-				});
+				// Sections are checked one after another, so a section already passed can be locked
+				// again while a later one is waited on: the check starts over after every wait
+				// until a whole pass finds nothing held.
+				bool waited = true;
+				while( waited ) {
+					waited = false;
+					// Keys are copied because lockSection can add entries while this coroutine is
+					// suspended, and the dictionary must not change during enumeration.
+					List<Enum> Keys = new List<Enum>();
+					m_CriticalSection.Keys.ForEach( k => {
+						Keys.Add( k );
+					});
 
-				foreach( Enum key in Keys ) {
-					cCriticalSection critical = m_CriticalSection[key];
-					if( critical != null ) {
-						// Sections are checked one after another, so a section already passed can
-						// be locked again before the loop ends.
-						if( arrowSameSection == false || ( arrowSameSection && section != critical.section ) ) {
-							if( critical.keepWaiting ) {
-								yield return critical;
+					foreach( Enum key in Keys ) {
+						cCriticalSection critical = m_CriticalSection[key];
+						if( critical != null ) {
+							if( arrowSameSection == false || ( arrowSameSection && section != critical.section ) ) {
+								if( critical.keepWaiting ) {
+									waited = true;
+									yield return critical;
+								}
 							}
 						}
 					}
