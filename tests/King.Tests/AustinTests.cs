@@ -1,7 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using TallaVio.AUSTIN.Coroutine;
+using TallaVio.AUSTIN.Development;
 using TallaVio.AUSTIN.Utility;
+using UnityEngine;
 using UnityEngine.Hosting;
 using Xunit;
 
@@ -37,6 +39,34 @@ namespace King.Tests
 			cCriticalSectionManager.unlockSection(eSection.C);
 			Host.Frames(2);
 			Assert.Equal(new[] { eSection.A, eSection.B, eSection.C, eSection.A }, taken);
+		}
+
+		[Fact]
+		public void ALogWithATagMissingFromTheSettingsIsSkipped()
+		{
+			Game.Boot();
+			cDebug.Log("NoSuchTag", "message");
+			cDebug.LogWarning("NoSuchTag", "message");
+			Assert.False(cDebug.hasTTY("NoSuchTag"));
+		}
+
+		[Fact]
+		public void AFalseAssertQueuedByAnotherThreadIsReported()
+		{
+			var errors = new List<string>();
+			Application.LogCallback onLog = (message, stackTrace, type) => { if (type == LogType.Error) errors.Add(message); };
+			Application.logMessageReceived += onLog;
+			try
+			{
+				cThreadSafeDebugLog.GetInstance().Assert(true, "holds");
+				cThreadSafeDebugLog.GetInstance().Assert(false, "broken");
+				cThreadSafeDebugLog.GetInstance().Update();
+			}
+			finally
+			{
+				Application.logMessageReceived -= onLog;
+			}
+			Assert.Equal(new[] { "Assertion failed\n[anotherthread]broken" }, errors);
 		}
 	}
 }

@@ -30,21 +30,27 @@ namespace TallaVio.AUSTIN.Development
         /// </summary>
         public static void initialize()
         {
-            var f = Resources.Load("Austin/Development") as TextAsset;
-            var c = new cXor(cDefine.XorKey);
-            var b = c.decode(f.bytes);
-            var str = Encoding.UTF8.GetString(b);
-            var res = MiniJSON.Json.Deserialize(str) as Dictionary<string, object>;
-            // セットアップ
-            g_ttyLabels = CSObject.castJsonToDict(res["TTY"]);
-            // Add throws if the resource data already contains an "Austin" entry.
-            g_ttyLabels.Add("Austin", "magenta");
-            // Whichever thread calls initialize first becomes the main thread, including a worker
-            // thread that happens to log first through lazy initialization.
-            mainThread = System.Threading.Thread.CurrentThread;
-
-            lock (mainThread)
+            // Threads that initialize at once take turns, so the shared tables are built by one
+            // at a time.
+            lock (playerPlefsHasKey)
             {
+                var f = Resources.Load("Austin/Development") as TextAsset;
+                var c = new cXor(cDefine.XorKey);
+                var b = c.decode(f.bytes);
+                var str = Encoding.UTF8.GetString(b);
+                var res = MiniJSON.Json.Deserialize(str) as Dictionary<string, object>;
+                // セットアップ
+                g_ttyLabels = CSObject.castJsonToDict(res["TTY"]);
+                // Add throws if the resource data already contains an "Austin" entry.
+                g_ttyLabels.Add("Austin", "magenta");
+                // Whichever thread calls initialize first becomes the main thread, including a worker
+                // thread that happens to log first through lazy initialization; a later call, such
+                // as setTTY from another thread, keeps it.
+                if (mainThread == null)
+                {
+                    mainThread = System.Threading.Thread.CurrentThread;
+                }
+
                 m_isDebugBuild = UnityEngine.Debug.isDebugBuild;
                 playerPlefsHasKey.Clear();
                 // 各タグのメンバ (stack, none など)
@@ -280,8 +286,7 @@ namespace TallaVio.AUSTIN.Development
         /// <param name="message"></param>
         public static void LogInfo(string tty, object message)
         {
-            // hasTTY indexes the dictionary, so a tag missing from the TTY data throws a
-            // KeyNotFoundException instead of being skipped.
+            // A tag missing from the TTY data is not enabled, so its message is skipped.
             if (hasTTY(tty))
             {
                 Log("[disp]" + WrapColorTag(g_ttyLabels[tty], "[" + tty + "]" + message));
@@ -340,12 +345,15 @@ namespace TallaVio.AUSTIN.Development
                 if (isDebugBuild)
                 {
                     var threadIns = System.Threading.Thread.CurrentThread;
-                    // The condition is only forwarded from non-main threads; a call on the main
-                    // thread does nothing here.
+                    // Other threads queue the condition; the main thread reports a false one here.
                     if (mainThread != threadIns)
                     {
                         var st = new System.Diagnostics.StackTrace(true);
                         cThreadSafeDebugLog.GetInstance().Assert(cond, st.ToString());
+                    }
+                    else if (!cond)
+                    {
+                        UnityEngine.Debug.LogError("Assertion failed");
                     }
                 }
             }
@@ -368,6 +376,10 @@ namespace TallaVio.AUSTIN.Development
                         var st = new System.Diagnostics.StackTrace(true);
                         cThreadSafeDebugLog.GetInstance().Assert(cond, message.ToString() + ", " + st.ToString());
                     }
+                    else if (!cond)
+                    {
+                        UnityEngine.Debug.LogError(message);
+                    }
                 }
             }
         }
@@ -389,6 +401,10 @@ namespace TallaVio.AUSTIN.Development
                         var st = new System.Diagnostics.StackTrace(true);
                         cThreadSafeDebugLog.GetInstance().Assert(cond, System.String.Format(format, args) + ", " + st.ToString());
                     }
+                    else if (!cond)
+                    {
+                        UnityEngine.Debug.LogError(System.String.Format(format, args));
+                    }
                 }
             }
         }
@@ -408,9 +424,8 @@ namespace TallaVio.AUSTIN.Development
             {
                 lock (playerPlefsHasKey)
                 {
-                    // Throws a KeyNotFoundException for any tag that is not in the TTY data or
-                    // "Austin".
-                    return playerPlefsHasKey[tty];
+                    // A tag that is not in the TTY data or "Austin" is not enabled.
+                    return playerPlefsHasKey.ContainsKey(tty) && playerPlefsHasKey[tty];
                 }
             }
         }

@@ -86,8 +86,7 @@ namespace TallaVio.AUSTIN.Development
         // Unity Engine の Debug.Assert
         public void Assert(bool condition, string message)
         {
-            // Asserts are only queued. Update clears them without printing anything, whatever the
-            // condition.
+            // Asserts are queued; Update reports the false ones.
             lock (m_asserts.SyncRoot)
             {
                 cAssert v = new cAssert();
@@ -136,6 +135,13 @@ namespace TallaVio.AUSTIN.Development
             }
             lock (m_asserts.SyncRoot)
             {
+                foreach (cAssert v in m_asserts)
+                {
+                    if (!v.condition)
+                    {
+                        Debug.LogError("Assertion failed\n[anotherthread]" + v.message);
+                    }
+                }
                 m_asserts.Clear();
             }
         }
