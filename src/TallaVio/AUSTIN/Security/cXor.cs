@@ -81,7 +81,9 @@ namespace TallaVio.AUSTIN.Security
                         }
                     }
 
-                    if (encryptedCount >= length)
+                    // A byte left over once every word is filled has no word to go into: the
+                    // length is not a multiple of four.
+                    if (encryptedCount >= encrypted.Length && shiftCount > 0)
                     {
                         throw new System.Exception("data size over! : " + encryptedCount);
                     }
