@@ -22,7 +22,9 @@ namespace TallaVio.AUSTIN.Utility
 		}
 
 		public Exception error { get; private set; }
-		public bool      done  { get; private set; }
+		// Volatile, so a thread that sees done also sees the error written before it.
+		private volatile bool m_done;
+		public bool      done  { get { return m_done; } private set { m_done = value; } }
 
 		/// <summary>
 		/// The callback fires on the main thread once the work is done, inside Unity's polling; it
