@@ -36,8 +36,11 @@ namespace TallaVio.AUSTIN.Security
 
             // MD5CryptoServiceProviderクラスのコンストラクタで
             // MD5CryptoServicePrividerクラスの新しいインスタンスを初期化します
-            MD5CryptoServiceProvider cryptMd5 = new MD5CryptoServiceProvider();
-            byte[] targetBytes = cryptMd5.ComputeHash(srcBytes);
+            byte[] targetBytes;
+            using (MD5CryptoServiceProvider cryptMd5 = new MD5CryptoServiceProvider())
+            {
+                targetBytes = cryptMd5.ComputeHash(srcBytes);
+            }
 
             // MD5の値（32文字を小文字の英数字）に変換します
             return BitConverter.ToString(targetBytes).ToLower().Replace("-", string.Empty);

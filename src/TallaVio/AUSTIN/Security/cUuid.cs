@@ -24,9 +24,13 @@ namespace TallaVio.AUSTIN.Security
                 }
             }
 
-            AndroidJavaObject wifiInfo = wifiManager.Call<AndroidJavaObject>("getConnectionInfo");
-
-            addr = wifiInfo.Call<string>("getMacAddress");
+            using (wifiManager)
+            {
+                using (AndroidJavaObject wifiInfo = wifiManager.Call<AndroidJavaObject>("getConnectionInfo"))
+                {
+                    addr = wifiInfo.Call<string>("getMacAddress");
+                }
+            }
             return addr;
         }
 
