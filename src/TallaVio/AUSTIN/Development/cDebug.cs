@@ -43,13 +43,9 @@ namespace TallaVio.AUSTIN.Development
                 g_ttyLabels = CSObject.castJsonToDict(res["TTY"]);
                 // Add throws if the resource data already contains an "Austin" entry.
                 g_ttyLabels.Add("Austin", "magenta");
-                // Whichever thread calls initialize first becomes the main thread, including a worker
-                // thread that happens to log first through lazy initialization; a later call, such
-                // as setTTY from another thread, keeps it.
-                if (mainThread == null)
-                {
-                    mainThread = System.Threading.Thread.CurrentThread;
-                }
+                // The thread that calls initialize becomes the main thread; on the engine only the
+                // main thread gets past Resources.Load and PlayerPrefs.
+                mainThread = System.Threading.Thread.CurrentThread;
 
                 m_isDebugBuild = UnityEngine.Debug.isDebugBuild;
                 playerPlefsHasKey.Clear();
