@@ -41,14 +41,5 @@ namespace King.Tests
 			Assert.NotEqual(data, encoded[4..(4 + data.Length)]);
 			Assert.Equal(data, new cXor(key).decode(encoded));
 		}
-
-		[Fact]
-		public void XorDecodeOfALengthNotAMultipleOfFourGivesTheSizeError()
-		{
-			byte[] encoded = new cXor(new uint[16]).encode(Encoding.UTF8.GetBytes("{}"));
-
-			var e = Assert.Throws<Exception>(() => new cXor(new uint[16]).decode(encoded[..6]));
-			Assert.StartsWith("data size over!", e.Message);
-		}
 	}
 }

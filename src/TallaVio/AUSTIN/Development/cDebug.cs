@@ -30,23 +30,21 @@ namespace TallaVio.AUSTIN.Development
         /// </summary>
         public static void initialize()
         {
-            // Threads that initialize at once take turns, so the shared tables are built by one
-            // at a time.
-            lock (playerPlefsHasKey)
-            {
-                var f = Resources.Load("Austin/Development") as TextAsset;
-                var c = new cXor(cDefine.XorKey);
-                var b = c.decode(f.bytes);
-                var str = Encoding.UTF8.GetString(b);
-                var res = MiniJSON.Json.Deserialize(str) as Dictionary<string, object>;
-                // セットアップ
-                g_ttyLabels = CSObject.castJsonToDict(res["TTY"]);
-                // Add throws if the resource data already contains an "Austin" entry.
-                g_ttyLabels.Add("Austin", "magenta");
-                // The thread that calls initialize becomes the main thread; on the engine only the
-                // main thread gets past Resources.Load and PlayerPrefs.
-                mainThread = System.Threading.Thread.CurrentThread;
+            var f = Resources.Load("Austin/Development") as TextAsset;
+            var c = new cXor(cDefine.XorKey);
+            var b = c.decode(f.bytes);
+            var str = Encoding.UTF8.GetString(b);
+            var res = MiniJSON.Json.Deserialize(str) as Dictionary<string, object>;
+            // セットアップ
+            g_ttyLabels = CSObject.castJsonToDict(res["TTY"]);
+            // Add throws if the resource data already contains an "Austin" entry.
+            g_ttyLabels.Add("Austin", "magenta");
+            // Whichever thread calls initialize first becomes the main thread, including a worker
+            // thread that happens to log first through lazy initialization.
+            mainThread = System.Threading.Thread.CurrentThread;
 
+            lock (mainThread)
+            {
                 m_isDebugBuild = UnityEngine.Debug.isDebugBuild;
                 playerPlefsHasKey.Clear();
                 // 各タグのメンバ (stack, none など)
