@@ -280,8 +280,7 @@ namespace TallaVio.AUSTIN.Development
         /// <param name="message"></param>
         public static void LogInfo(string tty, object message)
         {
-            // hasTTY indexes the dictionary, so a tag missing from the TTY data throws a
-            // KeyNotFoundException instead of being skipped.
+            // A tag missing from the TTY data is not enabled, so its message is skipped.
             if (hasTTY(tty))
             {
                 Log("[disp]" + WrapColorTag(g_ttyLabels[tty], "[" + tty + "]" + message));
@@ -340,12 +339,15 @@ namespace TallaVio.AUSTIN.Development
                 if (isDebugBuild)
                 {
                     var threadIns = System.Threading.Thread.CurrentThread;
-                    // The condition is only forwarded from non-main threads; a call on the main
-                    // thread does nothing here.
+                    // Other threads queue the condition; the main thread reports a false one here.
                     if (mainThread != threadIns)
                     {
                         var st = new System.Diagnostics.StackTrace(true);
                         cThreadSafeDebugLog.GetInstance().Assert(cond, st.ToString());
+                    }
+                    else if (!cond)
+                    {
+                        UnityEngine.Debug.LogError("Assertion failed");
                     }
                 }
             }
@@ -368,6 +370,10 @@ namespace TallaVio.AUSTIN.Development
                         var st = new System.Diagnostics.StackTrace(true);
                         cThreadSafeDebugLog.GetInstance().Assert(cond, message.ToString() + ", " + st.ToString());
                     }
+                    else if (!cond)
+                    {
+                        UnityEngine.Debug.LogError(message);
+                    }
                 }
             }
         }
@@ -389,6 +395,10 @@ namespace TallaVio.AUSTIN.Development
                         var st = new System.Diagnostics.StackTrace(true);
                         cThreadSafeDebugLog.GetInstance().Assert(cond, System.String.Format(format, args) + ", " + st.ToString());
                     }
+                    else if (!cond)
+                    {
+                        UnityEngine.Debug.LogError(System.String.Format(format, args));
+                    }
                 }
             }
         }
@@ -408,9 +418,8 @@ namespace TallaVio.AUSTIN.Development
             {
                 lock (playerPlefsHasKey)
                 {
-                    // Throws a KeyNotFoundException for any tag that is not in the TTY data or
-                    // "Austin".
-                    return playerPlefsHasKey[tty];
+                    // A tag that is not in the TTY data or "Austin" is not enabled.
+                    return playerPlefsHasKey.ContainsKey(tty) && playerPlefsHasKey[tty];
                 }
             }
         }
