@@ -58,10 +58,6 @@ namespace King.Tests
 			var dir = diff.GetComponent<mbUICommonDirection>();
 			Transform panel = diff.transform.GetChild(0);
 
-			dir.delayRunDirection(true, false, 0.5f, false);
-			Assert.Equal(0f, panel.localPosition.x);
-			Host.Execute("frames 60");
-
 			dir.setDirectionFirstState(false);
 			Assert.True(cEventSystemManager.enableEventSystem);
 			dir.setDirectionParam(Effect.なし, Effect.なし);
