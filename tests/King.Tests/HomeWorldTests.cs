@@ -60,12 +60,13 @@ namespace King.Tests
 		}
 
 		// The first party sent to the point, and the battle's end as it leaves it: then Home loads.
-		static string Fought(uint point, bool won = true)
+		static string Fought(uint point, bool won = true, bool died = false)
 		{
 			Player.GetUnitParty(0).CombatPointID = point;
 			var data = new cBattleData();
 			data.SetData();
 			data.m_isWin[0] = won;
+			if (died) foreach (cUnit unit in Player.GetUnitParty(0).m_UnitList) unit?.SetDead(true);
 			mbSceneControllerHome.BattleData = data;
 			SceneManager.LoadScene("Home");
 			return Host.Settle();
@@ -242,6 +243,20 @@ namespace King.Tests
 			string screen = Tap(Top + "Combat");
 			Assert.Contains("button " + World + "Map/Point1 (off)", screen);
 			Assert.Contains("button " + World + "Map/Point2 (on)", screen);
+		}
+
+		[Fact]
+		public void AWinWhoseWholePartyDiedTakesThePointAndSharesNoBooty()
+		{
+			// The last hero and the last enemy fall together: the battle counts it a win.
+			Home();
+			string report = Report(Fought(1001, true, true));
+
+			Assert.Contains(Line("ResultReport_Booty", 1, 0), report);
+			Assert.Contains(Line("ResultReport_end"), report);
+			Assert.Equal(eTeam.Player, Game.Param.GetBattlePoint(1001).Team);
+			Assert.Equal(2, Player.Turn);
+			Assert.Equal(2, PlayerPrefs.GetInt("PlayerTurn"));
 		}
 
 		[Fact]

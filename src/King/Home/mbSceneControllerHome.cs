@@ -1218,8 +1218,8 @@ namespace King.Home
 					if( party == null ){ continue; }
 					// Each surviving member gets reward / living count, rounded down; e.g. 1000
 					// split over 3 living members gives 333 each, so 1 is lost and the report
-					// shows 999. A party whose members are all dead gives a divisor of zero here.
-					int reward_divide = reward / party.GetUnitCount_ExceptDead();
+					// shows 999. A party whose members all died shares nothing.
+					int reward_divide = reward / System.Math.Max( 1, party.GetUnitCount_ExceptDead() );
 					int	add_money_report = 0;
 					for( int j = 0 ; j < party.m_UnitList.Length ; j++ ){
 						cUnit unit = party.m_UnitList[ j ];
