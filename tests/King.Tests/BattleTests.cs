@@ -130,6 +130,21 @@ namespace King.Tests
 		}
 
 		[Fact]
+		public void AnEnemyEnteringLateLeavesTheBossItsHalfHpTalk()
+		{
+			Game.Boot();
+			foreach (var job in new[] { eUnitJob.Warrior, eUnitJob.Warrior, eUnitJob.Magician, eUnitJob.Priest }) Hire(1, job, 30);
+			// The boss heads the castle's list and its two Zako enter a second after the start.
+			var entries = Game.Param.GetEnemyEntryList(1011).m_EnemyEntry;
+			entries.Reverse();
+			entries[entries.Count - 1].m_EntryTime = 100;
+			Sortie(0, 1011);
+
+			Until(() => Enemies().Length == 5);
+			Until(() => Host.Screen().Contains("UIBattle_Talk(Clone)/Message = " + Game.Param.GetLocalizeText("BattleTalk_02_000")));
+		}
+
+		[Fact]
 		public void TheBombHitsEveryEnemyAndSpendsTheTicketAndDoesNothingWithout()
 		{
 			string screen = SortieFromHome(true);

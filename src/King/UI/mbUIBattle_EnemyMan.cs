@@ -281,8 +281,8 @@ public class mbUIBattle_EnemyMan : MonoBehaviour
 
 	/// <summary>
 	/// count advances only for enemies that have not yet entered. It therefore does not track the
-	/// index in m_EnemyInfo, and both the m_EnemyInput slot and the start point follow that smaller
-	/// count.
+	/// index in m_EnemyInfo, and the start point follows that smaller count; the m_EnemyInput slot
+	/// is the enemy's own index in m_EnemyInfo.
 	/// </summary>
 	private void EnemyEntry()
 	{
@@ -305,7 +305,7 @@ public class mbUIBattle_EnemyMan : MonoBehaviour
 					mbEnemyInput input = enemy.GetComponent<mbEnemyInput>();
 					input.SetEnemyInfo(info, eMoveState.Walk);
 					input.m_IsStartWait = false;
-					m_EnemyInput[count] = input;
+					m_EnemyInput[System.Array.IndexOf(m_EnemyInfo, info)] = input;
 				}
 			}
 			else if(info.m_EntryKillCount != 0)
@@ -319,7 +319,7 @@ public class mbUIBattle_EnemyMan : MonoBehaviour
 					mbEnemyInput input = enemy.GetComponent<mbEnemyInput>();
 					input.SetEnemyInfo(info, eMoveState.Walk);
 					input.m_IsStartWait = false;
-					m_EnemyInput[count] = input;
+					m_EnemyInput[System.Array.IndexOf(m_EnemyInfo, info)] = input;
 				}
 			}
 			count++;
