@@ -106,6 +106,21 @@ namespace King.Tests
 		}
 
 		[Fact]
+		public void APartyWithAnEmptyFirstSlotFightsWithAllAndKeepsEachDeath()
+		{
+			// The first hero stands in the party's last slot and the first slot is empty.
+			Game.Boot(null, ("UnitOrderIndex_000", 3));
+			cUnit[] starters = (cUnit[])Game.Param.Player.GetUnitParty(0, false).m_UnitList.Clone();
+			Assert.Null(starters[0]);
+			cBattleData data = Sortie(1011);
+
+			Until(() => Units().Length == 3);
+			Until(() => Host.SceneName == "Home");
+			Assert.False(data.m_isWin[0]);
+			Assert.All(starters, u => Assert.True(u == null || u.isDead));
+		}
+
+		[Fact]
 		public void TheBossShowsItsGaugeAndBombsEveryUnitBelowItsMark()
 		{
 			Game.Boot();

@@ -40,8 +40,8 @@ public class mbUIBattle_UnitMan : MonoBehaviour
 		}
 
 		int unitTotalCount = 0;
-		// Only non-null units are counted, but the loop below reads m_UnitList by the same index.
-		// A null in the middle of the list therefore shifts which units get copied.
+		// Only non-null units are counted; the loop below skips the empty slots, so info i is the
+		// i-th unit of the list.
 		foreach (cUnit unit in unitParty.m_UnitList)
 		{
 			if (unit != null)
@@ -49,27 +49,29 @@ public class mbUIBattle_UnitMan : MonoBehaviour
 		}
 
 		m_UnitInfo = new cUnitInfomation[unitTotalCount];
-		for (int i = 0; i < m_UnitInfo.Length; i ++)
+		for (int i = 0, n = 0; i < m_UnitInfo.Length; i ++, n ++)
 		{
+			while (unitParty.m_UnitList[n] == null)
+				n++;
 			m_UnitInfo[i] = new cUnitInfomation();
-			m_UnitInfo[i].m_Name = unitParty.m_UnitList[i].Name;
-			m_UnitInfo[i].m_ID = unitParty.m_UnitList[i].Serial;
-			m_UnitInfo[i].m_Level = unitParty.m_UnitList[i].Level;
-			m_UnitInfo[i].m_Job = unitParty.m_UnitList[i].Job;
-			m_UnitInfo[i].m_MaxHP = unitParty.m_UnitList[i].FixdHP;
+			m_UnitInfo[i].m_Name = unitParty.m_UnitList[n].Name;
+			m_UnitInfo[i].m_ID = unitParty.m_UnitList[n].Serial;
+			m_UnitInfo[i].m_Level = unitParty.m_UnitList[n].Level;
+			m_UnitInfo[i].m_Job = unitParty.m_UnitList[n].Job;
+			m_UnitInfo[i].m_MaxHP = unitParty.m_UnitList[n].FixdHP;
 			// A dead unit keeps its max HP but starts at 0. _Start skips every unit whose HP is 0
 			// or less.
-			m_UnitInfo[i].m_HP = unitParty.m_UnitList[i].isDead ? 0 : unitParty.m_UnitList[i].FixdHP;
-			m_UnitInfo[i].m_ATK = unitParty.m_UnitList[i].FixdATK;
-			m_UnitInfo[i].m_INT = unitParty.m_UnitList[i].FixdINT;
-			m_UnitInfo[i].m_SPD = unitParty.m_UnitList[i].FixdSPD;
-			m_UnitInfo[i].m_AGL = unitParty.m_UnitList[i].FixdAGL;
-			m_UnitInfo[i].m_Range = unitParty.m_UnitList[i].FixdRange;
-			m_UnitInfo[i].m_Interval = unitParty.m_UnitList[i].FixdInterval;
-			m_UnitInfo[i].m_DownRate = unitParty.m_UnitList[i].DownRate;
-			m_UnitInfo[i].isMan = unitParty.m_UnitList[i].isMan;
-			m_UnitInfo[i].m_Weapon = unitParty.m_UnitList[i].WeaponID;
-			m_UnitInfo[i].m_Armor = unitParty.m_UnitList[i].ArmorID;
+			m_UnitInfo[i].m_HP = unitParty.m_UnitList[n].isDead ? 0 : unitParty.m_UnitList[n].FixdHP;
+			m_UnitInfo[i].m_ATK = unitParty.m_UnitList[n].FixdATK;
+			m_UnitInfo[i].m_INT = unitParty.m_UnitList[n].FixdINT;
+			m_UnitInfo[i].m_SPD = unitParty.m_UnitList[n].FixdSPD;
+			m_UnitInfo[i].m_AGL = unitParty.m_UnitList[n].FixdAGL;
+			m_UnitInfo[i].m_Range = unitParty.m_UnitList[n].FixdRange;
+			m_UnitInfo[i].m_Interval = unitParty.m_UnitList[n].FixdInterval;
+			m_UnitInfo[i].m_DownRate = unitParty.m_UnitList[n].DownRate;
+			m_UnitInfo[i].isMan = unitParty.m_UnitList[n].isMan;
+			m_UnitInfo[i].m_Weapon = unitParty.m_UnitList[n].WeaponID;
+			m_UnitInfo[i].m_Armor = unitParty.m_UnitList[n].ArmorID;
 		}
 	}
 
@@ -184,14 +186,15 @@ public class mbUIBattle_UnitMan : MonoBehaviour
 		// UnitMan削除の前に死亡フラグを格納
 		if(mbSceneControllerHome.BattleData != null)
 		{
-			for (int i = 0; i < m_UnitInfo.Length; i++)
+			for (int i = 0, n = 0; i < mbSceneControllerHome.BattleData.m_EntryParty[partyNum].m_UnitList.Length; i++)
 			{
 				if (mbSceneControllerHome.BattleData.m_EntryParty[partyNum].m_UnitList[i] == null)
 				{
 					continue;
 				}
-				// This assumes m_UnitInfo index i matches m_UnitList index i for the given party.
-				mbSceneControllerHome.BattleData.m_EntryParty[partyNum].m_UnitList[i].SetDead(m_UnitInfo[i].m_HP == 0);
+				// m_UnitInfo holds the party's units in order without the empty slots, as InitSet
+				// copied them, so n counts the units passed.
+				mbSceneControllerHome.BattleData.m_EntryParty[partyNum].m_UnitList[i].SetDead(m_UnitInfo[n++].m_HP == 0);
 			}
 		}
 		int totalDamage = 0;
