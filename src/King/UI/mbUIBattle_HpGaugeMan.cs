@@ -90,8 +90,8 @@ public class mbUIBattle_HpGaugeMan : MonoBehaviour
 	/// </summary>
 	IEnumerator InitBossHp()
 	{
-		// If the list exists but is empty, indexing Count-1 throws here.
-		while (m_HpGaugeList == null || m_HpGaugeList[m_HpGaugeList.Count - 1] == null)
+		// An empty list means the gauges are not made yet, so it waits as for a missing list.
+		while (m_HpGaugeList == null || m_HpGaugeList.Count == 0 || m_HpGaugeList[m_HpGaugeList.Count - 1] == null)
 		{
 			yield return null;
 		}
