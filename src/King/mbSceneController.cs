@@ -55,7 +55,7 @@ namespace King
 
 		void Start()
 		{
-			m_isWaitExec = false;
+			m_isWaitExec = true;
 
 			StartCoroutine(Execute());
 		}
