@@ -216,6 +216,8 @@ namespace King.Home
         {
             // Only castles that can fight and are not yet paired blink.
             m_isPlayAnim = is_play && m_BattlePoint.isPossibleCombat() && m_SelectNum == -1;
+            m_Time = 0.0f;
+            m_FadeIn = false;
 
             m_EnemyImage.color = new Color( m_EnemyImage.color.r, m_EnemyImage.color.g, m_EnemyImage.color.b, 1.0f );
         }
