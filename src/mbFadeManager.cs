@@ -66,6 +66,7 @@ public class mbFadeManager : MonoBehaviour {
         }while( time < duration );
 
         m_FadeAlpha = 1.0f;
+        m_FadeImage.color = new Color( m_FadeImage.color.r, m_FadeImage.color.g, m_FadeImage.color.b, m_FadeAlpha );
         m_isFadePlaying = false;
     }
 
