@@ -106,6 +106,21 @@ namespace King.Tests
 		}
 
 		[Fact]
+		public void APartyWithAnEmptyFirstSlotFightsWithAllAndKeepsEachDeath()
+		{
+			// The first hero stands in the party's last slot and the first slot is empty.
+			Game.Boot(null, ("UnitOrderIndex_000", 3));
+			cUnit[] starters = (cUnit[])Game.Param.Player.GetUnitParty(0, false).m_UnitList.Clone();
+			Assert.Null(starters[0]);
+			cBattleData data = Sortie(1011);
+
+			Until(() => Units().Length == 3);
+			Until(() => Host.SceneName == "Home");
+			Assert.False(data.m_isWin[0]);
+			Assert.All(starters, u => Assert.True(u == null || u.isDead));
+		}
+
+		[Fact]
 		public void TheBossShowsItsGaugeAndBombsEveryUnitBelowItsMark()
 		{
 			Game.Boot();
@@ -127,6 +142,21 @@ namespace King.Tests
 			Assert.True(boss.HP * 100 < boss.MaxHP * 60);
 			Host.Frames(1);
 			Assert.Contains("slider Canvas/HpGauges/UIBattle_UnitHpBar(Clone)#4/Gauge = " + ((float)boss.HP / boss.MaxHP).ToString("0.###", CultureInfo.InvariantCulture) + "\n", Host.Screen());
+		}
+
+		[Fact]
+		public void AnEnemyEnteringLateLeavesTheBossItsHalfHpTalk()
+		{
+			Game.Boot();
+			foreach (var job in new[] { eUnitJob.Warrior, eUnitJob.Warrior, eUnitJob.Magician, eUnitJob.Priest }) Hire(1, job, 30);
+			// The boss heads the castle's list and its two Zako enter a second after the start.
+			var entries = Game.Param.GetEnemyEntryList(1011).m_EnemyEntry;
+			entries.Reverse();
+			entries[entries.Count - 1].m_EntryTime = 100;
+			Sortie(0, 1011);
+
+			Until(() => Enemies().Length == 5);
+			Until(() => Host.Screen().Contains("UIBattle_Talk(Clone)/Message = " + Game.Param.GetLocalizeText("BattleTalk_02_000")));
 		}
 
 		[Fact]
