@@ -130,6 +130,43 @@ namespace King.Tests
 		}
 
 		[Fact]
+		public void TheBossBombsOnceAtEachMarkThoughKnockedBackAndNotOnceDead()
+		{
+			Game.Boot();
+			foreach (var job in new[] { eUnitJob.Warrior, eUnitJob.Warrior, eUnitJob.Magician, eUnitJob.Priest }) Hire(1, job, 30);
+			Game.Param.Player.BombTicket = true;
+			Sortie(0, 1011);
+
+			Until(() => Host.Screen().Contains("UIBattle_UnitHpBar(Clone)#4/Name = 魔王"));
+			mbEnemyInput boss = Array.Find(Enemies(), e => e.Info.m_Job == eEnemyType.Boss);
+			mbUnitInput[] units = Units();
+			// The party knocks the boss back during its first beam; each mark (60 %, 30 %) starts one bomb.
+			string states = "";
+			var marks = new System.Collections.Generic.List<int>();
+			Until(() =>
+			{
+				if (boss.moveState == eMoveState.Bomb && !states.EndsWith(" Bomb")) marks.Add(boss.HP * 100 / boss.MaxHP);
+				if (!states.EndsWith(" " + boss.moveState)) states += " " + boss.moveState;
+				return marks.Count == 2;
+			});
+			Assert.Contains(" Bomb KnockBack", states);
+			Assert.True(marks[0] < 60 && marks[1] < 30, string.Join(",", marks));
+
+			// The god's bomb kills the boss while its beam plays: it stays dead and its bomb never falls.
+			Host.Tap("Canvas/BombButton");
+			Until(() => boss.moveState != eMoveState.Bomb);
+			Assert.Equal(eMoveState.Dead, boss.moveState);
+			int[] last = Array.ConvertAll(units, u => u.HP);
+			Until(() =>
+			{
+				Assert.Equal(eMoveState.Dead, boss.moveState);
+				Assert.All(units, u => Assert.True(u.HP >= last[Array.IndexOf(units, u)]));
+				last = Array.ConvertAll(units, u => u.HP);
+				return boss == null;
+			});
+		}
+
+		[Fact]
 		public void TheBombHitsEveryEnemyAndSpendsTheTicketAndDoesNothingWithout()
 		{
 			string screen = SortieFromHome(true);

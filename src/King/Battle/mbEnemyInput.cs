@@ -1034,6 +1034,9 @@ namespace King.Battle
 		/// <returns>The bomb.</returns>
 		private IEnumerator BossBomb( string action )
 		{
+			// The index advances as the entry is taken, so a knockback that ends in Wait while the
+			// beam plays cannot start the same entry twice.
+			m_IndexThinkBossBomb++;
 			PlayMotion ("Boss_Attack");
 			yield return null;
 			var anim = GetComponentInChildren<Animator>( true );
@@ -1050,11 +1053,12 @@ namespace King.Battle
 			while( eff != null ) {
 				yield return null;
 			}
+			// A boss killed while the beam played neither bombs nor leaves Dead.
+			if( m_MoveState == eMoveState.Dead ) {
+				yield break;
+			}
 
 			m_Params.BossBomb( action );
-			// The index advances only after the bomb has resolved, so the same entry cannot fire
-			// twice.
-			m_IndexThinkBossBomb++;
 			m_MoveState = eMoveState.Wait;
 		}
 	}
