@@ -133,7 +133,7 @@ namespace King.Tests
 		public void TheBossBombsOnceAtEachMarkThoughKnockedBackAndNotOnceDead()
 		{
 			Game.Boot();
-			foreach (var job in new[] { eUnitJob.Warrior, eUnitJob.Warrior, eUnitJob.Magician, eUnitJob.Priest }) Hire(1, job, 30);
+			for (int i = 0; i < 4; i++) Hire(1, eUnitJob.Magician, 30);
 			Game.Param.Player.BombTicket = true;
 			Sortie(0, 1011);
 
@@ -164,6 +164,26 @@ namespace King.Tests
 				last = Array.ConvertAll(units, u => u.HP);
 				return boss == null;
 			});
+		}
+
+		[Fact]
+		public void AWarriorStrikesAgainWhenItsAgilityInHundredthsOfASecondHasPassed()
+		{
+			Game.Boot();
+			Sortie(1001);
+
+			Until(() => Array.Exists(Units(), u => u.GetUnitName() == "Edward"));
+			mbUnitInput warrior = Array.Find(Units(), u => u.GetUnitName() == "Edward");
+			var starts = new System.Collections.Generic.List<int>();
+			eMoveState was = eMoveState.None;
+			Until(() =>
+			{
+				if (warrior.moveState == eMoveState.PhysicalAtk && was != eMoveState.PhysicalAtk) starts.Add(Time.frameCount);
+				was = warrior.moveState;
+				return starts.Count == 2;
+			});
+			// Frames of 1/60 s: 150 hundredths are 90 frames.
+			Assert.Equal(warrior.Agl * 60 / 100, starts[1] - starts[0]);
 		}
 
 		[Fact]

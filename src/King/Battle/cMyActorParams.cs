@@ -18,6 +18,7 @@ namespace King.Battle
 		public cMbActor HealTarget { get { return m_HealTarget; } set { m_HealTarget = value; } }
 		List<cMbActor> m_RangeTargetList = new List<cMbActor> ();
 		List<GameObject> m_IntervalTargetList = new List<GameObject>();
+		Dictionary<string, float> m_WaitFraction = new Dictionary<string, float>();
 		public cMbActor Actor { get { return m_Actor; } }
 
 		public int MaxHP { get { return m_ActorParams != null ? m_ActorParams.getBaseParam ("MaxHP") : 0; } }
@@ -91,16 +92,17 @@ namespace King.Battle
 
 		/// <summary>
 		/// Wait timers tick down at 100 per second and clamp at 0, so a stored value of 150 expires
-		/// after 1.5 seconds; the result is truncated to int each frame.
+		/// after 1.5 seconds; the param holds the int part and the fraction is kept here.
 		/// </summary>
 		private void updateWaitTime( string param )
 		{
 			if( m_ActorParams == null ){ return; }
 			float f = m_ActorParams.getBaseParam( param );
-			// At 60 frames per second each frame subtracts about 1.67, so truncation to int loses
-			// the fraction and a timer can run out slightly faster than 100 per second.
+			float fraction;
+			if( m_WaitFraction.TryGetValue( param, out fraction ) ){ f += fraction; }
 			f -= Time.deltaTime * 100.0f; //1秒で100減っていく
 			if( f < 0.0f ){ f = 0.0f; }
+			m_WaitFraction[ param ] = f - (int)(f);
 			m_ActorParams.setBaseParam( param, (int)(f) );
 		}
 
