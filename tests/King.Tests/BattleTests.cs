@@ -187,6 +187,30 @@ namespace King.Tests
 		}
 
 		[Fact]
+		public void APriestKnockedBackWhileWaitingToHealDropsThatHeal()
+		{
+			Game.Boot();
+			Sortie(1011);
+
+			Until(() => Array.Exists(Units(), u => u.GetUnitName() == "Irene"));
+			mbUnitInput priest = Array.Find(Units(), u => u.GetUnitName() == "Irene");
+			eMoveState was = priest.moveState;
+			int healed = priest.TotalRecavary, waiting = -1;
+			bool dropped = false;
+			Until(() =>
+			{
+				if (was != eMoveState.Heal && priest.moveState == eMoveState.Heal) waiting = healed;
+				dropped |= was == eMoveState.Heal && priest.moveState == eMoveState.KnockBack && priest.TotalRecavary == waiting;
+				// Nothing casts a heal while she is knocked back.
+				if (was == eMoveState.KnockBack && priest.moveState == eMoveState.KnockBack) Assert.Equal(healed, priest.TotalRecavary);
+				was = priest.moveState;
+				healed = priest.TotalRecavary;
+				return priest.HP == 0;
+			});
+			Assert.True(dropped);
+		}
+
+		[Fact]
 		public void TheBombHitsEveryEnemyAndSpendsTheTicketAndDoesNothingWithout()
 		{
 			string screen = SortieFromHome(true);

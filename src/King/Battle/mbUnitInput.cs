@@ -1192,11 +1192,16 @@ namespace King.Battle
         {
             PlayMotion("Idle");
 
-            // Stays in Heal until the heal cooldown allows it. The target is then re-checked,
-            // since it may have died while waiting.
+            // Stays in Heal until the heal cooldown allows it, and gives up once anything else,
+            // such as a knockback, has replaced Heal. The target is then re-checked, since it may
+            // have died while waiting.
             while (Params.checkHeal() == false)
             {
                 yield return null;
+                if (m_MoveState != eMoveState.Heal)
+                {
+                    yield break;
+                }
             }
 
 
