@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using King.Battle;
@@ -142,7 +143,7 @@ namespace King.Tests
 			mbUnitInput[] units = Units();
 			// The party knocks the boss back during its first beam; each mark (60 %, 30 %) starts one bomb.
 			string states = "";
-			var marks = new System.Collections.Generic.List<int>();
+			var marks = new List<int>();
 			Until(() =>
 			{
 				if (boss.moveState == eMoveState.Bomb && !states.EndsWith(" Bomb")) marks.Add(boss.HP * 100 / boss.MaxHP);
@@ -174,7 +175,7 @@ namespace King.Tests
 
 			Until(() => Array.Exists(Units(), u => u.GetUnitName() == "Edward"));
 			mbUnitInput warrior = Array.Find(Units(), u => u.GetUnitName() == "Edward");
-			var starts = new System.Collections.Generic.List<int>();
+			var starts = new List<int>();
 			eMoveState was = eMoveState.None;
 			Until(() =>
 			{
@@ -208,6 +209,56 @@ namespace King.Tests
 				return priest.HP == 0;
 			});
 			Assert.True(dropped);
+		}
+
+		// A warrior's slash is made where the warrior stands as its swing starts. Runs the battle until a
+		// knockback, a death or the battle's end cuts a swing in its wind-up (30 % of the 1 s clip), checks
+		// that its slash is gone the next frame and returns that warrior.
+		private static MonoBehaviour CutSlashVanishes()
+		{
+			var swings = new Dictionary<MonoBehaviour, (int start, Transform[] slashes)>();
+			Transform[] seen = new Transform[0], cut = new Transform[0];
+			MonoBehaviour warrior = null;
+			Until(() =>
+			{
+				if (warrior != null)
+				{
+					Assert.All(cut, t => Assert.True(t == null));
+					return true;
+				}
+				var effects = UnityEngine.Object.FindObjectOfType<King.UI.mbUIBattle_EffectMan>();
+				if (effects == null) return false;
+				Transform[] now = effects.m_Parent.transform.Cast<Transform>().Where(t => t.name.Contains("Attack_")).ToArray();
+				Transform[] made = now.Except(seen).ToArray();
+				seen = now;
+				var warriors = Units().Select(u => ((MonoBehaviour)u, u.moveState))
+					.Concat(Enemies().Where(e => e.Info != null && e.Info.m_Job == eEnemyType.Warrior).Select(e => ((MonoBehaviour)e, e.moveState)));
+				foreach (var (w, state) in warriors.ToArray())
+				{
+					Vector3 at = effects.CalculationEffPos(new Vector2(w.transform.position.x, w.transform.position.y));
+					if (state == eMoveState.PhysicalAtk && !swings.ContainsKey(w)) swings[w] = (Time.frameCount, made.Where(t => t.position.Equals(at)).ToArray());
+					if (state != eMoveState.PhysicalAtk && swings.TryGetValue(w, out var swing))
+					{
+						swings.Remove(w);
+						if (Time.frameCount - swing.start < 18 && swing.slashes.Length > 0) { warrior = w; cut = swing.slashes; }
+					}
+				}
+				return false;
+			});
+			return warrior;
+		}
+
+		[Fact]
+		public void AWarriorsSlashCutInItsWindUpVanishes()
+		{
+			Game.Boot();
+			Hire(0, eUnitJob.Priest, 30);
+			Sortie(3011);
+			Assert.IsType<mbEnemyInput>(CutSlashVanishes());
+
+			Game.Boot();
+			Sortie(2003);
+			Assert.IsType<mbUnitInput>(CutSlashVanishes());
 		}
 
 		[Fact]

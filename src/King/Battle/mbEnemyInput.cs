@@ -661,6 +661,7 @@ namespace King.Battle
 			}
 			while( anim.GetCurrentAnimatorStateInfo( 0 ).normalizedTime < 0.3f ) {
 				if( m_MoveState != eMoveState.PhysicalAtk ) {
+					m_EffMan.DestroyEff (eff);
 					yield break;
 				}
 				yield return null;
@@ -703,6 +704,7 @@ namespace King.Battle
 			}
 			while( anim.GetCurrentAnimatorStateInfo( 0 ).normalizedTime < 0.3f ) {
 				if( m_MoveState != eMoveState.PhysicalAtk ) {
+					m_EffMan.DestroyEff (eff);
 					yield break;
 				}
 				yield return null;
@@ -744,6 +746,7 @@ namespace King.Battle
 			}
 			while( anim.GetCurrentAnimatorStateInfo( 0 ).normalizedTime < 0.3f ) {
 				if( m_MoveState != eMoveState.PhysicalAtk ) {
+					m_EffMan.DestroyEff (eff);
 					yield break;
 				}
 				yield return null;

@@ -901,6 +901,7 @@ namespace King.Battle
             {
                 if (m_MoveState != eMoveState.PhysicalAtk)
                 {
+                    m_EffMan.DestroyEff(eff);
                     yield break;
                 }
                 yield return null;
@@ -911,6 +912,7 @@ namespace King.Battle
             if(m_MoveState == eMoveState.KnockBack
                 || m_MoveState == eMoveState.Dead)
             {
+                m_EffMan.DestroyEff(eff);
                 yield break;
             }
 
@@ -960,6 +962,7 @@ namespace King.Battle
             {
                 if (m_MoveState != eMoveState.PhysicalAtk)
                 {
+                    m_EffMan.DestroyEff(eff);
                     yield break;
                 }
                 yield return null;
@@ -970,6 +973,7 @@ namespace King.Battle
             if (m_MoveState == eMoveState.KnockBack
                 || m_MoveState == eMoveState.Dead)
             {
+                m_EffMan.DestroyEff(eff);
                 yield break;
             }
 
@@ -1016,6 +1020,7 @@ namespace King.Battle
             {
                 if (m_MoveState != eMoveState.PhysicalAtk)
                 {
+                    m_EffMan.DestroyEff(eff);
                     yield break;
                 }
                 yield return null;
@@ -1026,6 +1031,7 @@ namespace King.Battle
             if (m_MoveState == eMoveState.KnockBack
                 || m_MoveState == eMoveState.Dead)
             {
+                m_EffMan.DestroyEff(eff);
                 yield break;
             }
 
