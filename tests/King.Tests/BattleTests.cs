@@ -211,6 +211,23 @@ namespace King.Tests
 			Assert.True(dropped);
 		}
 
+		[Fact]
+		public void AHealThatLandsAfterItsTargetDiedDoesNotRaiseIt()
+		{
+			Game.Boot();
+			Sortie(2003);
+
+			Until(() => Array.Exists(Units(), u => u.GetUnitName() == "Edward"));
+			mbUnitInput warrior = Array.Find(Units(), u => u.GetUnitName() == "Edward");
+			bool dead = false;
+			Until(() =>
+			{
+				if (dead) Assert.Equal(0, warrior.HP);
+				dead |= warrior.HP == 0;
+				return warrior == null;
+			});
+		}
+
 		// A warrior's slash is made where the warrior stands as its swing starts. Runs the battle until a
 		// knockback, a death or the battle's end cuts a swing in its wind-up (30 % of the 1 s clip), checks
 		// that its slash is gone the next frame and returns that warrior.
@@ -252,12 +269,13 @@ namespace King.Tests
 		public void AWarriorsSlashCutInItsWindUpVanishes()
 		{
 			Game.Boot();
-			Hire(0, eUnitJob.Priest, 30);
-			Sortie(3011);
+			Hire(0, eUnitJob.Warrior, 5);
+			Sortie(1003);
 			Assert.IsType<mbEnemyInput>(CutSlashVanishes());
 
 			Game.Boot();
-			Sortie(2003);
+			Hire(0, eUnitJob.Priest, 5);
+			Sortie(1011);
 			Assert.IsType<mbUnitInput>(CutSlashVanishes());
 		}
 

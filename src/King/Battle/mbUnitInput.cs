@@ -1212,7 +1212,7 @@ namespace King.Battle
 
 
 
-            if (m_HealTarget == null)
+            if (m_HealTarget == null || m_HealTarget.GetComponent<mbUnitInput>().HP <= 0)
             {
                 m_MoveState = eMoveState.Wait;
                 PlayMotion("Idle");
@@ -1240,8 +1240,8 @@ namespace King.Battle
                 yield return null;
             }
 
-            // The target may be destroyed mid-motion; Unity's null check catches that.
-            if (Params.HealTarget == null)
+            // The target may die or be destroyed mid-motion; Unity's null check catches the latter.
+            if (Params.HealTarget == null || Params.HealTarget.GetComponent<mbUnitInput>().HP <= 0)
             {
                 m_MoveState = eMoveState.Wait;
                 PlayMotion("Idle");
