@@ -1365,7 +1365,7 @@ namespace King.Battle
                 }
 
                 //死亡状態は回復対象ではない
-                if (input.HP == 0)
+                if (input.HP <= 0)
                 {
                     continue;
                 }
