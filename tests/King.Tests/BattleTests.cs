@@ -191,6 +191,7 @@ namespace King.Tests
 		public void APriestKnockedBackWhileWaitingToHealDropsThatHeal()
 		{
 			Game.Boot();
+			Hire(0, eUnitJob.Priest, 10);
 			Sortie(1011);
 
 			Until(() => Array.Exists(Units(), u => u.GetUnitName() == "Irene"));
