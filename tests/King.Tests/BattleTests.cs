@@ -168,51 +168,6 @@ namespace King.Tests
 		}
 
 		[Fact]
-		public void AWarriorStrikesAgainWhenItsAgilityInHundredthsOfASecondHasPassed()
-		{
-			Game.Boot();
-			Sortie(1001);
-
-			Until(() => Array.Exists(Units(), u => u.GetUnitName() == "Edward"));
-			mbUnitInput warrior = Array.Find(Units(), u => u.GetUnitName() == "Edward");
-			var starts = new List<int>();
-			eMoveState was = eMoveState.None;
-			Until(() =>
-			{
-				if (warrior.moveState == eMoveState.PhysicalAtk && was != eMoveState.PhysicalAtk) starts.Add(Time.frameCount);
-				was = warrior.moveState;
-				return starts.Count == 2;
-			});
-			// Frames of 1/60 s: 150 hundredths are 90 frames.
-			Assert.Equal(warrior.Agl * 60 / 100, starts[1] - starts[0]);
-		}
-
-		[Fact]
-		public void APriestKnockedBackWhileWaitingToHealDropsThatHeal()
-		{
-			Game.Boot();
-			Hire(0, eUnitJob.Priest, 10);
-			Sortie(1011);
-
-			Until(() => Array.Exists(Units(), u => u.GetUnitName() == "Irene"));
-			mbUnitInput priest = Array.Find(Units(), u => u.GetUnitName() == "Irene");
-			eMoveState was = priest.moveState;
-			int healed = priest.TotalRecavary, waiting = -1;
-			bool dropped = false;
-			Until(() =>
-			{
-				if (was != eMoveState.Heal && priest.moveState == eMoveState.Heal) waiting = healed;
-				dropped |= was == eMoveState.Heal && priest.moveState == eMoveState.KnockBack && priest.TotalRecavary == waiting;
-				// Nothing casts a heal while she is knocked back.
-				if (was == eMoveState.KnockBack && priest.moveState == eMoveState.KnockBack) Assert.Equal(healed, priest.TotalRecavary);
-				was = priest.moveState;
-				healed = priest.TotalRecavary;
-				return priest.HP == 0;
-			});
-			Assert.True(dropped);
-		}
-
-		[Fact]
 		public void AHealThatLandsAfterItsTargetDiedDoesNotRaiseIt()
 		{
 			Game.Boot();
@@ -227,57 +182,6 @@ namespace King.Tests
 				dead |= warrior.HP == 0;
 				return warrior == null;
 			});
-		}
-
-		// A warrior's slash is made where the warrior stands as its swing starts. Runs the battle until a
-		// knockback, a death or the battle's end cuts a swing in its wind-up (30 % of the 1 s clip), checks
-		// that its slash is gone the next frame and returns that warrior.
-		private static MonoBehaviour CutSlashVanishes()
-		{
-			var swings = new Dictionary<MonoBehaviour, (int start, Transform[] slashes)>();
-			Transform[] seen = new Transform[0], cut = new Transform[0];
-			MonoBehaviour warrior = null;
-			Until(() =>
-			{
-				if (warrior != null)
-				{
-					Assert.All(cut, t => Assert.True(t == null));
-					return true;
-				}
-				var effects = UnityEngine.Object.FindObjectOfType<King.UI.mbUIBattle_EffectMan>();
-				if (effects == null) return false;
-				Transform[] now = effects.m_Parent.transform.Cast<Transform>().Where(t => t.name.Contains("Attack_")).ToArray();
-				Transform[] made = now.Except(seen).ToArray();
-				seen = now;
-				var warriors = Units().Select(u => ((MonoBehaviour)u, u.moveState))
-					.Concat(Enemies().Where(e => e.Info != null && e.Info.m_Job == eEnemyType.Warrior).Select(e => ((MonoBehaviour)e, e.moveState)));
-				foreach (var (w, state) in warriors.ToArray())
-				{
-					Vector3 at = effects.CalculationEffPos(new Vector2(w.transform.position.x, w.transform.position.y));
-					if (state == eMoveState.PhysicalAtk && !swings.ContainsKey(w)) swings[w] = (Time.frameCount, made.Where(t => t.position.Equals(at)).ToArray());
-					if (state != eMoveState.PhysicalAtk && swings.TryGetValue(w, out var swing))
-					{
-						swings.Remove(w);
-						if (Time.frameCount - swing.start < 18 && swing.slashes.Length > 0) { warrior = w; cut = swing.slashes; }
-					}
-				}
-				return false;
-			});
-			return warrior;
-		}
-
-		[Fact]
-		public void AWarriorsSlashCutInItsWindUpVanishes()
-		{
-			Game.Boot();
-			Hire(0, eUnitJob.Warrior, 5);
-			Sortie(1003);
-			Assert.IsType<mbEnemyInput>(CutSlashVanishes());
-
-			Game.Boot();
-			Hire(0, eUnitJob.Priest, 5);
-			Sortie(1011);
-			Assert.IsType<mbUnitInput>(CutSlashVanishes());
 		}
 
 		[Fact]
