@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using King.Battle;
@@ -157,6 +158,60 @@ namespace King.Tests
 
 			Until(() => Enemies().Length == 5);
 			Until(() => Host.Screen().Contains("UIBattle_Talk(Clone)/Message = " + Game.Param.GetLocalizeText("BattleTalk_02_000")));
+		}
+
+		[Fact]
+		public void TheBossBombsOnceAtEachMarkThoughKnockedBackAndNotOnceDead()
+		{
+			Game.Boot();
+			for (int i = 0; i < 4; i++) Hire(1, eUnitJob.Magician, 30);
+			Game.Param.Player.BombTicket = true;
+			Sortie(0, 1011);
+
+			Until(() => Host.Screen().Contains("UIBattle_UnitHpBar(Clone)#4/Name = 魔王"));
+			mbEnemyInput boss = Array.Find(Enemies(), e => e.Info.m_Job == eEnemyType.Boss);
+			mbUnitInput[] units = Units();
+			// The party knocks the boss back during its first beam; each mark (60 %, 30 %) starts one bomb.
+			string states = "";
+			var marks = new List<int>();
+			Until(() =>
+			{
+				if (boss.moveState == eMoveState.Bomb && !states.EndsWith(" Bomb")) marks.Add(boss.HP * 100 / boss.MaxHP);
+				if (!states.EndsWith(" " + boss.moveState)) states += " " + boss.moveState;
+				return marks.Count == 2;
+			});
+			Assert.Contains(" Bomb KnockBack", states);
+			Assert.True(marks[0] < 60 && marks[1] < 30, string.Join(",", marks));
+
+			// The god's bomb kills the boss while its beam plays: it stays dead and its bomb never falls.
+			Host.Tap("Canvas/BombButton");
+			Until(() => boss.moveState != eMoveState.Bomb);
+			Assert.Equal(eMoveState.Dead, boss.moveState);
+			int[] last = Array.ConvertAll(units, u => u.HP);
+			Until(() =>
+			{
+				Assert.Equal(eMoveState.Dead, boss.moveState);
+				Assert.All(units, u => Assert.True(u.HP >= last[Array.IndexOf(units, u)]));
+				last = Array.ConvertAll(units, u => u.HP);
+				return boss == null;
+			});
+		}
+
+		[Fact]
+		public void AHealThatLandsAfterItsTargetDiedDoesNotRaiseIt()
+		{
+			Game.Boot();
+			Sortie(2003);
+
+			Until(() => Array.Exists(Units(), u => u.GetUnitName() == "Edward"));
+			mbUnitInput warrior = Array.Find(Units(), u => u.GetUnitName() == "Edward");
+			bool dead = false;
+			Until(() =>
+			{
+				if (dead) Assert.Equal(0, warrior.HP);
+				dead |= warrior.HP == 0;
+				return warrior == null;
+			});
 		}
 
 		[Fact]

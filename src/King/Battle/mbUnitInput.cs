@@ -901,6 +901,7 @@ namespace King.Battle
             {
                 if (m_MoveState != eMoveState.PhysicalAtk)
                 {
+                    m_EffMan.DestroyEff(eff);
                     yield break;
                 }
                 yield return null;
@@ -911,6 +912,7 @@ namespace King.Battle
             if(m_MoveState == eMoveState.KnockBack
                 || m_MoveState == eMoveState.Dead)
             {
+                m_EffMan.DestroyEff(eff);
                 yield break;
             }
 
@@ -960,6 +962,7 @@ namespace King.Battle
             {
                 if (m_MoveState != eMoveState.PhysicalAtk)
                 {
+                    m_EffMan.DestroyEff(eff);
                     yield break;
                 }
                 yield return null;
@@ -970,6 +973,7 @@ namespace King.Battle
             if (m_MoveState == eMoveState.KnockBack
                 || m_MoveState == eMoveState.Dead)
             {
+                m_EffMan.DestroyEff(eff);
                 yield break;
             }
 
@@ -1016,6 +1020,7 @@ namespace King.Battle
             {
                 if (m_MoveState != eMoveState.PhysicalAtk)
                 {
+                    m_EffMan.DestroyEff(eff);
                     yield break;
                 }
                 yield return null;
@@ -1026,6 +1031,7 @@ namespace King.Battle
             if (m_MoveState == eMoveState.KnockBack
                 || m_MoveState == eMoveState.Dead)
             {
+                m_EffMan.DestroyEff(eff);
                 yield break;
             }
 
@@ -1192,16 +1198,21 @@ namespace King.Battle
         {
             PlayMotion("Idle");
 
-            // Stays in Heal until the heal cooldown allows it. The target is then re-checked,
-            // since it may have died while waiting.
+            // Stays in Heal until the heal cooldown allows it, and gives up once anything else,
+            // such as a knockback, has replaced Heal. The target is then re-checked, since it may
+            // have died while waiting.
             while (Params.checkHeal() == false)
             {
                 yield return null;
+                if (m_MoveState != eMoveState.Heal)
+                {
+                    yield break;
+                }
             }
 
 
 
-            if (m_HealTarget == null)
+            if (m_HealTarget == null || m_HealTarget.GetComponent<mbUnitInput>().HP <= 0)
             {
                 m_MoveState = eMoveState.Wait;
                 PlayMotion("Idle");
@@ -1229,8 +1240,8 @@ namespace King.Battle
                 yield return null;
             }
 
-            // The target may be destroyed mid-motion; Unity's null check catches that.
-            if (Params.HealTarget == null)
+            // The target may die or be destroyed mid-motion; Unity's null check catches the latter.
+            if (Params.HealTarget == null || Params.HealTarget.GetComponent<mbUnitInput>().HP <= 0)
             {
                 m_MoveState = eMoveState.Wait;
                 PlayMotion("Idle");
@@ -1354,7 +1365,7 @@ namespace King.Battle
                 }
 
                 //死亡状態は回復対象ではない
-                if (input.HP == 0)
+                if (input.HP <= 0)
                 {
                     continue;
                 }
