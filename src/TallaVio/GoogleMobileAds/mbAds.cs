@@ -208,8 +208,11 @@ namespace TallaVio.GoogleMobileAds
 			if( m_videoAd != null ) {
 				// Cleared before showing so a reward from an earlier video is not carried over.
 				m_rewarded = false;
-				// Leaves Standby before showing, so Update does not show the same video again.
-				m_movieState = eMovieState.Start;
+				// A loaded video leaves Standby before showing, so Update does not show it again; one
+				// not loaded yet stays in Standby for Update to show once it is.
+				if( isLoadedMovie() ) {
+					m_movieState = eMovieState.Start;
+				}
 				m_videoAd.Show();
 				m_movieShow = true;
 			}
