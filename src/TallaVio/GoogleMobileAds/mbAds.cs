@@ -48,11 +48,28 @@ namespace TallaVio.GoogleMobileAds
 
 		private object m_lockObject = new object();
 
+		private EventHandler<AdFailedToLoadEventArgs> m_onAdFailedToLoad = null;
+		private EventHandler<EventArgs> m_onAdStarted = null;
+		private EventHandler<EventArgs> m_onAdLeavingApplication = null;
+		private EventHandler<EventArgs> m_onAdClosed = null;
+		private EventHandler<Reward> m_onAdRewarded = null;
+
 		//------------------------------------------------------------------------------
 
 		private void Awake()
 		{
 			requestMovie();
+		}
+
+		private void OnDestroy()
+		{
+			// The shared video ad outlives this component, so the handlers it holds are removed.
+			RewardBasedVideoAd videoAd = RewardBasedVideoAd.Instance;
+			videoAd.OnAdFailedToLoad -= m_onAdFailedToLoad;
+			videoAd.OnAdStarted -= m_onAdStarted;
+			videoAd.OnAdLeavingApplication -= m_onAdLeavingApplication;
+			videoAd.OnAdClosed -= m_onAdClosed;
+			videoAd.OnAdRewarded -= m_onAdRewarded;
 		}
 
 
@@ -161,34 +178,34 @@ namespace TallaVio.GoogleMobileAds
 			m_videoAd = RewardBasedVideoAd.Instance;
 			RewardBasedVideoAd videoAd = m_videoAd;
 			// The video ad is a shared singleton, so handlers are attached only once per component
-			// to avoid duplicate events.
+			// to avoid duplicate events, and are taken off again in OnDestroy.
 			if( first == false ) {
 				first = true;
-				videoAd.OnAdFailedToLoad += (object o, AdFailedToLoadEventArgs ea) => {
+				videoAd.OnAdFailedToLoad += m_onAdFailedToLoad = (object o, AdFailedToLoadEventArgs ea) => {
 					lock( m_lockObject ) {
 						if( m_movieState == eMovieState.Standby ) {
 							m_movieState = eMovieState.Failed;
 						}
 					}
 				};
-				videoAd.OnAdStarted += (object o, EventArgs ea) => {
+				videoAd.OnAdStarted += m_onAdStarted = (object o, EventArgs ea) => {
 					lock( m_lockObject ) {
 						if( m_movieState == eMovieState.Standby ) {
 							m_movieState = eMovieState.Start;
 						}
 					}
 				};
-				videoAd.OnAdLeavingApplication += (object o, EventArgs ea) => {
+				videoAd.OnAdLeavingApplication += m_onAdLeavingApplication = (object o, EventArgs ea) => {
 					lock( m_lockObject ) {
 						m_movieState = eMovieState.Finished;
 					}
 				};
-				videoAd.OnAdClosed += (object o, EventArgs ea) => {
+				videoAd.OnAdClosed += m_onAdClosed = (object o, EventArgs ea) => {
 					lock( m_lockObject ) {
 						m_movieState = eMovieState.Finished;
 					}
 				};
-				videoAd.OnAdRewarded += (object o, Reward r) => {
+				videoAd.OnAdRewarded += m_onAdRewarded = (object o, Reward r) => {
 					lock( m_lockObject ) {
 						m_rewarded = true;
 					}
