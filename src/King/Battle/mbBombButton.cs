@@ -59,11 +59,11 @@ namespace King.Battle
 		/// </summary>
 		public void executePlayerBomb()
 		{
-			Object[]			objs1	= GameObject.FindObjectsOfType (typeof(mbEnemyInput));
-			cActorParams[]		targets = new cActorParams[objs1.Length];
+			Object[]			enemies	= GameObject.FindObjectsOfType (typeof(mbEnemyInput));
+			cActorParams[]		targets = new cActorParams[enemies.Length];
 
-			for( int i = 0; i < objs1.Length; i ++ ){
-				GameObject		obj		= (objs1[i] as mbEnemyInput).gameObject;
+			for( int i = 0; i < enemies.Length; i ++ ){
+				GameObject		obj		= (enemies[i] as mbEnemyInput).gameObject;
 				cMbActor		cActor	= obj.GetComponent<cMbActor> ();
 				if( cActor == null ){
 					continue;
