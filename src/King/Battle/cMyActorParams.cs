@@ -58,8 +58,8 @@ namespace King.Battle
 			m_ActorParams.setBaseParam( "HP", info.m_HP );
 			m_ActorParams.setBaseParam( "AccDmg", 0 );
 
-			mbParamManager obj = mbGameManager.getInstance().ParamManager;
-			m_ActorParams.setBaseParam( "Difficulty", obj.Player.StageDiff );
+			mbParamManager param = mbGameManager.getInstance().ParamManager;
+			m_ActorParams.setBaseParam( "Difficulty", param.Player.StageDiff );
 		}
 
 		public void initialize( cEnemyInfomation info )
@@ -77,8 +77,8 @@ namespace King.Battle
 			m_ActorParams.setBaseParam( "HP", info.m_HP );
 			m_ActorParams.setBaseParam( "AccDmg", 0 );
 
-			mbParamManager obj = mbGameManager.getInstance().ParamManager;
-			m_ActorParams.setBaseParam( "Difficulty", obj.Player.StageDiff );
+			mbParamManager param = mbGameManager.getInstance().ParamManager;
+			m_ActorParams.setBaseParam( "Difficulty", param.Player.StageDiff );
 		}
 
 		public void updateWaitTime()
@@ -247,19 +247,19 @@ namespace King.Battle
 		/// </summary>
 		public void BossBomb( string action )
 		{
-			Object[]			objs1	= GameObject.FindObjectsOfType (typeof(mbUnitInput));
-			cActorParams[]		ActorParams	= new cActorParams[ objs1.Length ];
+			Object[]			units	= GameObject.FindObjectsOfType (typeof(mbUnitInput));
+			cActorParams[]		targets	= new cActorParams[ units.Length ];
 
-			for( int i = 0; i < objs1.Length; i ++ ){
-				GameObject		obj		= (objs1[i] as mbUnitInput).gameObject;
+			for( int i = 0; i < units.Length; i ++ ){
+				GameObject		obj		= (units[i] as mbUnitInput).gameObject;
 				cMbActor		cActor	= obj.GetComponent<cMbActor> ();
 				if( cActor == null ){
 					continue;
 				}
-				ActorParams[i] = cActor.Params;
+				targets[i] = cActor.Params;
 			}
 
-			m_ActorParams.executeAction( action, ActorParams );
+			m_ActorParams.executeAction( action, targets );
 		}
 	
 		public void addIntervalTarget( GameObject obj )
