@@ -1019,16 +1019,16 @@ namespace King.Battle
 			if (m_IndexThinkBossBomb >= m_TableThinkBossBomb.Length) {
 				return (null);
 			}
-            var thread = m_TableThinkBossBomb[m_IndexThinkBossBomb];
-            if( thread == null ) {
+            var entry = m_TableThinkBossBomb[m_IndexThinkBossBomb];
+            if( entry == null ) {
 				return( null );
             }
 			// Fires once the HP fraction falls below _hp percent. For example, HP 40 of 100
 			// against _hp 50 gives 0.4 < 0.5, so the entry's action is returned.
-			if ((float)this.HP / (float)this.MaxHP >= thread._hp / 100f) {
+			if ((float)this.HP / (float)this.MaxHP >= entry._hp / 100f) {
 				return (null);
 			}
-			return (thread._action);
+			return (entry._action);
         }
 
 		/// <summary>
