@@ -52,28 +52,28 @@ public class mbUIListItemRoot : MonoBehaviour {
 			Transform tr = m_ScrollViewRect.transform;
 			float scaleY =tr.lossyScale.y;
 			float posY = tr.position.y;
-			viewTop = posY + (float)m_ScrollViewRect.rect.yMax * scaleY;
-			viewBottom = posY + (float)m_ScrollViewRect.rect.yMin * scaleY;
+			viewTop = posY + m_ScrollViewRect.rect.yMax * scaleY;
+			viewBottom = posY + m_ScrollViewRect.rect.yMin * scaleY;
 
 			float scaleX =tr.lossyScale.x;
 			float posX = tr.position.x;
-			viewLeft = posX + (float)m_ScrollViewRect.rect.xMin * scaleX;
-			viewRight = posX + (float)m_ScrollViewRect.rect.xMax * scaleX;
+			viewLeft = posX + m_ScrollViewRect.rect.xMin * scaleX;
+			viewRight = posX + m_ScrollViewRect.rect.xMax * scaleX;
 		}
 
 		if( m_ListItemRect != null ){
 			Transform tr = m_ListItemRect.transform;
 			float posY = tr.position.y;
 			float scaleY = tr.lossyScale.y;
-			float itemTop = posY + (float) m_ListItemRect.rect.yMax * scaleY;
-			float itemBottom = posY + (float) m_ListItemRect.rect.yMin * scaleY;
+			float itemTop = posY + m_ListItemRect.rect.yMax * scaleY;
+			float itemBottom = posY + m_ListItemRect.rect.yMin * scaleY;
 			// This is an overlap test, so an item that is only partly inside the view stays shown.
 			bool visibleY = ( viewBottom <= itemTop && itemBottom <= viewTop );
 			if( checkHorizontal){
 				float posX = tr.position.x;
 				float scaleX = tr.lossyScale.x;
-				float itemLeft = posX + (float) m_ListItemRect.rect.xMin * scaleX;
-				float itemRight = posX + (float) m_ListItemRect.rect.xMax * scaleX;
+				float itemLeft = posX + m_ListItemRect.rect.xMin * scaleX;
+				float itemRight = posX + m_ListItemRect.rect.xMax * scaleX;
 				bool visibleX = ( viewLeft <= itemRight && itemLeft <= viewRight);
 				visibleY = visibleY && visibleX;
 			}

@@ -111,7 +111,7 @@ namespace King.Battle
 				{
 					// Each new hit replaces the previous target, so only the last one to enter
 					// gets the damage.
-					m_HitTarget= ce.GetComponent<cMbActor>() as cMbActor;
+					m_HitTarget= ce.GetComponent<cMbActor>();
 				}
 			}
 		}
