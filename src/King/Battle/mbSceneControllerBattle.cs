@@ -192,7 +192,7 @@ namespace King.Battle
             // バトル開始
             unitMan.StartBattle();
             enemyMan.StartBattle();
-			cBgm.Play((eBgmId)(m_BattlePointIdList[battleCount] % 1000 == 11 ? 4 : 3), 0.5f);
+			cBgm.Play(m_BattlePointIdList[battleCount] % 1000 == 11 ? eBgmId.Boss : eBgmId.Battle, 0.5f);
             // These talk flags are cleared at the start of each stage, so their dialogue can play
             // again. Talks not listed here keep their talked state.
             cBattleTalkMan.resetTalked("BattleTalk_02_");

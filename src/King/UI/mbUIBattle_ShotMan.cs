@@ -15,9 +15,9 @@ namespace King.UI
 		public GameObject m_Parent;
 
 		/// <summary>
-		/// This is indexed by eShotKind, so every kind below Max must be less than 7.
+		/// This is indexed by eShotKind, so it holds one slot for every kind below Max.
 		/// </summary>
-		private GameObject[] m_Shot = new GameObject[7];
+		private GameObject[] m_Shot = new GameObject[(int)eShotKind.Max];
 
 		private bool m_isStartDone;
 		
