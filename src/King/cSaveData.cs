@@ -68,7 +68,7 @@ namespace King
 			m_Player.IsFastForward = (0 != PlayerPrefs.GetInt(KEY_IS_FAST_FORWARD));
 
 			//レコード
-			for (int i = 0; i < 8; i++)
+			for (int i = 0; i < (int)eRecord.Max; i++)
 			{
 				//デフォルト値
 				int def;
@@ -230,7 +230,7 @@ namespace King
 				// With no saved data, the ID and team from the table are used.
 				uint ID = (uint)PlayerPrefs.GetInt(string.Format("BattlePointID_{0:000}", i), (int)bpData._pointid);
 				eTeam team = (eTeam)PlayerPrefs.GetInt(string.Format("BattlePointTeam_{0:000}", i), (int)bpData._team);
-				uint[] adjoin = new uint[10];
+				uint[] adjoin = new uint[cBattlePoint.ADJOIN_POINT_MAX];
 				adjoin[0] = bpData._adjoin0;
 				adjoin[1] = bpData._adjoin1;
 				adjoin[2] = bpData._adjoin2;
@@ -252,7 +252,7 @@ namespace King
 			//---------------------------------------------------------------------------------------------
 			//施設
 
-			for (uint i = 0; i < 6; i++)
+			for (uint i = 0; i < (uint)eFacilityID.Max; i++)
 			{
 				// There are exactly six facilities, and a facility with no saved level starts at
 				// level 1.
@@ -391,7 +391,7 @@ namespace King
 			//--------------------------------------------------------------------------------------------
 			//施設
 
-			for (uint i = 0; i < 6; i++)
+			for (uint i = 0; i < (uint)eFacilityID.Max; i++)
 			{
 				cFacilityBase fb = param.Player.GetFacility((eFacilityID)i);
 
@@ -420,7 +420,7 @@ namespace King
 			//--------------------------------------------------------------------------------------------
 			//施設
 
-			for (uint i = 0; i < 6; i++)
+			for (uint i = 0; i < (uint)eFacilityID.Max; i++)
 			{
 				cFacilityBase fb = param.Player.GetFacility((eFacilityID)i);
 				PlayerPrefs.SetInt(string.Format("FacilityExecInvest_{0:000}", i), (fb.isExecInvest) ? 1 : 0);
@@ -435,7 +435,7 @@ namespace King
 			mbParamManager param = mbGameManager.getInstance().ParamManager;
 			
 			//レコード
-			for (int i = 0; i < 8; i++)
+			for (int i = 0; i < (int)eRecord.Max; i++)
 			{
 				// Writes all eight records, the same range Load reads.
 				PlayerPrefs.SetInt(string.Format("Record_{0:000}", i), param.Record.GetRecord((eRecord)i));

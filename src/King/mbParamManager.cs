@@ -104,7 +104,7 @@ namespace King {
 		public cUnitData GetUnitData(eUnitJob job, int level){
 			// Valid levels are 0 to 30 inclusive; each job array must therefore hold at least 31
 			// entries.
-			if( level < 0 || 30 < level ){
+			if( level < 0 || cUnit.LEVEL_MAX < level ){
 				return null;
 			}
 
