@@ -291,7 +291,7 @@ namespace King.Battle
 		/// </summary>
 		public Vector3 GetNearTargetPos(Vector3 pos)
 		{
-			float         minDistance = 852.0f;
+			float         minDistance = mbUIBattle_UnitMan.WIDTH;
 			Vector3       targetPos   = pos;
 			targetPos.x = 0;
 

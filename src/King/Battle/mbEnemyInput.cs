@@ -314,7 +314,7 @@ namespace King.Battle
 			float movespd = Spd / 100.0f;
 			// Spd is a percentage of 852 units per second. For example, Spd 50 gives 0.5 × 852 /
 			// 100 = 4.26, which is 4.26 / 60 ≈ 0.071 per frame at timeScale 1.
-			float scr_ratio = (852f * movespd) / 100f;
+			float scr_ratio = (King.UI.mbUIBattle_UnitMan.WIDTH * movespd) / 100f;
 			// Scaled by timeScale, not deltaTime, so the distance is fixed per frame and depends
 			// on frame rate.
 			this.Move( scr_ratio / 60f * Time.timeScale);
@@ -441,7 +441,7 @@ namespace King.Battle
 			if( m_RangeCollider == null )	return;
 			// Range is a percentage of 852. For example, Range 50 gives a width of 4.26.
 			float ratio = ( Range / 100.0f );
-			float scr_ratio = (852f * ratio) / 100f;
+			float scr_ratio = (King.UI.mbUIBattle_UnitMan.WIDTH * ratio) / 100f;
 			Vector2 siz = m_RangeCollider.size;
 			siz.x = scr_ratio;
 			m_RangeCollider.size = siz;
@@ -457,7 +457,7 @@ namespace King.Battle
 		{
 			if( m_IntervalCollider == null )	return;
 			float ratio = ( Interval / 100.0f );
-            float scr_ratio = (852f * ratio) / 100f;
+            float scr_ratio = (King.UI.mbUIBattle_UnitMan.WIDTH * ratio) / 100f;
 			Vector2 siz = m_IntervalCollider.size;
 			siz.x = scr_ratio;
 			m_IntervalCollider.size = siz;

@@ -548,7 +548,7 @@ namespace King.Battle
             // full stage width. Example: Spd 50 gives 852 * 0.5 / 100 = 4.26 units/s, or 0.071 per
             // call at 60 frames and timeScale 1.
             float rate = (float)Spd / 100f;
-            float velocity = 852f * rate / 100f;
+            float velocity = mbUIBattle_UnitMan.WIDTH * rate / 100f;
             // The step is per call, not per second of real time. It assumes 60 calls a second and
             // scales only with Time.timeScale, not Time.deltaTime.
             Move(((velocity / 60f) * Time.timeScale));
@@ -651,7 +651,7 @@ namespace King.Battle
 
             float rate = (float)Range / 100f;
             //24 * 24pxうんぬん
-            float velocity = 426 * 2f * rate / 100f;
+            float velocity = mbUIBattle_UnitMan.WIDTH * rate / 100f;
 
             velocity = velocity + selfSize;
 
@@ -681,7 +681,7 @@ namespace King.Battle
 
             float rate = (float)Interval / 100f;
             //24 * 24pxうんぬん
-            float velocity = 426 * 2f * rate / 100f;
+            float velocity = mbUIBattle_UnitMan.WIDTH * rate / 100f;
 
             // Same rule as the range collider, using Interval. Example: Interval 100 with a self
             // width of 40 gives 8.52 + 20 = 28.52.
@@ -709,7 +709,7 @@ namespace King.Battle
 
             float rate = dis / 100f;
             //24 * 24pxうんぬん
-            float velocity = 426 * 2 * rate / 100f;
+            float velocity = mbUIBattle_UnitMan.WIDTH * rate / 100f;
 
             var size = m_RangeCollider.size;
             size.x = velocity;
@@ -1401,7 +1401,7 @@ namespace King.Battle
             }
 
             float rate = (float)Spd / 100f;
-            float velocity = 852f * rate / 100f;
+            float velocity = mbUIBattle_UnitMan.WIDTH * rate / 100f;
 
             // Walks toward the target on either side, turning to face it. Moving right passes a
             // negative amount, because Move subtracts.
