@@ -342,9 +342,9 @@ namespace King.Battle
 			Vector3 pos = this.transform.localPosition;
 			// Forward motion is capped at x = 426. Reaching it forces Wait, and WaitEnemy will not
 			// start walking again from there.
-			pos.x = Mathf.Min( 426f, pos.x + x);
-			// An exact float compare works because Min returns the literal 426 when clamping.
-			if (pos.x == 426.0f) {
+			pos.x = Mathf.Min( mbUnitInput.RIGHT_WALL, pos.x + x);
+			// An exact float compare works because Min returns RIGHT_WALL itself when clamping.
+			if (pos.x == mbUnitInput.RIGHT_WALL) {
 				m_MoveState = eMoveState.Wait;
 				PlayMotion ("Idle");
 			}
@@ -415,7 +415,7 @@ namespace King.Battle
 			//最後に移動の状況を確認
 			if (Params.checkMove() == true) {
 				//lv0の敵は玉座で止まる
-				if (this.transform.localPosition.x < 426.0f ) {
+				if (this.transform.localPosition.x < mbUnitInput.RIGHT_WALL ) {
 					m_MoveState = eMoveState.Walk;	//移動に切り替える
 					PlayMotion ("Run");
 				}
