@@ -651,19 +651,19 @@ namespace King.Battle
 
             float rate = (float)Range / 100f;
             //24 * 24pxうんぬん
-            float velocity = mbUIBattle_UnitMan.WIDTH * rate / 100f;
+            float width = mbUIBattle_UnitMan.WIDTH * rate / 100f;
 
-            velocity = velocity + selfSize;
+            width = width + selfSize;
 
             var size = m_RangeCollider.size;
-            size.x = velocity;
+            size.x = width;
             m_RangeCollider.size = size;
 
             var colider = GetComponent<BoxCollider2D>();
 
             // The negative offset makes the box extend to the left of the pivot, facing the enemy
             // side.
-            m_RangeCollider.offset = new Vector2(-(velocity * 0.5f), 0);
+            m_RangeCollider.offset = new Vector2(-(width * 0.5f), 0);
 
         }
 
@@ -681,19 +681,19 @@ namespace King.Battle
 
             float rate = (float)Interval / 100f;
             //24 * 24pxうんぬん
-            float velocity = mbUIBattle_UnitMan.WIDTH * rate / 100f;
+            float width = mbUIBattle_UnitMan.WIDTH * rate / 100f;
 
             // Same rule as the range collider, using Interval. Example: Interval 100 with a self
             // width of 40 gives 8.52 + 20 = 28.52.
-            velocity = velocity + selfSize;
+            width = width + selfSize;
 
             var size = m_IntervalCollider.size;
-            size.x = velocity;
+            size.x = width;
             m_IntervalCollider.size = size;
 
             var colider = GetComponent<BoxCollider2D>();
 
-            m_IntervalCollider.offset = new Vector2(-(velocity * 0.5f), 0);
+            m_IntervalCollider.offset = new Vector2(-(width * 0.5f), 0);
         }
 
         /// <summary>
@@ -709,16 +709,16 @@ namespace King.Battle
 
             float rate = dis / 100f;
             //24 * 24pxうんぬん
-            float velocity = mbUIBattle_UnitMan.WIDTH * rate / 100f;
+            float width = mbUIBattle_UnitMan.WIDTH * rate / 100f;
 
             var size = m_RangeCollider.size;
-            size.x = velocity;
+            size.x = width;
             m_RangeCollider.size = size;
 
             var self = transform.GetComponent<RectTransform>();
             var colider = GetComponent<BoxCollider2D>();
 
-            coll.offset = new Vector2(-((self.sizeDelta.x * 0.5f) + (velocity * 0.5f)), coll.offset.y);
+            coll.offset = new Vector2(-((self.sizeDelta.x * 0.5f) + (width * 0.5f)), coll.offset.y);
         }
 
         /*************************************************
