@@ -75,8 +75,8 @@ namespace King
 			}
 
 			// Initialize austin
-			cAustin m_Austin = TallaVio.AUSTIN.cAustin.getInstance();
-			yield return new WaitUntil(() => m_Austin.isInitialize);
+			cAustin austin = TallaVio.AUSTIN.cAustin.getInstance();
+			yield return new WaitUntil(() => austin.isInitialize);
 			m_GameManager = mbGameManager.getInstance();
 		}
 

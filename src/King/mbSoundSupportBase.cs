@@ -56,9 +56,9 @@ namespace King
 		public void PlayJingle(string idName)
 		{
 			// Throws if idName is not an eJingleId member.
-			eJingleId se_id = (eJingleId)System.Enum.Parse(typeof(eJingleId), idName);
+			eJingleId jingle_id = (eJingleId)System.Enum.Parse(typeof(eJingleId), idName);
 
-			cJingle.Play(se_id);
+			cJingle.Play(jingle_id);
 		}
 
 		public void PlayBgm(string idName)

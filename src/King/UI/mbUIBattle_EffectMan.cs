@@ -122,9 +122,9 @@ namespace King.UI
 			Vector2 effPos;
 			// Main-camera world point to screen point, then to canvas-local point as seen by the
 			// effect camera. CalculationObjPos does the reverse.
-			Vector2 vector2 = RectTransformUtility.WorldToScreenPoint(m_MainCam, pos);
+			Vector2 screenPos = RectTransformUtility.WorldToScreenPoint(m_MainCam, pos);
 			RectTransformUtility.ScreenPointToLocalPointInRectangle(
-                  m_Canvas.gameObject.GetComponent<RectTransform>(), vector2,
+                  m_Canvas.gameObject.GetComponent<RectTransform>(), screenPos,
                   m_EffCam, out effPos);
 			return new Vector3(effPos.x, effPos.y,0);
 		}
@@ -132,9 +132,9 @@ namespace King.UI
 		public Vector3 CalculationObjPos(Vector2 effPos)
 		{
 			Vector2 objPos;
-			Vector2 vector2 = RectTransformUtility.WorldToScreenPoint(m_EffCam, effPos);
+			Vector2 screenPos = RectTransformUtility.WorldToScreenPoint(m_EffCam, effPos);
 			RectTransformUtility.ScreenPointToLocalPointInRectangle(
-                  m_Canvas.gameObject.GetComponent<RectTransform>(), vector2,
+                  m_Canvas.gameObject.GetComponent<RectTransform>(), screenPos,
                   m_MainCam, out objPos);
 			return new Vector3(objPos.x,objPos.y,0);
 		}
