@@ -854,10 +854,10 @@ namespace King.Battle
 
             TallaVio.AUSM.cSe.PlayOneShot(TallaVio.AUSM.eSeId.PUB_btl_death);
 
-            GameObject gameOver = m_EffMan.CreateEff(eEffKind.Lose, true);
-            gameOver.transform.position = m_EffMan.CalculationEffPos(Params.Actor.gameObject.transform.position);
-            gameOver.transform.localPosition = new Vector3(gameOver.transform.localPosition.x + 0.5f,
-                                                           gameOver.transform.localPosition.y,
+            GameObject deathEff = m_EffMan.CreateEff(eEffKind.Lose, true);
+            deathEff.transform.position = m_EffMan.CalculationEffPos(Params.Actor.gameObject.transform.position);
+            deathEff.transform.localPosition = new Vector3(deathEff.transform.localPosition.x + 0.5f,
+                                                           deathEff.transform.localPosition.y,
                                                            0f);
 
             // Banks any damage still pending since the last knockback before reporting totals to
