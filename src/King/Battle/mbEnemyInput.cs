@@ -314,7 +314,7 @@ namespace King.Battle
 			float movespd = Spd / 100.0f;
 			// Spd is a percentage of 852 units per second. For example, Spd 50 gives 0.5 × 852 /
 			// 100 = 4.26, which is 4.26 / 60 ≈ 0.071 per frame at timeScale 1.
-			float scr_ratio = (852f * movespd) / 100f;
+			float scr_ratio = (King.UI.mbUIBattle_UnitMan.WIDTH * movespd) / 100f;
 			// Scaled by timeScale, not deltaTime, so the distance is fixed per frame and depends
 			// on frame rate.
 			this.Move( scr_ratio / 60f * Time.timeScale);
@@ -342,9 +342,9 @@ namespace King.Battle
 			Vector3 pos = this.transform.localPosition;
 			// Forward motion is capped at x = 426. Reaching it forces Wait, and WaitEnemy will not
 			// start walking again from there.
-			pos.x = Mathf.Min( 426f, pos.x + x);
-			// An exact float compare works because Min returns the literal 426 when clamping.
-			if (pos.x == 426.0f) {
+			pos.x = Mathf.Min( mbUnitInput.RIGHT_WALL, pos.x + x);
+			// An exact float compare works because Min returns RIGHT_WALL itself when clamping.
+			if (pos.x == mbUnitInput.RIGHT_WALL) {
 				m_MoveState = eMoveState.Wait;
 				PlayMotion ("Idle");
 			}
@@ -415,7 +415,7 @@ namespace King.Battle
 			//最後に移動の状況を確認
 			if (Params.checkMove() == true) {
 				//lv0の敵は玉座で止まる
-				if (this.transform.localPosition.x < 426.0f ) {
+				if (this.transform.localPosition.x < mbUnitInput.RIGHT_WALL ) {
 					m_MoveState = eMoveState.Walk;	//移動に切り替える
 					PlayMotion ("Run");
 				}
@@ -441,7 +441,7 @@ namespace King.Battle
 			if( m_RangeCollider == null )	return;
 			// Range is a percentage of 852. For example, Range 50 gives a width of 4.26.
 			float ratio = ( Range / 100.0f );
-			float scr_ratio = (852f * ratio) / 100f;
+			float scr_ratio = (King.UI.mbUIBattle_UnitMan.WIDTH * ratio) / 100f;
 			Vector2 siz = m_RangeCollider.size;
 			siz.x = scr_ratio;
 			m_RangeCollider.size = siz;
@@ -457,7 +457,7 @@ namespace King.Battle
 		{
 			if( m_IntervalCollider == null )	return;
 			float ratio = ( Interval / 100.0f );
-            float scr_ratio = (852f * ratio) / 100f;
+            float scr_ratio = (King.UI.mbUIBattle_UnitMan.WIDTH * ratio) / 100f;
 			Vector2 siz = m_IntervalCollider.size;
 			siz.x = scr_ratio;
 			m_IntervalCollider.size = siz;
@@ -1019,16 +1019,16 @@ namespace King.Battle
 			if (m_IndexThinkBossBomb >= m_TableThinkBossBomb.Length) {
 				return (null);
 			}
-            var thread = m_TableThinkBossBomb[m_IndexThinkBossBomb];
-            if( thread == null ) {
+            var entry = m_TableThinkBossBomb[m_IndexThinkBossBomb];
+            if( entry == null ) {
 				return( null );
             }
 			// Fires once the HP fraction falls below _hp percent. For example, HP 40 of 100
 			// against _hp 50 gives 0.4 < 0.5, so the entry's action is returned.
-			if ((float)this.HP / (float)this.MaxHP >= thread._hp / 100f) {
+			if ((float)this.HP / (float)this.MaxHP >= entry._hp / 100f) {
 				return (null);
 			}
-			return (thread._action);
+			return (entry._action);
         }
 
 		/// <summary>

@@ -548,7 +548,7 @@ namespace King.Battle
             // full stage width. Example: Spd 50 gives 852 * 0.5 / 100 = 4.26 units/s, or 0.071 per
             // call at 60 frames and timeScale 1.
             float rate = (float)Spd / 100f;
-            float velocity = 852f * rate / 100f;
+            float velocity = mbUIBattle_UnitMan.WIDTH * rate / 100f;
             // The step is per call, not per second of real time. It assumes 60 calls a second and
             // scales only with Time.timeScale, not Time.deltaTime.
             Move(((velocity / 60f) * Time.timeScale));
@@ -651,19 +651,19 @@ namespace King.Battle
 
             float rate = (float)Range / 100f;
             //24 * 24pxうんぬん
-            float velocity = 426 * 2f * rate / 100f;
+            float width = mbUIBattle_UnitMan.WIDTH * rate / 100f;
 
-            velocity = velocity + selfSize;
+            width = width + selfSize;
 
             var size = m_RangeCollider.size;
-            size.x = velocity;
+            size.x = width;
             m_RangeCollider.size = size;
 
             var colider = GetComponent<BoxCollider2D>();
 
             // The negative offset makes the box extend to the left of the pivot, facing the enemy
             // side.
-            m_RangeCollider.offset = new Vector2(-(velocity * 0.5f), 0);
+            m_RangeCollider.offset = new Vector2(-(width * 0.5f), 0);
 
         }
 
@@ -681,19 +681,19 @@ namespace King.Battle
 
             float rate = (float)Interval / 100f;
             //24 * 24pxうんぬん
-            float velocity = 426 * 2f * rate / 100f;
+            float width = mbUIBattle_UnitMan.WIDTH * rate / 100f;
 
             // Same rule as the range collider, using Interval. Example: Interval 100 with a self
             // width of 40 gives 8.52 + 20 = 28.52.
-            velocity = velocity + selfSize;
+            width = width + selfSize;
 
             var size = m_IntervalCollider.size;
-            size.x = velocity;
+            size.x = width;
             m_IntervalCollider.size = size;
 
             var colider = GetComponent<BoxCollider2D>();
 
-            m_IntervalCollider.offset = new Vector2(-(velocity * 0.5f), 0);
+            m_IntervalCollider.offset = new Vector2(-(width * 0.5f), 0);
         }
 
         /// <summary>
@@ -709,16 +709,16 @@ namespace King.Battle
 
             float rate = dis / 100f;
             //24 * 24pxうんぬん
-            float velocity = 426 * 2 * rate / 100f;
+            float width = mbUIBattle_UnitMan.WIDTH * rate / 100f;
 
             var size = m_RangeCollider.size;
-            size.x = velocity;
+            size.x = width;
             m_RangeCollider.size = size;
 
             var self = transform.GetComponent<RectTransform>();
             var colider = GetComponent<BoxCollider2D>();
 
-            coll.offset = new Vector2(-((self.sizeDelta.x * 0.5f) + (velocity * 0.5f)), coll.offset.y);
+            coll.offset = new Vector2(-((self.sizeDelta.x * 0.5f) + (width * 0.5f)), coll.offset.y);
         }
 
         /*************************************************
@@ -854,10 +854,10 @@ namespace King.Battle
 
             TallaVio.AUSM.cSe.PlayOneShot(TallaVio.AUSM.eSeId.PUB_btl_death);
 
-            GameObject gameOver = m_EffMan.CreateEff(eEffKind.Lose, true);
-            gameOver.transform.position = m_EffMan.CalculationEffPos(Params.Actor.gameObject.transform.position);
-            gameOver.transform.localPosition = new Vector3(gameOver.transform.localPosition.x + 0.5f,
-                                                           gameOver.transform.localPosition.y,
+            GameObject deathEff = m_EffMan.CreateEff(eEffKind.Lose, true);
+            deathEff.transform.position = m_EffMan.CalculationEffPos(Params.Actor.gameObject.transform.position);
+            deathEff.transform.localPosition = new Vector3(deathEff.transform.localPosition.x + 0.5f,
+                                                           deathEff.transform.localPosition.y,
                                                            0f);
 
             // Banks any damage still pending since the last knockback before reporting totals to
@@ -1401,7 +1401,7 @@ namespace King.Battle
             }
 
             float rate = (float)Spd / 100f;
-            float velocity = 852f * rate / 100f;
+            float velocity = mbUIBattle_UnitMan.WIDTH * rate / 100f;
 
             // Walks toward the target on either side, turning to face it. Moving right passes a
             // negative amount, because Move subtracts.
