@@ -577,9 +577,9 @@ namespace King.Common
 			get
 			{
 				// Range and Interval get bonuses only from equipment, not from hobby or skill.
-				int equip_AGL = (m_Weapon == null) ? 0 : m_Weapon.Range;
-				int armor_AGL = (m_Armor == null) ? 0 : m_Armor.Range;
-				return m_Range + equip_AGL + armor_AGL;
+				int equip_Range = (m_Weapon == null) ? 0 : m_Weapon.Range;
+				int armor_Range = (m_Armor == null) ? 0 : m_Armor.Range;
+				return m_Range + equip_Range + armor_Range;
 			}
 		}
 
@@ -588,9 +588,9 @@ namespace King.Common
 		{
 			get
 			{
-				int equip_AGL = (m_Weapon == null) ? 0 : m_Weapon.Interval;
-				int armor_AGL = (m_Armor == null) ? 0 : m_Armor.Interval;
-				return m_Interval + equip_AGL + armor_AGL;
+				int equip_Interval = (m_Weapon == null) ? 0 : m_Weapon.Interval;
+				int armor_Interval = (m_Armor == null) ? 0 : m_Armor.Interval;
+				return m_Interval + equip_Interval + armor_Interval;
 			}
 		}
 
@@ -688,9 +688,9 @@ namespace King.Common
 		{
 			get
 			{
-				int equip_AGL = (m_Weapon == null) ? 0 : m_Weapon.Range;
-				int armor_AGL = (m_Armor == null) ? 0 : m_Armor.Range;
-				return equip_AGL + armor_AGL;
+				int equip_Range = (m_Weapon == null) ? 0 : m_Weapon.Range;
+				int armor_Range = (m_Armor == null) ? 0 : m_Armor.Range;
+				return equip_Range + armor_Range;
 			}
 		}
 		
@@ -699,9 +699,9 @@ namespace King.Common
 		{
 			get
 			{
-				int equip_AGL = (m_Weapon == null) ? 0 : m_Weapon.Interval;
-				int armor_AGL = (m_Armor == null) ? 0 : m_Armor.Interval;
-				return equip_AGL + armor_AGL;
+				int equip_Interval = (m_Weapon == null) ? 0 : m_Weapon.Interval;
+				int armor_Interval = (m_Armor == null) ? 0 : m_Armor.Interval;
+				return equip_Interval + armor_Interval;
 			}
 		}
 
@@ -721,10 +721,10 @@ namespace King.Common
 		{
 			// Hire fee is 500 per level plus the price of the current equipment; for example level
 			// 3 with a 200 weapon costs 1700.
-			int equip_AGL = (m_Weapon == null)	? 0 : m_Weapon.Price;
-			int armor_AGL = (m_Armor == null)	? 0 : m_Armor.Price;
+			int equip_Price = (m_Weapon == null)	? 0 : m_Weapon.Price;
+			int armor_Price = (m_Armor == null)	? 0 : m_Armor.Price;
 
-			int cost = (m_Level * 500) + equip_AGL + armor_AGL;
+			int cost = (m_Level * 500) + equip_Price + armor_Price;
 			return cost;
 		}
 
@@ -939,8 +939,8 @@ namespace King.Common
 			mbParamManager paramMgr = mbGameManager.getInstance().ParamManager;
 			
 			// リストから指定した職業の指定したレベルのもの以下の情報を取得
-			List<cEquipData> allEquipWeapons = paramMgr.GetEquipDataToList(eEquipType.Armor);
-			List<cEquipData> seleted_Armors = allEquipWeapons.FindAll(delegate(cEquipData x){return (x._job == m_Job && x._level <= facility_lv);});
+			List<cEquipData> allEquipArmors = paramMgr.GetEquipDataToList(eEquipType.Armor);
+			List<cEquipData> seleted_Armors = allEquipArmors.FindAll(delegate(cEquipData x){return (x._job == m_Job && x._level <= facility_lv);});
 			
 			if (seleted_Armors.Count == 0)
 			{
@@ -949,14 +949,14 @@ namespace King.Common
 
 			// ランダムで選考
 			int armor_idx = Random.Range(0, seleted_Armors.Count);
-			cEquipData seleted_cArmors = seleted_Armors[armor_idx];
+			cEquipData seleted_armor = seleted_Armors[armor_idx];
 			
 			// なかったら終わり
-			if (seleted_cArmors == null)
+			if (seleted_armor == null)
 			{
 				return;
 			}
-			m_Armor = new cEquip(seleted_cArmors);
+			m_Armor = new cEquip(seleted_armor);
 		}
 
 		//==============================================================================
