@@ -648,17 +648,16 @@ namespace King.Home
 			// 再生成費用?もおなじタイミングで
 			m_UIHomeUnitList.UpdatePartyMoneyText();
 			
-			// Despite its name, all_live is true when any member is dead; it enables the
-			// revive-all button.
-			bool all_live = false;
+			// Any dead member enables the revive-all button.
+			bool any_dead = false;
 			for( int i = 0 ; i < current_party.m_UnitList.Length ; i++ ){
 				if( current_party.m_UnitList[i] == null){ continue; }
 				if( current_party.m_UnitList[i].isDead ){
-					all_live = true;
+					any_dead = true;
 					break;
 				}
 			}
-			m_UIHomeUnitList.m_AllRevivalBtn.interactable = all_live;
+			m_UIHomeUnitList.m_AllRevivalBtn.interactable = any_dead;
 		}
 
 		private int PressMemberIndex
@@ -941,12 +940,12 @@ namespace King.Home
 			for( int i = 0; i < m_UIHomeWorld.m_UIHomeWorldParty.Length; i++ ){
 				// SelectNum -1 means this party was not assigned. Each party takes the ID of the
 				// last point carrying the same selection number.
-				int isp = m_UIHomeWorld.m_UIHomeWorldParty[i].SelectNum;
-				if(isp == -1){ continue; }
-				cUnitParty up = GameManager.ParamManager.Player.GetUnitParty( i, false );
+				int select_num = m_UIHomeWorld.m_UIHomeWorldParty[i].SelectNum;
+				if(select_num == -1){ continue; }
+				cUnitParty party = GameManager.ParamManager.Player.GetUnitParty( i, false );
 				for( int j = 0; j < m_UIHomeWorld.m_UIHomeWorldPoint.Length; j++ ){
-					if( m_UIHomeWorld.m_UIHomeWorldPoint[j].SelectNum == isp ){
-						up.CombatPointID = m_UIHomeWorld.m_UIHomeWorldPoint[j].m_PointID;
+					if( m_UIHomeWorld.m_UIHomeWorldPoint[j].SelectNum == select_num ){
+						party.CombatPointID = m_UIHomeWorld.m_UIHomeWorldPoint[j].m_PointID;
 					}
 				}
 			}
@@ -1133,7 +1132,7 @@ namespace King.Home
 
 			/// 出撃したパーティがあればフラグを立てる
 			string mes = string.Empty;
-			bool is_loose = false;
+			bool is_sortie = false;
 			
 			// 賃料処理
 			int total_price = 0;
@@ -1141,10 +1140,10 @@ namespace King.Home
 				cUnitParty party = s_BattleData.m_EntryParty[i];
 				if( party == null ){ continue; }
 				total_price += party.GetCost();
-				is_loose = true;
+				is_sortie = true;
 			}
 			// Every party that entered pays its cost whether it won or lost. Money may go negative
-			// here; is_loose records only that some party sortied.
+			// here; is_sortie records only that some party sortied.
 			pm.Player.AddMoney(-total_price);
 			
 			result_text.Add( GetLocalizeText("ResultReport_Head") );
@@ -1394,9 +1393,9 @@ namespace King.Home
 			
 			
 			// 施設
-			List<string> idot = new List<string>();
+			List<string> facility_damage_text = new List<string>();
 			// 施設処理（出撃せずに略奪されたら、一つ施設を一段階格下げ）
-			if( !is_loose && start_point_plunder ){
+			if( !is_sortie && start_point_plunder ){
 				// 訓練場リスト
 				List<eFacilityID> training_list = new List<eFacilityID>();
 				for( int i = 0 ; i < 6 ; i++ ){
@@ -1423,7 +1422,7 @@ namespace King.Home
 						
 						string name = base_facility.Name;
 						mes = GetLocalizeText("ResultReport_Facility02");
-						idot.Add( string.Format ( mes , name ) );
+						facility_damage_text.Add( string.Format ( mes , name ) );
 					}
 				}
 			}
@@ -1440,13 +1439,13 @@ namespace King.Home
 				mes = GetLocalizeText("ResultReport_Facility01");
 				result_text.Add( string.Format ( mes , name ) );
 			}
-			result_text.AddRange( idot ); // おまけで切り抜いておいたのを貼る
+			result_text.AddRange( facility_damage_text ); // おまけで切り抜いておいたのを貼る
 
 			// 徴税処理（敗北と洗濯攻略だけだったら徴税ナシ）
-			bool is_normal_point = true;
+			bool no_normal_point = true;
 			for( int i = 0 ; i < battle_point_list.Length ; i ++){
 				if( battle_point_list[i].BattlePointType == eBattlePointType.Normal && battle_point_list[i].Team == eTeam.Player ){ // 通常拠点がある
-					is_normal_point = false;
+					no_normal_point = false;
 					break;
 				}
 			}
@@ -1458,9 +1457,8 @@ namespace King.Home
 			}
 			tax_revenue += pm.Player.Market.TaxRevenue; // 市場は徴税付与拠点を持っていなくても徴税額を得られる
 			// Tax is cancelled only when no party sortied and no Normal point is held by the
-			// player. is_normal_point is true when no such point exists, despite its name. The
-			// Market's own revenue is cancelled along with the rest.
-			if( !is_loose && is_normal_point ){ // 出撃せず通常拠点も持っていなければ徴税ナシ
+			// player. The Market's own revenue is cancelled along with the rest.
+			if( !is_sortie && no_normal_point ){ // 出撃せず通常拠点も持っていなければ徴税ナシ
 				tax_revenue = 0;
 			}
 			if( tax_revenue > 0 ){
