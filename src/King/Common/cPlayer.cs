@@ -302,7 +302,7 @@ namespace King.Common
 				while( unit_data == null )
 				{
 					//! 職業ランダムorその時々で
-					int job_random = (int)UnityEngine.Random.Range( 1, 4 );
+					int job_random = UnityEngine.Random.Range( 1, 4 );
 					int table_lv_min = 1;
 					int table_lv_max = 1;
 					switch ( (eUnitJob)job_random )

@@ -1365,7 +1365,7 @@ namespace King.Home
 					if( ep == null ){ continue; }
 					// Units in any party that entered battle get no training, even dead or
 					// non-winning ones. PartyIndex is compared against the party ID.
-					if( unit.PartyIndex == (long)ep.ID ){
+					if( unit.PartyIndex == ep.ID ){
 						is_exclude = true;
 						break;
 					}
