@@ -382,8 +382,8 @@ namespace King.Home
 			m_UIHomeTop.ShowTopBtnList( true );
 			m_isFirstDirectionPT = true;
 			
-			if( !GameManager.ParamManager.Player.IsShowTuto[0] ){
-				GameManager.ParamManager.Player.IsShowTuto[0] = true;
+			if( !GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstTop] ){
+				GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstTop] = true;
 				GameManager.ParamManager.SaveData.Save();
 				yield return m_UICommonScrollTextDlg.Exec( GameManager.ParamManager.GetLocalizeText( "HomeHelp_Top" ) );
 			}
@@ -489,8 +489,8 @@ namespace King.Home
 			m_UIHomeUnitList.gameObject.SetActive( true );
 			
 			// ヘルプ
-			if( !GameManager.ParamManager.Player.IsShowTuto[1] ){
-				GameManager.ParamManager.Player.IsShowTuto[1] = true;
+			if( !GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstUnitList] ){
+				GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstUnitList] = true;
 				GameManager.ParamManager.SaveData.Save();
 				yield return m_UICommonScrollTextDlg.Exec( GameManager.ParamManager.GetLocalizeText( "HomeHelp_Hero" ) );
 			}
@@ -625,8 +625,8 @@ namespace King.Home
 				yield return null;
 			}
 			// ヘルプ
-			if( !GameManager.ParamManager.Player.IsShowTuto[2] ){
-				GameManager.ParamManager.Player.IsShowTuto[2] = true;
+			if( !GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstAudition] ){
+				GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstAudition] = true;
 				GameManager.ParamManager.SaveData.Save();
 				yield return m_UICommonScrollTextDlg.Exec( GameManager.ParamManager.GetLocalizeText( "HomeHelp_Audition" ) );
 			}
@@ -765,8 +765,8 @@ namespace King.Home
 			m_UIHomeUnitList.gameObject.SetActive( true );
 			
 			// ヘルプ
-			if( !GameManager.ParamManager.Player.IsShowTuto[3] ){
-				GameManager.ParamManager.Player.IsShowTuto[3] = true;
+			if( !GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstParty] ){
+				GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstParty] = true;
 				GameManager.ParamManager.SaveData.Save();
 				yield return m_UICommonScrollTextDlg.Exec( GameManager.ParamManager.GetLocalizeText( "HomeHelp_Party" ) );
 			}
@@ -999,8 +999,8 @@ namespace King.Home
 			}
 
 			// ヘルプ
-			if( !GameManager.ParamManager.Player.IsShowTuto[4] ){
-				GameManager.ParamManager.Player.IsShowTuto[4] = true;
+			if( !GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstCity] ){
+				GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstCity] = true;
 				GameManager.ParamManager.SaveData.Save();
 				yield return m_UICommonScrollTextDlg.Exec( GameManager.ParamManager.GetLocalizeText( "HomeHelp_Facility" ) );
 			}
