@@ -32,7 +32,7 @@ namespace King.Home
 		/// 20 list slots match the unit cap of 20 shown in the count texts. SetupListItem indexes
 		/// by unit, so more than 20 units would overrun.
 		/// </summary>
-		mbUIHomeUnitListItem[]	m_UIHomeUnitListItem = new mbUIHomeUnitListItem[20];
+		mbUIHomeUnitListItem[]	m_UIHomeUnitListItem = new mbUIHomeUnitListItem[cPlayer.UNIT_LIST_MAX];
 		/// <summary>
 		/// Four party slots; the order-shift loop in ExecUnit also assumes 4 members.
 		/// </summary>
@@ -259,7 +259,7 @@ namespace King.Home
 			} else if(BattleData == null){// 戦闘データがnullだったら（＝バトルから戻ってきたのではなかったら
 				// HOMETop表示
 				m_UIHomeTop.UpdateMoneyText( GameManager.ParamManager.Player.Money );
-				m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, 20 );
+				m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX );
 				m_UIHomeTop.gameObject.SetActive( true );
 				m_UICommonMiniNavi.gameObject.SetActive(true);
 				m_UIHomeTop.EnableBG();
@@ -378,7 +378,7 @@ namespace King.Home
 		private IEnumerator ExecTop()
 		{
 			m_UIHomeTop.UpdateMoneyText( GameManager.ParamManager.Player.Money );
-			m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, 20 );
+			m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX );
 			m_UIHomeTop.ShowTopBtnList( true );
 			m_isFirstDirectionPT = true;
 			
@@ -460,7 +460,7 @@ namespace King.Home
 		private void SetupListItem(bool active_info, bool party_phase = false, bool isAnim = false)
 		{
 			List<cUnit> units = GameManager.ParamManager.Player.GetUnitList(false);
-			m_UIHomeUnitList.UpdateUnitCountText( units.Count, 20 );
+			m_UIHomeUnitList.UpdateUnitCountText( units.Count, cPlayer.UNIT_LIST_MAX );
 			m_UIHomeUnitList.UpdatePartyJobIcon();
 			for( int i = 0 ; i < units.Count ; i++ ){
 				m_UIHomeUnitListItem[i].gameObject.SetActive( true );
@@ -574,7 +574,7 @@ namespace King.Home
 							m_UIHomeUnitListItem[index_reward].Unit.AddMoney(m_RewardMoney);
 							m_UIHomeUnitListItem[index_reward].SetDisplayMoney(-1);
 							m_UIHomeUnitList.UpdateMoneyText( GameManager.ParamManager.Player.Money );
-							m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, 20 );
+							m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX );
 							m_UIHomeTop.UpdateMoneyText( GameManager.ParamManager.Player.Money );
 
 							GameManager.ParamManager.SaveData.Save();
@@ -886,7 +886,7 @@ namespace King.Home
 							GameManager.ParamManager.Player.GiveReward(m_RewardMoney);
 							m_PartyMemberThumb[index_reward].Unit.AddMoney(m_RewardMoney);
 							m_UIHomeUnitList.UpdateMoneyText( GameManager.ParamManager.Player.Money );
-							m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, 20 );
+							m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX );
 							m_UIHomeTop.UpdateMoneyText( GameManager.ParamManager.Player.Money );
 
 							GameManager.ParamManager.SaveData.Save();
@@ -987,7 +987,7 @@ namespace King.Home
 		private IEnumerator ExecCity()
 		{
 			m_UIHomeFacility.UpdateMoneyText( GameManager.ParamManager.Player.Money );
-			m_UIHomeFacility.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, 20 );
+			m_UIHomeFacility.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX );
 			m_UIHomeFacility.SetFacility();
 			m_UIHomeFacility.gameObject.SetActive( true );
 			mbUICommonDirection scr = m_UIHomeFacility.UICommonDirection;

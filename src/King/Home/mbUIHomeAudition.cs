@@ -252,7 +252,7 @@ namespace King.Home
             SetUnitInfo(m_CurrentIndex);
             SetUnitInfo2(m_CurrentIndex);
             UpdateMoneyText(pm.Player.Money);
-            UpdateUnitCountText(pm.Player.GetUnitList(false).Count, 20);
+            UpdateUnitCountText(pm.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX);
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace King.Home
             mbParamManager pm = mbGameManager.getInstance().ParamManager;
 
             UpdateMoneyText(pm.Player.Money);
-            UpdateUnitCountText(pm.Player.GetUnitList(false).Count, 20);
+            UpdateUnitCountText(pm.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX);
 
             while (true)
             {
@@ -305,7 +305,7 @@ namespace King.Home
                                 anim.enabled = true;
 
                                 UpdateMoneyText(pm.Player.Money);
-                                UpdateUnitCountText(pm.Player.GetUnitList(false).Count, 20);
+                                UpdateUnitCountText(pm.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX);
 
                                 // record
                                 pm.Record.SetRecord(Common.eRecord.TotalEmployUnitLvMax, unit.Level);

@@ -359,7 +359,7 @@ namespace King.Home
             int money = param_mng.Player.Money;
             this.UpdateMoney( money, cost );
             // The unit count is shown against a fixed cap of 20.
-            this.UpdateUnitCountText( param_mng.Player.GetUnitList(false).Count, 20 );
+            this.UpdateUnitCountText( param_mng.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX );
 
             mbUICommonDirection dir = this.gameObject.GetComponent<mbUICommonDirection>();
             dir.startDirection(true, false, true);
