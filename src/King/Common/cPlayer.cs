@@ -209,7 +209,7 @@ namespace King.Common
 			// Rebuilt from scratch each call, so party contents always follow the units' own
 			// indexes.
 			m_PartyList = null;
-			m_PartyList = new cUnitParty[ 5 ];
+			m_PartyList = new cUnitParty[ cUnitParty.PARTY_MAX ];
 			for( int i = 0; i < m_PartyList.Length; ++ i ) { m_PartyList[ i ] = new cUnitParty(); m_PartyList[ i ].ID = ( uint )i; }
 
 			List<cUnit> unit_list = GetUnitList();
@@ -231,7 +231,7 @@ namespace King.Common
 			// Built lazily on first request, so callers need not call CreateUnitParty first.
 			if( re_create || m_PartyList == null ) { CreateUnitParty(); }
 
-			if( index < 0 || 5 <= index ) { return null; }
+			if( index < 0 || cUnitParty.PARTY_MAX <= index ) { return null; }
 			return m_PartyList[ index ];
 		}// * method end.
 		

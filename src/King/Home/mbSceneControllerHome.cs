@@ -36,7 +36,7 @@ namespace King.Home
 		/// <summary>
 		/// Four party slots; the order-shift loop in ExecUnit also assumes 4 members.
 		/// </summary>
-		mbUIHomeUnitListItem[]	m_PartyMemberThumb = new mbUIHomeUnitListItem[4];
+		mbUIHomeUnitListItem[]	m_PartyMemberThumb = new mbUIHomeUnitListItem[cUnitParty.MEMBER_MAX];
 		mbUICommonConfirmDlg m_UICommonConfirmDlg;
 		mbUICommonScrollTextDlg m_UICommonScrollTextDlg;
 		private bool m_isExecFinish = false;
@@ -519,7 +519,7 @@ namespace King.Home
 						// Members after the removed one move up one place; OrderIndex is negative
 						// for units not in a party.
 						if( order >= 0 ){
-							for(int i = order+1 ; i < 4 ; i++){
+							for(int i = order+1 ; i < cUnitParty.MEMBER_MAX ; i++){
 								if( pm.Player.GetUnitParty( m_UIHomeUnitListItem[index_remove].Unit.PartyIndex, false ).m_UnitList[i] != null ){
 									pm.Player.GetUnitParty( m_UIHomeUnitListItem[index_remove].Unit.PartyIndex, false ).m_UnitList[i].OrderIndex = pm.Player.GetUnitParty( m_UIHomeUnitListItem[index_remove].Unit.PartyIndex, false ).m_UnitList[i].OrderIndex - 1;
 								}
@@ -955,7 +955,7 @@ namespace King.Home
 		{
 			yield return FadeIn();
 			// 戦闘
-			cUnitParty[] party_list = new cUnitParty[5];
+			cUnitParty[] party_list = new cUnitParty[cUnitParty.PARTY_MAX];
 			for( int i = 0; i < party_list.Length; i++ ){
 				party_list[i] = GameManager.ParamManager.Player.GetUnitParty( i, false );
 			}

@@ -20,7 +20,7 @@ namespace King.Home {
         /// <summary>
         /// Sized for 5 parties, the same as the tab indices 0-4 and the loop in UpdatePartyJobIcon.
         /// </summary>
-        public GameObject[] m_PartySelectIconList = new GameObject[5];    // パーティ番号を取得する為の配列
+        public GameObject[] m_PartySelectIconList = new GameObject[cUnitParty.PARTY_MAX];    // パーティ番号を取得する為の配列
         public GameObject m_UnitListRoot;　         // ユニットリスト（一覧）の親オブジェクト
 		public GameObject m_UnitListGrid;           // ユニットリスト（一覧）のグリッドオブジェクト
         public GameObject m_ScrollViewRoot;         // ユニットリスト（一覧）のスクロールビューの親オブジェクト
@@ -29,12 +29,12 @@ namespace King.Home {
         /// One root per party slot. SetPartyThumbItems indexes it with each thumb's index, so there
         /// must be at least as many roots as thumbs.
         /// </summary>
-        public GameObject[] m_PartyThumbRoot = new GameObject[4];   // パーティメンバー表示エリア（４つ）の親オブジェクト
+        public GameObject[] m_PartyThumbRoot = new GameObject[cUnitParty.MEMBER_MAX];   // パーティメンバー表示エリア（４つ）の親オブジェクト
         public GameObject m_PartyRoot;              // パーティ表示エリアの親オブジェクト
         public Text m_PartyMoneyText;               // パーティ表示エリアの合計額を表示するテキスト
 
         public Sprite[] m_JobSpriteList = new Sprite[4];
-        public GameObject[] m_PartyJobIconParent = new GameObject[5];
+        public GameObject[] m_PartyJobIconParent = new GameObject[cUnitParty.PARTY_MAX];
 
         public GameObject m_BgObj;                  // 背景オブジェクト
 		public GameObject m_UnitPopUp;              // ユニット詳細表示用のポップアップオブジェクト
@@ -220,7 +220,7 @@ namespace King.Home {
         public void UpdatePartyJobIcon()
         {
             // Party IDs 0-4 are loaded fresh each time from the player data.
-            cUnitParty[] parties = new cUnitParty[5];
+            cUnitParty[] parties = new cUnitParty[cUnitParty.PARTY_MAX];
             for (int idx = 0; idx < parties.Length; ++idx)
             {
                 // 今表示中のパーティ番号の情報を取得
@@ -231,7 +231,7 @@ namespace King.Home {
             {
                 // Takes the first 4 Images under each parent, including inactive ones. If the
                 // parent itself has an Image, it is counted first.
-                for (int j = 0; j < 4; ++j)
+                for (int j = 0; j < cUnitParty.MEMBER_MAX; ++j)
                 {
                     Image img = m_PartyJobIconParent[i].GetComponentsInChildren<Image>(true)[j];
                     // Empty slots hide their icon. The Job value indexes m_JobSpriteList, which

@@ -20,7 +20,7 @@ namespace King.Home
         public Button m_Button;                                         //!< ボタン
         public GameObject m_UnitLvObj;                                  //!< ユニットレベル全体ルート
 
-        public mbUIHomeWorldUnit[] m_UIHomeWorldUnitList = new mbUIHomeWorldUnit[4]; //!< ユニットアイコンリスト
+        public mbUIHomeWorldUnit[] m_UIHomeWorldUnitList = new mbUIHomeWorldUnit[King.Common.cUnitParty.MEMBER_MAX]; //!< ユニットアイコンリスト
 
         private King.Common.cUnitParty m_UnitParty;                     //!< パーティ
         private bool m_isPlayAnim = false;                              //!< アニメ再生するか
@@ -149,7 +149,7 @@ namespace King.Home
 
             // Reads exactly four slots, so both m_UIHomeWorldUnitList and the party's m_UnitList
             // need at least four entries; a null slot hides its icon.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < King.Common.cUnitParty.MEMBER_MAX; i++)
             {
                 m_UIHomeWorldUnitList[i].SetUnit(m_UnitParty.m_UnitList[i]);
             }

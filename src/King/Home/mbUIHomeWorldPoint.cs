@@ -30,7 +30,7 @@ namespace King.Home
         /// array.
         /// </summary>
         [SerializeField]
-        private Sprite[] m_FlagSpriteList = new Sprite[5];          //!< フラッグ画像リスト
+        private Sprite[] m_FlagSpriteList = new Sprite[cUnitParty.PARTY_MAX];          //!< フラッグ画像リスト
 
         private cBattlePoint m_BattlePoint;                         //!< バトルポインｔ
         private bool m_isPlayAnim = false;                          //!< アニメ再生するか
