@@ -296,7 +296,7 @@ namespace King.Home
 				bool is_clear = false;
 				// Five slots, matching the five parties in ExecCombat. Winning any BossCastle
 				// point counts as a clear.
-				for(int i = 0; i < 5; ++i){
+				for(int i = 0; i < cBattleData.ENTRY_MAX; ++i){
 					if(s_BattleData.m_isWin[i]){
 						cBattlePoint point = pm.GetBattlePoint( s_BattleData.BattlePointID(i) );
 						if( point.BattlePointType == eBattlePointType.BossCastle ){
@@ -1136,7 +1136,7 @@ namespace King.Home
 			
 			// 賃料処理
 			int total_price = 0;
-			for( int i = 0 ; i < 5 ; i++ ){
+			for( int i = 0 ; i < cBattleData.ENTRY_MAX ; i++ ){
 				cUnitParty party = s_BattleData.m_EntryParty[i];
 				if( party == null ){ continue; }
 				total_price += party.GetCost();
@@ -1154,7 +1154,7 @@ namespace King.Home
 			// IDs of points won this turn. Plundering uses this list, so it must be filled before
 			// the plunder loop runs.
 			List<uint> battle_point_combat_list = new List<uint>();
-			for( int i = 0 ; i < 5 ; i++ ){
+			for( int i = 0 ; i < cBattleData.ENTRY_MAX ; i++ ){
 				if( s_BattleData.m_isWin[i] ){
 					cBattlePoint point = pm.GetBattlePoint( s_BattleData.BattlePointID(i) );
 					battle_point_combat_list.Add(point.ID); // この拠点はクリアよ
@@ -1208,7 +1208,7 @@ namespace King.Home
 				}
 			}
 			// 報酬処理
-			for( int i = 0 ; i < 5 ; i++ ){
+			for( int i = 0 ; i < cBattleData.ENTRY_MAX ; i++ ){
 				// 報酬
 				if( s_BattleData.m_isWin[i] ){
 					cBattlePoint point = pm.GetBattlePoint( s_BattleData.BattlePointID(i) );
@@ -1302,7 +1302,7 @@ namespace King.Home
 			
 			// 経験値処理
 			bool report_exp = false;
-			for( int i = 0 ; i < 5 ; i++ ){
+			for( int i = 0 ; i < cBattleData.ENTRY_MAX ; i++ ){
 				// 勝ったメンバーだけ経験値加算
 				if( s_BattleData.m_isWin[i] ){
 					cBattlePoint point = pm.GetBattlePoint( s_BattleData.BattlePointID(i) );
@@ -1336,7 +1336,7 @@ namespace King.Home
 			}
 			// 全員の死亡チェック
 			int unit_dead_total = 0;
-			for( int i = 0 ; i < 5 ; i++ ){
+			for( int i = 0 ; i < cBattleData.ENTRY_MAX ; i++ ){
 				cBattlePoint point = pm.GetBattlePoint(s_BattleData.BattlePointID(i));
 				cUnitParty party = s_BattleData.m_EntryParty[i];
 				if( party == null ){ continue; }
