@@ -37,7 +37,7 @@ namespace King.Common
 		/// <summary>
 		/// Six entries, one per facility handled in GetFacility.
 		/// </summary>
-		private int[] m_FacilityLv = new int[ 6 ];
+		private int[] m_FacilityLv = new int[ (int)eFacilityID.Max ];
 
 #region 施設
 

@@ -1398,7 +1398,7 @@ namespace King.Home
 			if( !is_sortie && start_point_plunder ){
 				// 訓練場リスト
 				List<eFacilityID> training_list = new List<eFacilityID>();
-				for( int i = 0 ; i < 6 ; i++ ){
+				for( int i = 0 ; i < (int)eFacilityID.Max ; i++ ){
 					cFacilityBase facility = pm.Player.GetFacility((eFacilityID)i);
 					// Facilities that are mid-invest or already at level 1 or lower are never
 					// chosen, so a downgrade never drops a level below 1.
@@ -1429,7 +1429,7 @@ namespace King.Home
 			
 
 			// まだ投資中の施設
-			for( int i = 0 ; i < 6 ; i++ ){
+			for( int i = 0 ; i < (int)eFacilityID.Max ; i++ ){
 				cFacilityBase facility = pm.Player.GetFacility((eFacilityID)i);
 				if(!facility.isExecInvest){ continue; }
 				pm.Player.FinishInvest( facility.ID );

@@ -17,7 +17,7 @@ namespace King.Home
         /// Each item is polled in Update and reset in ResetButton, so every slot must be assigned
         /// in the inspector.
         /// </summary>
-        public mbUIHomeFacilityItem[] m_UIHomeFacilityItem = new mbUIHomeFacilityItem[6];
+        public mbUIHomeFacilityItem[] m_UIHomeFacilityItem = new mbUIHomeFacilityItem[(int)King.Common.eFacilityID.Max];
 
         public Common.mbUICommonDirection m_UICommonDirection;
         /// <summary>
