@@ -447,7 +447,7 @@ namespace King.Common
 			mbParamManager paramMgr = mbGameManager.getInstance().ParamManager;
 
 			//! 施設レベル最大値確認
-			if( facility.Level < 12 )
+			if( facility.Level < cFacilityBase.LEVEL_MAX )
 			{
 				// Rebuilding the facility reloads the next level's row and clears the research
 				// flag.

@@ -72,7 +72,7 @@ namespace King.Home
 			m_Facility = paramManager.Player.GetFacility(m_ID);
 			
 			// インベスト情報適用
-			m_InvestBtn.interactable = m_Facility.Level < 12;
+			m_InvestBtn.interactable = m_Facility.Level < King.Common.cFacilityBase.LEVEL_MAX;
 			// The running marker and the button are never shown together. The button also stops
 			// being interactable at level 12, the same bound that makes the label show CommonMax.
 			m_ExecInvestObj.SetActive( m_Facility.isExecInvest );
@@ -84,7 +84,7 @@ namespace King.Home
 			// Lv適用
 			String strLv =
 				( 
-					m_Facility.Level < 12 )
+					m_Facility.Level < King.Common.cFacilityBase.LEVEL_MAX )
 					? m_Facility.Level.ToString() 
 					:paramManager.GetLocalizeText("CommonMax");
 
