@@ -16,7 +16,7 @@ namespace King.Common
 		{
 			// Eight slots indexed by eRecord; every value starts at 0 but the minimum clear turn,
 			// which starts unset (-1) as SetRecord expects.
-			m_Record = new int[ 8 ];
+			m_Record = new int[ (int)eRecord.Max ];
 			m_Record[ (int)eRecord.ClearTurnMin ] = -1;
 		}
 

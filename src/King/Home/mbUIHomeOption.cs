@@ -138,8 +138,8 @@ namespace King.Home
 			{
 			case eHomeOptionButton.Record:
 				string format = pm.GetLocalizeText("HomeRecord");
-				string[] str =  new string[8];
-				for (int i = 0; i < 8; i++) 
+				string[] str =  new string[(int)eRecord.Max];
+				for (int i = 0; i < (int)eRecord.Max; i++) 
 				{
 					// 記録が-1の場合は？で表示する
 					str [i] = pm.Record.GetRecord ((eRecord)i) == -1 ? "？" : pm.Record.GetRecord ((eRecord)i).ToString();
