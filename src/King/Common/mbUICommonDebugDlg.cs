@@ -388,7 +388,7 @@ namespace King.Common
                 case eUpDownBtn.LevelUp:
                     m_Level++;
                     // Level wraps inside 1..30: 30 + 1 becomes 1, and 1 - 1 becomes 30.
-                    if( m_Level > 30 )
+                    if( m_Level > cUnit.LEVEL_MAX )
                     {
                         m_Level = 1;
                     }
@@ -399,7 +399,7 @@ namespace King.Common
                     m_Level--;
                     if( m_Level < 1 )
                     {
-                        m_Level = 30;
+                        m_Level = cUnit.LEVEL_MAX;
                     }
                     m_LevelTxt.text = m_Level.ToString();
                     break;
