@@ -33,7 +33,7 @@ namespace King.Home {
         public GameObject m_PartyRoot;              // パーティ表示エリアの親オブジェクト
         public Text m_PartyMoneyText;               // パーティ表示エリアの合計額を表示するテキスト
 
-        public Sprite[] m_JobSpriteList = new Sprite[4];
+        public Sprite[] m_JobSpriteList = new Sprite[(int)eUnitJob.Max];
         public GameObject[] m_PartyJobIconParent = new GameObject[cUnitParty.PARTY_MAX];
 
         public GameObject m_BgObj;                  // 背景オブジェクト

@@ -41,7 +41,7 @@ namespace King.Home {
         public Button m_RewardBtn;          // 働きに応じた給料を支払うボタン
 
         public Sprite[] m_ThumbSpriteList = new Sprite[THUMB_SPRITE_MAX];
-        public Sprite[] m_JobSpriteList = new Sprite[4];
+        public Sprite[] m_JobSpriteList = new Sprite[(int)eUnitJob.Max];
         public Image m_JobImg;
 
         cUnit m_Unit;

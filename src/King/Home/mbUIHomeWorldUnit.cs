@@ -9,7 +9,7 @@ namespace King.Home
     /// </summary>
     public class mbUIHomeWorldUnit : MonoBehaviour
     {
-        public Sprite[] m_JobIconList = new Sprite[4];  //!< ジョブのアイコンイメージリスト
+        public Sprite[] m_JobIconList = new Sprite[(int)eUnitJob.Max];  //!< ジョブのアイコンイメージリスト
 
         public Image m_IconImage;                       //!< ユニットアイコンイメージ
         public Text m_LvText;                           //!< レベルテキスト
