@@ -724,8 +724,7 @@ namespace King.Common
 			int equip_Price = (m_Weapon == null)	? 0 : m_Weapon.Price;
 			int armor_Price = (m_Armor == null)	? 0 : m_Armor.Price;
 
-			int cost = (m_Level * 500) + equip_Price + armor_Price;
-			return cost;
+			return (m_Level * 500) + equip_Price + armor_Price;
 		}
 
 		//==============================================================================
@@ -739,8 +738,7 @@ namespace King.Common
 				return 0;
 			}
 
-			int cost = m_Level * 200;
-			return cost;
+			return m_Level * 200;
 		}
 
 		//==============================================================================
@@ -990,8 +988,7 @@ namespace King.Common
 				{
 					// ランダムで選考
 					int weapon_idx = Random.Range(0, new_equipWeapons.Count);
-					cEquipData seleted_weapon = new_equipWeapons[weapon_idx];
-					return seleted_weapon;
+					return new_equipWeapons[weapon_idx];
 				}
 			}
 			else if (!equip_weapon && armor_lv < amrShop_lv)
@@ -1003,8 +1000,7 @@ namespace King.Common
 				{
 					// ランダムで選考
 					int armor_idx = Random.Range(0, new_equipArmors.Count);
-					cEquipData seleted_armor = new_equipArmors[armor_idx];
-					return seleted_armor;
+					return new_equipArmors[armor_idx];
 				}
 			}
 			return null;

@@ -1408,8 +1408,7 @@ namespace King.Home
 				//  訓練施設が１個以上残っていたら
 				if( training_list.Count > 0 ){
 					// リストからランダムで施設番号とる
-					int temp = UnityEngine.Random.Range( 0 , training_list.Count );
-					eFacilityID facility_idx = training_list[ temp ];
+					eFacilityID facility_idx = training_list[ UnityEngine.Random.Range( 0 , training_list.Count ) ];
 					
 					// ↑の施設番号で、乱数50%以下なら格下げ
 					int rate = 50; // 抽選確率%

@@ -249,9 +249,7 @@ namespace King.Home
 
                     if(m_PressButton != eHomeOptionButton.Max)
                     {
-                        string key  = GetText(m_PressButton);
-
-						yield return dlg.Exec(key);
+						yield return dlg.Exec(GetText(m_PressButton));
 
                         ResetButton();
                     }

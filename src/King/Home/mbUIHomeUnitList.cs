@@ -294,9 +294,7 @@ namespace King.Home {
 			{
 			case eHomePhase.UnitList:	// ユニット
 
-                Vector3 pos1 = new Vector3(LISTPOS_X_LIST, m_ScrollViewRoot.transform.localPosition.y);
-
-				m_ScrollViewRoot.transform.localPosition = pos1;
+				m_ScrollViewRoot.transform.localPosition = new Vector3(LISTPOS_X_LIST, m_ScrollViewRoot.transform.localPosition.y);
 				m_UnitListRoot.SetActive (true);
 				// Already on screen: this is a switch between modes, so the party area animates
 				// out and the scroll animator bool moves the list. The bool depends on which mode
@@ -329,9 +327,7 @@ namespace King.Home {
                 break;
 			case eHomePhase.Party:		// パーティ
 
-                Vector3 pos2 = new Vector3(LISTPOS_X_PARTY, m_ScrollViewRoot.transform.localPosition.y);
-
-				m_ScrollViewRoot.transform.localPosition = pos2;
+				m_ScrollViewRoot.transform.localPosition = new Vector3(LISTPOS_X_PARTY, m_ScrollViewRoot.transform.localPosition.y);
 				m_ScrollViewRoot.SetActive (true);
 				// Already on screen: the list moves aside and the list contents animate out. The
 				// bool is set to the opposite of the one UnitList mode uses.
