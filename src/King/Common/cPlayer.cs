@@ -37,7 +37,7 @@ namespace King.Common
 		/// <summary>
 		/// Six entries, one per facility handled in GetFacility.
 		/// </summary>
-		private int[] m_FacilityLv = new int[ 6 ];
+		private int[] m_FacilityLv = new int[ (int)eFacilityID.Max ];
 
 #region 施設
 
@@ -209,7 +209,7 @@ namespace King.Common
 			// Rebuilt from scratch each call, so party contents always follow the units' own
 			// indexes.
 			m_PartyList = null;
-			m_PartyList = new cUnitParty[ 5 ];
+			m_PartyList = new cUnitParty[ cUnitParty.PARTY_MAX ];
 			for( int i = 0; i < m_PartyList.Length; ++ i ) { m_PartyList[ i ] = new cUnitParty(); m_PartyList[ i ].ID = ( uint )i; }
 
 			List<cUnit> unit_list = GetUnitList();
@@ -231,7 +231,7 @@ namespace King.Common
 			// Built lazily on first request, so callers need not call CreateUnitParty first.
 			if( re_create || m_PartyList == null ) { CreateUnitParty(); }
 
-			if( index < 0 || 5 <= index ) { return null; }
+			if( index < 0 || cUnitParty.PARTY_MAX <= index ) { return null; }
 			return m_PartyList[ index ];
 		}// * method end.
 		
@@ -302,7 +302,7 @@ namespace King.Common
 				while( unit_data == null )
 				{
 					//! 職業ランダムorその時々で
-					int job_random = (int)UnityEngine.Random.Range( 1, 4 );
+					int job_random = UnityEngine.Random.Range( 1, 4 );
 					int table_lv_min = 1;
 					int table_lv_max = 1;
 					switch ( (eUnitJob)job_random )
@@ -447,7 +447,7 @@ namespace King.Common
 			mbParamManager paramMgr = mbGameManager.getInstance().ParamManager;
 
 			//! 施設レベル最大値確認
-			if( facility.Level < 12 )
+			if( facility.Level < cFacilityBase.LEVEL_MAX )
 			{
 				// Rebuilding the facility reloads the next level's row and clears the research
 				// flag.

@@ -32,11 +32,11 @@ namespace King.Home
 		/// 20 list slots match the unit cap of 20 shown in the count texts. SetupListItem indexes
 		/// by unit, so more than 20 units would overrun.
 		/// </summary>
-		mbUIHomeUnitListItem[]	m_UIHomeUnitListItem = new mbUIHomeUnitListItem[20];
+		mbUIHomeUnitListItem[]	m_UIHomeUnitListItem = new mbUIHomeUnitListItem[cPlayer.UNIT_LIST_MAX];
 		/// <summary>
 		/// Four party slots; the order-shift loop in ExecUnit also assumes 4 members.
 		/// </summary>
-		mbUIHomeUnitListItem[]	m_PartyMemberThumb = new mbUIHomeUnitListItem[4];
+		mbUIHomeUnitListItem[]	m_PartyMemberThumb = new mbUIHomeUnitListItem[cUnitParty.MEMBER_MAX];
 		mbUICommonConfirmDlg m_UICommonConfirmDlg;
 		mbUICommonScrollTextDlg m_UICommonScrollTextDlg;
 		private bool m_isExecFinish = false;
@@ -259,7 +259,7 @@ namespace King.Home
 			} else if(BattleData == null){// 戦闘データがnullだったら（＝バトルから戻ってきたのではなかったら
 				// HOMETop表示
 				m_UIHomeTop.UpdateMoneyText( GameManager.ParamManager.Player.Money );
-				m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, 20 );
+				m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX );
 				m_UIHomeTop.gameObject.SetActive( true );
 				m_UICommonMiniNavi.gameObject.SetActive(true);
 				m_UIHomeTop.EnableBG();
@@ -296,7 +296,7 @@ namespace King.Home
 				bool is_clear = false;
 				// Five slots, matching the five parties in ExecCombat. Winning any BossCastle
 				// point counts as a clear.
-				for(int i = 0; i < 5; ++i){
+				for(int i = 0; i < cBattleData.ENTRY_MAX; ++i){
 					if(s_BattleData.m_isWin[i]){
 						cBattlePoint point = pm.GetBattlePoint( s_BattleData.BattlePointID(i) );
 						if( point.BattlePointType == eBattlePointType.BossCastle ){
@@ -378,12 +378,12 @@ namespace King.Home
 		private IEnumerator ExecTop()
 		{
 			m_UIHomeTop.UpdateMoneyText( GameManager.ParamManager.Player.Money );
-			m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, 20 );
+			m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX );
 			m_UIHomeTop.ShowTopBtnList( true );
 			m_isFirstDirectionPT = true;
 			
-			if( !GameManager.ParamManager.Player.IsShowTuto[0] ){
-				GameManager.ParamManager.Player.IsShowTuto[0] = true;
+			if( !GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstTop] ){
+				GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstTop] = true;
 				GameManager.ParamManager.SaveData.Save();
 				yield return m_UICommonScrollTextDlg.Exec( GameManager.ParamManager.GetLocalizeText( "HomeHelp_Top" ) );
 			}
@@ -460,7 +460,7 @@ namespace King.Home
 		private void SetupListItem(bool active_info, bool party_phase = false, bool isAnim = false)
 		{
 			List<cUnit> units = GameManager.ParamManager.Player.GetUnitList(false);
-			m_UIHomeUnitList.UpdateUnitCountText( units.Count, 20 );
+			m_UIHomeUnitList.UpdateUnitCountText( units.Count, cPlayer.UNIT_LIST_MAX );
 			m_UIHomeUnitList.UpdatePartyJobIcon();
 			for( int i = 0 ; i < units.Count ; i++ ){
 				m_UIHomeUnitListItem[i].gameObject.SetActive( true );
@@ -489,8 +489,8 @@ namespace King.Home
 			m_UIHomeUnitList.gameObject.SetActive( true );
 			
 			// ヘルプ
-			if( !GameManager.ParamManager.Player.IsShowTuto[1] ){
-				GameManager.ParamManager.Player.IsShowTuto[1] = true;
+			if( !GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstUnitList] ){
+				GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstUnitList] = true;
 				GameManager.ParamManager.SaveData.Save();
 				yield return m_UICommonScrollTextDlg.Exec( GameManager.ParamManager.GetLocalizeText( "HomeHelp_Hero" ) );
 			}
@@ -519,7 +519,7 @@ namespace King.Home
 						// Members after the removed one move up one place; OrderIndex is negative
 						// for units not in a party.
 						if( order >= 0 ){
-							for(int i = order+1 ; i < 4 ; i++){
+							for(int i = order+1 ; i < cUnitParty.MEMBER_MAX ; i++){
 								if( pm.Player.GetUnitParty( m_UIHomeUnitListItem[index_remove].Unit.PartyIndex, false ).m_UnitList[i] != null ){
 									pm.Player.GetUnitParty( m_UIHomeUnitListItem[index_remove].Unit.PartyIndex, false ).m_UnitList[i].OrderIndex = pm.Player.GetUnitParty( m_UIHomeUnitListItem[index_remove].Unit.PartyIndex, false ).m_UnitList[i].OrderIndex - 1;
 								}
@@ -574,7 +574,7 @@ namespace King.Home
 							m_UIHomeUnitListItem[index_reward].Unit.AddMoney(m_RewardMoney);
 							m_UIHomeUnitListItem[index_reward].SetDisplayMoney(-1);
 							m_UIHomeUnitList.UpdateMoneyText( GameManager.ParamManager.Player.Money );
-							m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, 20 );
+							m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX );
 							m_UIHomeTop.UpdateMoneyText( GameManager.ParamManager.Player.Money );
 
 							GameManager.ParamManager.SaveData.Save();
@@ -625,8 +625,8 @@ namespace King.Home
 				yield return null;
 			}
 			// ヘルプ
-			if( !GameManager.ParamManager.Player.IsShowTuto[2] ){
-				GameManager.ParamManager.Player.IsShowTuto[2] = true;
+			if( !GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstAudition] ){
+				GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstAudition] = true;
 				GameManager.ParamManager.SaveData.Save();
 				yield return m_UICommonScrollTextDlg.Exec( GameManager.ParamManager.GetLocalizeText( "HomeHelp_Audition" ) );
 			}
@@ -648,17 +648,16 @@ namespace King.Home
 			// 再生成費用?もおなじタイミングで
 			m_UIHomeUnitList.UpdatePartyMoneyText();
 			
-			// Despite its name, all_live is true when any member is dead; it enables the
-			// revive-all button.
-			bool all_live = false;
+			// Any dead member enables the revive-all button.
+			bool any_dead = false;
 			for( int i = 0 ; i < current_party.m_UnitList.Length ; i++ ){
 				if( current_party.m_UnitList[i] == null){ continue; }
 				if( current_party.m_UnitList[i].isDead ){
-					all_live = true;
+					any_dead = true;
 					break;
 				}
 			}
-			m_UIHomeUnitList.m_AllRevivalBtn.interactable = all_live;
+			m_UIHomeUnitList.m_AllRevivalBtn.interactable = any_dead;
 		}
 
 		private int PressMemberIndex
@@ -766,8 +765,8 @@ namespace King.Home
 			m_UIHomeUnitList.gameObject.SetActive( true );
 			
 			// ヘルプ
-			if( !GameManager.ParamManager.Player.IsShowTuto[3] ){
-				GameManager.ParamManager.Player.IsShowTuto[3] = true;
+			if( !GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstParty] ){
+				GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstParty] = true;
 				GameManager.ParamManager.SaveData.Save();
 				yield return m_UICommonScrollTextDlg.Exec( GameManager.ParamManager.GetLocalizeText( "HomeHelp_Party" ) );
 			}
@@ -887,7 +886,7 @@ namespace King.Home
 							GameManager.ParamManager.Player.GiveReward(m_RewardMoney);
 							m_PartyMemberThumb[index_reward].Unit.AddMoney(m_RewardMoney);
 							m_UIHomeUnitList.UpdateMoneyText( GameManager.ParamManager.Player.Money );
-							m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, 20 );
+							m_UIHomeTop.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX );
 							m_UIHomeTop.UpdateMoneyText( GameManager.ParamManager.Player.Money );
 
 							GameManager.ParamManager.SaveData.Save();
@@ -941,12 +940,12 @@ namespace King.Home
 			for( int i = 0; i < m_UIHomeWorld.m_UIHomeWorldParty.Length; i++ ){
 				// SelectNum -1 means this party was not assigned. Each party takes the ID of the
 				// last point carrying the same selection number.
-				int isp = m_UIHomeWorld.m_UIHomeWorldParty[i].SelectNum;
-				if(isp == -1){ continue; }
-				cUnitParty up = GameManager.ParamManager.Player.GetUnitParty( i, false );
+				int select_num = m_UIHomeWorld.m_UIHomeWorldParty[i].SelectNum;
+				if(select_num == -1){ continue; }
+				cUnitParty party = GameManager.ParamManager.Player.GetUnitParty( i, false );
 				for( int j = 0; j < m_UIHomeWorld.m_UIHomeWorldPoint.Length; j++ ){
-					if( m_UIHomeWorld.m_UIHomeWorldPoint[j].SelectNum == isp ){
-						up.CombatPointID = m_UIHomeWorld.m_UIHomeWorldPoint[j].m_PointID;
+					if( m_UIHomeWorld.m_UIHomeWorldPoint[j].SelectNum == select_num ){
+						party.CombatPointID = m_UIHomeWorld.m_UIHomeWorldPoint[j].m_PointID;
 					}
 				}
 			}
@@ -956,7 +955,7 @@ namespace King.Home
 		{
 			yield return FadeIn();
 			// 戦闘
-			cUnitParty[] party_list = new cUnitParty[5];
+			cUnitParty[] party_list = new cUnitParty[cUnitParty.PARTY_MAX];
 			for( int i = 0; i < party_list.Length; i++ ){
 				party_list[i] = GameManager.ParamManager.Player.GetUnitParty( i, false );
 			}
@@ -988,7 +987,7 @@ namespace King.Home
 		private IEnumerator ExecCity()
 		{
 			m_UIHomeFacility.UpdateMoneyText( GameManager.ParamManager.Player.Money );
-			m_UIHomeFacility.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, 20 );
+			m_UIHomeFacility.UpdateUnitCountText( GameManager.ParamManager.Player.GetUnitList(false).Count, cPlayer.UNIT_LIST_MAX );
 			m_UIHomeFacility.SetFacility();
 			m_UIHomeFacility.gameObject.SetActive( true );
 			mbUICommonDirection scr = m_UIHomeFacility.UICommonDirection;
@@ -1000,8 +999,8 @@ namespace King.Home
 			}
 
 			// ヘルプ
-			if( !GameManager.ParamManager.Player.IsShowTuto[4] ){
-				GameManager.ParamManager.Player.IsShowTuto[4] = true;
+			if( !GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstCity] ){
+				GameManager.ParamManager.Player.IsShowTuto[(int)eTutorialType.FirstCity] = true;
 				GameManager.ParamManager.SaveData.Save();
 				yield return m_UICommonScrollTextDlg.Exec( GameManager.ParamManager.GetLocalizeText( "HomeHelp_Facility" ) );
 			}
@@ -1133,18 +1132,18 @@ namespace King.Home
 
 			/// 出撃したパーティがあればフラグを立てる
 			string mes = string.Empty;
-			bool is_loose = false;
+			bool is_sortie = false;
 			
 			// 賃料処理
 			int total_price = 0;
-			for( int i = 0 ; i < 5 ; i++ ){
+			for( int i = 0 ; i < cBattleData.ENTRY_MAX ; i++ ){
 				cUnitParty party = s_BattleData.m_EntryParty[i];
 				if( party == null ){ continue; }
 				total_price += party.GetCost();
-				is_loose = true;
+				is_sortie = true;
 			}
 			// Every party that entered pays its cost whether it won or lost. Money may go negative
-			// here; is_loose records only that some party sortied.
+			// here; is_sortie records only that some party sortied.
 			pm.Player.AddMoney(-total_price);
 			
 			result_text.Add( GetLocalizeText("ResultReport_Head") );
@@ -1155,7 +1154,7 @@ namespace King.Home
 			// IDs of points won this turn. Plundering uses this list, so it must be filled before
 			// the plunder loop runs.
 			List<uint> battle_point_combat_list = new List<uint>();
-			for( int i = 0 ; i < 5 ; i++ ){
+			for( int i = 0 ; i < cBattleData.ENTRY_MAX ; i++ ){
 				if( s_BattleData.m_isWin[i] ){
 					cBattlePoint point = pm.GetBattlePoint( s_BattleData.BattlePointID(i) );
 					battle_point_combat_list.Add(point.ID); // この拠点はクリアよ
@@ -1209,7 +1208,7 @@ namespace King.Home
 				}
 			}
 			// 報酬処理
-			for( int i = 0 ; i < 5 ; i++ ){
+			for( int i = 0 ; i < cBattleData.ENTRY_MAX ; i++ ){
 				// 報酬
 				if( s_BattleData.m_isWin[i] ){
 					cBattlePoint point = pm.GetBattlePoint( s_BattleData.BattlePointID(i) );
@@ -1303,7 +1302,7 @@ namespace King.Home
 			
 			// 経験値処理
 			bool report_exp = false;
-			for( int i = 0 ; i < 5 ; i++ ){
+			for( int i = 0 ; i < cBattleData.ENTRY_MAX ; i++ ){
 				// 勝ったメンバーだけ経験値加算
 				if( s_BattleData.m_isWin[i] ){
 					cBattlePoint point = pm.GetBattlePoint( s_BattleData.BattlePointID(i) );
@@ -1337,7 +1336,7 @@ namespace King.Home
 			}
 			// 全員の死亡チェック
 			int unit_dead_total = 0;
-			for( int i = 0 ; i < 5 ; i++ ){
+			for( int i = 0 ; i < cBattleData.ENTRY_MAX ; i++ ){
 				cBattlePoint point = pm.GetBattlePoint(s_BattleData.BattlePointID(i));
 				cUnitParty party = s_BattleData.m_EntryParty[i];
 				if( party == null ){ continue; }
@@ -1366,7 +1365,7 @@ namespace King.Home
 					if( ep == null ){ continue; }
 					// Units in any party that entered battle get no training, even dead or
 					// non-winning ones. PartyIndex is compared against the party ID.
-					if( unit.PartyIndex == (long)ep.ID ){
+					if( unit.PartyIndex == ep.ID ){
 						is_exclude = true;
 						break;
 					}
@@ -1394,12 +1393,12 @@ namespace King.Home
 			
 			
 			// 施設
-			List<string> idot = new List<string>();
+			List<string> facility_damage_text = new List<string>();
 			// 施設処理（出撃せずに略奪されたら、一つ施設を一段階格下げ）
-			if( !is_loose && start_point_plunder ){
+			if( !is_sortie && start_point_plunder ){
 				// 訓練場リスト
 				List<eFacilityID> training_list = new List<eFacilityID>();
-				for( int i = 0 ; i < 6 ; i++ ){
+				for( int i = 0 ; i < (int)eFacilityID.Max ; i++ ){
 					cFacilityBase facility = pm.Player.GetFacility((eFacilityID)i);
 					// Facilities that are mid-invest or already at level 1 or lower are never
 					// chosen, so a downgrade never drops a level below 1.
@@ -1409,8 +1408,7 @@ namespace King.Home
 				//  訓練施設が１個以上残っていたら
 				if( training_list.Count > 0 ){
 					// リストからランダムで施設番号とる
-					int temp = UnityEngine.Random.Range( 0 , training_list.Count );
-					eFacilityID facility_idx = training_list[ temp ];
+					eFacilityID facility_idx = training_list[ UnityEngine.Random.Range( 0 , training_list.Count ) ];
 					
 					// ↑の施設番号で、乱数50%以下なら格下げ
 					int rate = 50; // 抽選確率%
@@ -1423,14 +1421,14 @@ namespace King.Home
 						
 						string name = base_facility.Name;
 						mes = GetLocalizeText("ResultReport_Facility02");
-						idot.Add( string.Format ( mes , name ) );
+						facility_damage_text.Add( string.Format ( mes , name ) );
 					}
 				}
 			}
 			
 
 			// まだ投資中の施設
-			for( int i = 0 ; i < 6 ; i++ ){
+			for( int i = 0 ; i < (int)eFacilityID.Max ; i++ ){
 				cFacilityBase facility = pm.Player.GetFacility((eFacilityID)i);
 				if(!facility.isExecInvest){ continue; }
 				pm.Player.FinishInvest( facility.ID );
@@ -1440,13 +1438,13 @@ namespace King.Home
 				mes = GetLocalizeText("ResultReport_Facility01");
 				result_text.Add( string.Format ( mes , name ) );
 			}
-			result_text.AddRange( idot ); // おまけで切り抜いておいたのを貼る
+			result_text.AddRange( facility_damage_text ); // おまけで切り抜いておいたのを貼る
 
 			// 徴税処理（敗北と洗濯攻略だけだったら徴税ナシ）
-			bool is_normal_point = true;
+			bool no_normal_point = true;
 			for( int i = 0 ; i < battle_point_list.Length ; i ++){
 				if( battle_point_list[i].BattlePointType == eBattlePointType.Normal && battle_point_list[i].Team == eTeam.Player ){ // 通常拠点がある
-					is_normal_point = false;
+					no_normal_point = false;
 					break;
 				}
 			}
@@ -1458,9 +1456,8 @@ namespace King.Home
 			}
 			tax_revenue += pm.Player.Market.TaxRevenue; // 市場は徴税付与拠点を持っていなくても徴税額を得られる
 			// Tax is cancelled only when no party sortied and no Normal point is held by the
-			// player. is_normal_point is true when no such point exists, despite its name. The
-			// Market's own revenue is cancelled along with the rest.
-			if( !is_loose && is_normal_point ){ // 出撃せず通常拠点も持っていなければ徴税ナシ
+			// player. The Market's own revenue is cancelled along with the rest.
+			if( !is_sortie && no_normal_point ){ // 出撃せず通常拠点も持っていなければ徴税ナシ
 				tax_revenue = 0;
 			}
 			if( tax_revenue > 0 ){
