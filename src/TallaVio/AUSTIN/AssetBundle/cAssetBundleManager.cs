@@ -28,7 +28,7 @@ namespace TallaVio.AUSTIN.AssetBundle
 		/// buckets by their name's first hex digit.
 		/// </summary>
 		private List<cABTManifest> m_ABTManifestList;
-		private List<cABTManifest>[] m_ABTManifestListHex = new List<cABTManifest>[16];
+		private List<cABTManifest>[] m_ABTManifestListHex = new List<cABTManifest>[ABTManifestListHex];
 		private const int ABTManifestListHex = 16;
 
 		public cAssetBundleManager( bool _editormode )

@@ -94,7 +94,7 @@ namespace TallaVio.AUSTIN.AssetBundle.LoadHandler
 						string url_doc = url;
 						// Files of 10485760 bytes (10 MB) or more always download in resume mode;
 						// smaller ones follow the background flag.
-						bool resumeMode = ( assetLoader.ABTManifest.fileSize >= 10485760L ? true : background );
+						bool resumeMode = ( assetLoader.ABTManifest.fileSize >= cWWWResume.ResumeDownloadUsedSize ? true : background );
 
 						//--- DLのスキップ
 						bool isDownloadSkip = false;
