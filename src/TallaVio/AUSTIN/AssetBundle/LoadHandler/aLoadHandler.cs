@@ -153,15 +153,15 @@ namespace TallaVio.AUSTIN.AssetBundle.LoadHandler
 			var slicer = cYieldSlicer.globalSlicer;
 			var errorDialogMode = eDialogMode.Usually;
 			// 既に読み込まれているアセットの場合は、同じWWWを使用する
-			var httemp = mng.wwwList.Find(x => x.determineName.isSameDiscrimination(assetLoader.abname));
-			if (httemp != null)
+			var existingWWW = mng.wwwList.Find(x => x.determineName.isSameDiscrimination(assetLoader.abname));
+			if (existingWWW != null)
 			{
-				httemp.addReference();
-				while (httemp.isLoadAssetBundle)
+				existingWWW.addReference();
+				while (existingWWW.isLoadAssetBundle)
 				{
 					yield return null;
 				}
-				www = httemp;
+				www = existingWWW;
 				errorDialogMode = www.errorDialogMode;
 			}
 

@@ -68,20 +68,20 @@ namespace TallaVio.AUSTIN.AssetBundle.LoadHandler
 					var downloadSkip = false;
 					// 既に読み込まれているアセットの場合、
 					// DLがまだ終わっていない場合は終わるまで待つ
-					var httemp = mng.wwwList.Find(x => x.determineName.isSameDiscrimination(assetLoader.abname));
+					var existingWWW = mng.wwwList.Find(x => x.determineName.isSameDiscrimination(assetLoader.abname));
 					// If another handler is already downloading this name, wait for it and skip
 					// downloading here.
-					if (httemp != null)
+					if (existingWWW != null)
 					{
 						downloadSkip = true;
-						if (httemp.isDownload)
+						if (existingWWW.isDownload)
 						{
-							httemp.addReference();
-							while (httemp.isDownload)
+							existingWWW.addReference();
+							while (existingWWW.isDownload)
 							{
 								yield return null;
 							}
-							httemp.unload(false);
+							existingWWW.unload(false);
 						}
 					}
 

@@ -101,19 +101,19 @@ namespace TallaVio.AUSTIN.AssetBundle.LoadHandler
 
 						// If a download of the same package is already listed, this handler waits
 						// for it instead of starting a second one.
-						cWWW ab = mng.wwwList.Find( x => x.determineName.isSameDiscrimination( assetLoader.abname ) );
-						if ( ab != null )
+						cWWW existingWWW = mng.wwwList.Find( x => x.determineName.isSameDiscrimination( assetLoader.abname ) );
+						if ( existingWWW != null )
 						{
 							//--- ダウンロード中ならスキップ
 							isDownloadSkip = true;
 							//--- DL始まり。
-							if ( ab.isDownload )
+							if ( existingWWW.isDownload )
 							{
 								// The reference keeps the shared download alive while waiting;
 								// unload then drops it without unloading loaded objects.
-								ab.addReference();
-								while ( ab.isDownload ) yield return null;
-								ab.unload( false );
+								existingWWW.addReference();
+								while ( existingWWW.isDownload ) yield return null;
+								existingWWW.unload( false );
 							}
 						}
 						if ( slicer.isYieldReturn ) yield return null;
