@@ -46,8 +46,8 @@ namespace TallaVio.AUSTIN
                         ABTManifestKeys = _ABTManifestKeys.ToArray();
                         break;
                     case "ABT_MANIFEST_EXTRA_FLAGS":
-                        var hoges = (Dictionary<string, object>)v;
-                        foreach(KeyValuePair<string,object> pair in hoges)
+                        var extraFlags = (Dictionary<string, object>)v;
+                        foreach(KeyValuePair<string,object> pair in extraFlags)
                         {
                             var list = (List<object>)pair.Value;
                             var flags = CSObject.castJsonToStringArrayFromListString(list);
