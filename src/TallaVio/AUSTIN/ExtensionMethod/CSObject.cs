@@ -11,9 +11,9 @@ namespace TallaVio.AUSTIN.ExtensionMethod
         public static string ToStringArray(this object[] _base)
         {
             string str = _base.ToString().Replace("[]", string.Empty) + "[";
-            foreach( object obj2 in _base )
+            foreach( object item in _base )
             {
-                str += obj2.ToString() + ",";
+                str += item.ToString() + ",";
             }
             return str + "]";
         }
@@ -21,9 +21,9 @@ namespace TallaVio.AUSTIN.ExtensionMethod
             this object[] _base)
         {
             string str = string.Empty;
-            foreach( object obj2 in _base )
+            foreach( object item in _base )
             {
-                str += obj2.ToString() + ",";
+                str += item.ToString() + ",";
             }
             return str + string.Empty;
         }
