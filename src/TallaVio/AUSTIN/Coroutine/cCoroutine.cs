@@ -133,7 +133,7 @@ namespace TallaVio.AUSTIN.Coroutine
             cCoroutineManager manager = cCoroutineManager.getInstance();
             if ((CoroutineList != null))
             {
-                bool remove = false;
+                bool anyActive = false;
                 if (manager != null)
                 {
                     if (manager.coroutineList.Count < coroutineLimit)
@@ -154,7 +154,7 @@ namespace TallaVio.AUSTIN.Coroutine
                             // itself, so it is removed from the pool here.
                             if (checkActiveAndRemoveList(i, CoroutineList))
                             {
-                                remove = true;
+                                anyActive = true;
                             }
                             if (manager.coroutineList.Count >= coroutineLimit)
                             {
@@ -165,20 +165,20 @@ namespace TallaVio.AUSTIN.Coroutine
 
                     // Second pass: reports whether any active entry remains even when nothing was
                     // started in this call, and removes inactive entries from the end.
-                    if (!remove)
+                    if (!anyActive)
                     {
                         for (int i = CoroutineList.Count - 1; i >= 0; i--)
                         {
                             if (checkActiveAndRemoveList(i, CoroutineList))
                             {
-                                remove = true;
+                                anyActive = true;
                                 break;
                             }
                         }
                     }
                     
                 }
-                return remove;
+                return anyActive;
             }
             return false;
         }
