@@ -154,15 +154,15 @@ namespace TallaVio.AUSTIN.Utility
 					string logBody = string.Empty;
 
 						if( lastLogBody.Count > 0 ) {
-							string separator = string.Empty;
+							string messages = string.Empty;
 							foreach( var logMes in lastLogBody ) {
 								if( logMes != string.Empty ) {
-									separator += ( "[" + logMes + "]," );
+									messages += ( "[" + logMes + "]," );
 								}
 							}
 
-							if( separator != string.Empty ) {
-								logBody = string.Empty + count + separator + ")";
+							if( messages != string.Empty ) {
+								logBody = string.Empty + count + messages + ")";
 							}
 							else {
 								logBody = string.Empty + count;
