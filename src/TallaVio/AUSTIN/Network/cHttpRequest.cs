@@ -188,7 +188,7 @@ namespace TallaVio.AUSTIN.Network
                     {
                         //Httpsの場合
 
-                        using (var stream = new SslStream(rns, false, new RemoteCertificateValidationCallback((System.Object v1, X509Certificate v2, X509Chain v3, SslPolicyErrors v4) => { return v4 == SslPolicyErrors.None; })))
+                        using (var stream = new SslStream(rns, false, new RemoteCertificateValidationCallback((System.Object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) => { return sslPolicyErrors == SslPolicyErrors.None; })))
                         {
                             stream.AuthenticateAsClient(m_uri.Host);
                             //ストリームを使う
