@@ -64,7 +64,7 @@ namespace TallaVio.AUSTIN.Security
                 int shiftCount = 0;
                 foreach (uint v in bytes)
                 {
-                    buff |= (uint)(v << shiftCount);
+                    buff |= v << shiftCount;
                     shiftCount += 8;
                     if (shiftCount >= 32)
                     {

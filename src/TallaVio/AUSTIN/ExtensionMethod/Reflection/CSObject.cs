@@ -50,7 +50,7 @@ namespace TallaVio.AUSTIN.ExtensionMethod.Reflection
             {
                 PropertyInfo info_prop = obj.GetType().GetProperty(prop_name, BindingFlags.Instance | BindingFlags.Public);
                 object v = info_prop.GetValue(obj, null);
-                return (T)convertCallback(v);
+                return convertCallback(v);
             }
             catch (Exception e)
             {
