@@ -136,8 +136,7 @@ namespace TallaVio.AUSTIN.AssetBundle
 		///</summary>
 		private static string _getDocumentsPath()
 		{
-			string path = persistentDataPath;
-			return createDirectroyNoExists( path + "/" );
+			return createDirectroyNoExists( persistentDataPath + "/" );
 		}
 
 		///<summary>

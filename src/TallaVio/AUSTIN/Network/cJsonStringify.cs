@@ -221,9 +221,7 @@ namespace TallaVio.AUSTIN.Network
                         char[] subdata = js.process();
                         string workstr = new string(char_list.ToArray());
 
-                        string workstr2 = new string(subdata);
-
-                        workstr += workstr2;
+                        workstr += new string(subdata);
 
                         char_list.Clear();
                         foreach (var v in workstr.ToCharArray())

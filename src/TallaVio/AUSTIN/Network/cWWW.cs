@@ -138,8 +138,7 @@ namespace TallaVio.AUSTIN.Network
                     return null;
                 }
 
-                string returnString = Encoding.GetEncoding("UNICODE").GetString(m_bytes);
-                return returnString;
+                return Encoding.GetEncoding("UNICODE").GetString(m_bytes);
             }
         }
 

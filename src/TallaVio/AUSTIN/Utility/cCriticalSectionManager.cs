@@ -58,9 +58,7 @@ namespace TallaVio.AUSTIN.Utility
 			if( g_enumBuffer.ContainsKey( keyName ) ) {
 				return g_enumBuffer[keyName];
 			}
-			object parse = System.Enum.Parse( type, section.ToString() );
-
-			g_enumBuffer[keyName] = (Enum)parse;
+			g_enumBuffer[keyName] = (Enum)System.Enum.Parse( type, section.ToString() );
 			return g_enumBuffer[keyName];
 		}
 		

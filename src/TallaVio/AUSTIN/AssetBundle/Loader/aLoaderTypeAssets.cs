@@ -78,8 +78,7 @@ namespace TallaVio.AUSTIN.AssetBundle.Loader
 				// Items are stored under "pool name + asset name", so the same asset name in two
 				// pools does not collide.
 				var determineName = m_assetPool.determineName.combineToDiscrimination(name);
-				var item = m_assetPool.find((x) => x.determineName.isSameDiscrimination(determineName));
-				return item;
+				return m_assetPool.find((x) => x.determineName.isSameDiscrimination(determineName));
 			}
 			catch (System.Exception e)
 			{

@@ -131,8 +131,7 @@ namespace TallaVio.AUSTIN.ExtensionMethod.MiniJSON
 
             if (rgx.IsMatch(path))
             {
-                var rep = rgx.Replace(path, "$1&#44;$2");
-                return rep;
+                return rgx.Replace(path, "$1&#44;$2");
             }
 
             return path;
@@ -147,8 +146,7 @@ namespace TallaVio.AUSTIN.ExtensionMethod.MiniJSON
 
             if (rgx.IsMatch(path))
             {
-                var rep = rgx.Replace(path, "$1,$2");
-                return rep;
+                return rgx.Replace(path, "$1,$2");
             }
 
             return path;
