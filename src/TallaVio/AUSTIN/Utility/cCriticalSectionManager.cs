@@ -58,9 +58,7 @@ namespace TallaVio.AUSTIN.Utility
 			if( g_enumBuffer.ContainsKey( keyName ) ) {
 				return g_enumBuffer[keyName];
 			}
-			object parse = System.Enum.Parse( type, section.ToString() );
-
-			g_enumBuffer[keyName] = (Enum)parse;
+			g_enumBuffer[keyName] = (Enum)System.Enum.Parse( type, section.ToString() );
 			return g_enumBuffer[keyName];
 		}
 		
@@ -154,15 +152,15 @@ namespace TallaVio.AUSTIN.Utility
 					string logBody = string.Empty;
 
 						if( lastLogBody.Count > 0 ) {
-							string separator = string.Empty;
+							string messages = string.Empty;
 							foreach( var logMes in lastLogBody ) {
 								if( logMes != string.Empty ) {
-									separator += ( "[" + logMes + "]," );
+									messages += ( "[" + logMes + "]," );
 								}
 							}
 
-							if( separator != string.Empty ) {
-								logBody = string.Empty + count + separator + ")";
+							if( messages != string.Empty ) {
+								logBody = string.Empty + count + messages + ")";
 							}
 							else {
 								logBody = string.Empty + count;

@@ -94,26 +94,26 @@ namespace TallaVio.AUSTIN.AssetBundle.LoadHandler
 						string url_doc = url;
 						// Files of 10485760 bytes (10 MB) or more always download in resume mode;
 						// smaller ones follow the background flag.
-						bool resumeMode = ( assetLoader.ABTManifest.fileSize >= 10485760L ? true : background );
+						bool resumeMode = ( assetLoader.ABTManifest.fileSize >= cWWWResume.ResumeDownloadUsedSize ? true : background );
 
 						//--- DLのスキップ
 						bool isDownloadSkip = false;
 
 						// If a download of the same package is already listed, this handler waits
 						// for it instead of starting a second one.
-						cWWW ab = mng.wwwList.Find( x => x.determineName.isSameDiscrimination( assetLoader.abname ) );
-						if ( ab != null )
+						cWWW existingWWW = mng.wwwList.Find( x => x.determineName.isSameDiscrimination( assetLoader.abname ) );
+						if ( existingWWW != null )
 						{
 							//--- ダウンロード中ならスキップ
 							isDownloadSkip = true;
 							//--- DL始まり。
-							if ( ab.isDownload )
+							if ( existingWWW.isDownload )
 							{
 								// The reference keeps the shared download alive while waiting;
 								// unload then drops it without unloading loaded objects.
-								ab.addReference();
-								while ( ab.isDownload ) yield return null;
-								ab.unload( false );
+								existingWWW.addReference();
+								while ( existingWWW.isDownload ) yield return null;
+								existingWWW.unload( false );
 							}
 						}
 						if ( slicer.isYieldReturn ) yield return null;
