@@ -25,8 +25,8 @@ namespace TallaVio.AUSM
         }
         static public void Play(string jingleIdName)
         {
-            eJingleId sciId = cSys.EnumParse(jingleIdName, eJingleId.None);
-            Play(sciId);
+            eJingleId jingleId = cSys.EnumParse(jingleIdName, eJingleId.None);
+            Play(jingleId);
         }
         /// <summary>
         /// Names that do not parse, and None, resolve to no spec and are ignored.
