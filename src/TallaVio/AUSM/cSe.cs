@@ -157,14 +157,14 @@ namespace TallaVio.AUSM
             }
             // For id 203, prefab index = 203 / 100 - 1 = 1 and sound index = 203 % 100 - 1 = 2.
             int prefabId = (int)seId / SECT_SIZE - 1;
-            int seSz = (int)seId % SECT_SIZE - 1;
-            if (prefabId >= 0 && prefabId < s_seSpec.Length && seSz >= 0)
+            int seIndex = (int)seId % SECT_SIZE - 1;
+            if (prefabId >= 0 && prefabId < s_seSpec.Length && seIndex >= 0)
             {
                 string prefabName = s_seSpec[prefabId].prefab;
                 mbAudioList ml = cSoundSource.LoadSe(prefabName);
-                if ( seSz < ml.audioList.Length )
+                if ( seIndex < ml.audioList.Length )
                 {
-                    return ml.GetAudioSource(seSz);
+                    return ml.GetAudioSource(seIndex);
                 }
             }
             return null;
