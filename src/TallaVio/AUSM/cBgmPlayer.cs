@@ -79,8 +79,7 @@ namespace TallaVio.AUSM
                 {
                     // The loop stays muted for about three frames, capped at 0.2 s; at 60 fps that
                     // is 3 / 60 = 0.05 s.
-                    float sp3 = 3.0f * (1f / Application.targetFrameRate);
-                    m_loopDelay = Mathf.Min(0.2f, sp3);
+                    m_loopDelay = Mathf.Min(0.2f, 3.0f * (1f / Application.targetFrameRate));
                 }
                 else
                 {
