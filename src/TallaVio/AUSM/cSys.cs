@@ -70,7 +70,7 @@ namespace TallaVio.AUSM
         public static GameObject instantiate(GameObject prefab, GameObject parent = null, bool active = true)
         {
             AssertWithMessage(prefab != null, "prefab must not be null");
-			GameObject go = GameObject.Instantiate(prefab) as GameObject;
+			GameObject go = GameObject.Instantiate(prefab);
 			// Uses the prefab's name instead of the "(Clone)" name Unity would give it.
 			go.name = prefab.name;
 			if (parent != null)
