@@ -87,9 +87,9 @@ namespace TallaVio.MechanicsBuilder{
 		private void createDictFormula( ){
 			m_DictFormula = new Dictionary<string, int>( m_FormulaList.Count ) ;
 			for(int index = 0 ; index < m_FormulaList.Count ; index ++ ){
-				cFormula constant = m_FormulaList[index] ;
+				cFormula formula = m_FormulaList[index] ;
 				// With duplicate identifiers the last index wins.
-				m_DictFormula[ constant.Identifier ] = index ;
+				m_DictFormula[ formula.Identifier ] = index ;
 			}
 		}
 		public void clearDictFormula( ){
