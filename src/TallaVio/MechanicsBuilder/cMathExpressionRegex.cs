@@ -3,7 +3,7 @@ using System.Text;
 namespace TallaVio.MechanicsBuilder {
 	public class cMathExpressionRegex {
 		const int FormulaMinLength  = 3;    // ["F#","P#","C#","S#"]は、最低３文字
-		const int FormulaMaxLength = 5;     // [ACT#,TGT#]は、最低５文字
+		const int LongFormulaMinLength = 5;     // [ACT#,TGT#]は、最低５文字
 
 		public const string RegexFormula = "F#";
 		public const string RegexSupervisor = "S#";
@@ -114,7 +114,7 @@ namespace TallaVio.MechanicsBuilder {
 		/// Same check for a three-letter prefix with '#' at index 3, e.g. "TGT#HP".
 		/// </summary>
 		private bool isThreeRegex(char[] str) {
-			if (str.Length < FormulaMaxLength) {
+			if (str.Length < LongFormulaMinLength) {
 				return false;
 			}
 			if ( isSharp(str[3]) &&
