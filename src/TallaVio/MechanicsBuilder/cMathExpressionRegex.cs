@@ -85,7 +85,7 @@ namespace TallaVio.MechanicsBuilder {
 			return (c >= '0' && c <= '9');
 		}
 
-		private bool isHyphen(char c) {
+		private bool isUnderscore(char c) {
 			return (c == '_');
 		}
 
@@ -102,8 +102,8 @@ namespace TallaVio.MechanicsBuilder {
 				return false;
 			}
 			if ( isSharp(str[1]) &&
-				(isAlphabet(str[0]) || isHyphen(str[0])) &&
-				(isAlphabet(str[2]) || isHyphen(str[2]) || isNum(str[2])) &&
+				(isAlphabet(str[0]) || isUnderscore(str[0])) &&
+				(isAlphabet(str[2]) || isUnderscore(str[2]) || isNum(str[2])) &&
 				true) {
 				return true;
 			}
@@ -118,10 +118,10 @@ namespace TallaVio.MechanicsBuilder {
 				return false;
 			}
 			if ( isSharp(str[3]) &&
-				(isAlphabet(str[0]) || isHyphen(str[0])) &&
-				(isAlphabet(str[1]) || isHyphen(str[1])) &&
-				(isAlphabet(str[2]) || isHyphen(str[2])) &&
-				(isAlphabet(str[4]) || isHyphen(str[4]) || isNum(str[4])) &&
+				(isAlphabet(str[0]) || isUnderscore(str[0])) &&
+				(isAlphabet(str[1]) || isUnderscore(str[1])) &&
+				(isAlphabet(str[2]) || isUnderscore(str[2])) &&
+				(isAlphabet(str[4]) || isUnderscore(str[4]) || isNum(str[4])) &&
 				true) {
 				return true;
 			}
@@ -140,8 +140,8 @@ namespace TallaVio.MechanicsBuilder {
 		//-----
 		private bool isOneRegex(cEvaluateCalculator.cReadonlyStream str) {
 			if (isSharp(str[1]) &&
-				(isAlphabet(str[0]) || isHyphen(str[0])) &&
-				(isAlphabet(str[2]) || isHyphen(str[2]) || isNum(str[2])) &&
+				(isAlphabet(str[0]) || isUnderscore(str[0])) &&
+				(isAlphabet(str[2]) || isUnderscore(str[2]) || isNum(str[2])) &&
 				true) {
 				return true;
 			}
@@ -150,10 +150,10 @@ namespace TallaVio.MechanicsBuilder {
 
 		private bool isThreeRegex(cEvaluateCalculator.cReadonlyStream str) {
 			if (isSharp(str[3]) &&
-				(isAlphabet(str[0]) || isHyphen(str[0])) &&
-				(isAlphabet(str[1]) || isHyphen(str[1])) &&
-				(isAlphabet(str[2]) || isHyphen(str[2])) &&
-				(isAlphabet(str[4]) || isHyphen(str[4]) || isNum(str[4])) &&
+				(isAlphabet(str[0]) || isUnderscore(str[0])) &&
+				(isAlphabet(str[1]) || isUnderscore(str[1])) &&
+				(isAlphabet(str[2]) || isUnderscore(str[2])) &&
+				(isAlphabet(str[4]) || isUnderscore(str[4]) || isNum(str[4])) &&
 				true) {
 				return true;
 			}
