@@ -303,15 +303,15 @@ namespace TallaVio.MechanicsBuilder {
 				int key;
 
 				// Strips every leading underscore, e.g. "__HP" becomes "HP".
-				var label2 = label.TrimStart('_');
+				var bare_label = label.TrimStart('_');
 
 				// Lookup order is the exact param, then an underscored name as the base value of
 				// the bare name, then a property, then a numeric param key. E.g. "_HP" reads
 				// getBaseParam("HP") only when "_HP" is not itself a param.
 				if (actor.containsParam(label)) {
 					ret.value_float = actor.getParam(label);
-				} else if (label.StartsWith("_") && actor.containsParam(label2)) {
-					ret.value_float = actor.getBaseParam(label2);
+				} else if (label.StartsWith("_") && actor.containsParam(bare_label)) {
+					ret.value_float = actor.getBaseParam(bare_label);
 				} else if (actor.ContainsGetProperty(label)) {
 					ret.value_float = actor.GetProperty(label);
 				} else if (int.TryParse(label, out key)) {
