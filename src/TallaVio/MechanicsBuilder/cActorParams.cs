@@ -298,7 +298,7 @@ namespace TallaVio.MechanicsBuilder{
 					int lifespan	= (int)Calculator.calculateSimple( param.ExpressionLifespan, this, target, p ) ;
 					// Hit rate is compared with UnityEngine.Random.value in [0,1]: 0.25 hits about
 					// a quarter of the time, 1 or more always hits.
-					float hitrate	= (float)Calculator.calculateSimple( param.ExpressionHitRate , this, target, p ) ;
+					float hitrate	= Calculator.calculateSimple( param.ExpressionHitRate , this, target, p ) ;
 
 					bool isHit = false ;
 
