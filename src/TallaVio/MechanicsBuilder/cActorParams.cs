@@ -412,9 +412,9 @@ namespace TallaVio.MechanicsBuilder{
 				// that long.
 				cMathExpressionCalculatorParams calculatorParams = new cMathExpressionCalculatorParams( this, null, new float[]{ m_BaseParamList[index ], m_OverlapParamList[index] } ) ;
 				float calc = Calculator.calculate( new cFormula( param.ExpressionEffect, eFormulaMode.RPN_NoneRecycle ), calculatorParams ) ;
-				float ini = param.EffectMin ;
-				float lmt = param.EffectMax ;
-				m_Param[ param.Identifier ] = Mathf.Max( ini, Mathf.Min( lmt, calc ) ) ;
+				float min = param.EffectMin ;
+				float max = param.EffectMax ;
+				m_Param[ param.Identifier ] = Mathf.Max( min, Mathf.Min( max, calc ) ) ;
 			}
 			return m_Param[ param.Identifier ] ;
 		}
@@ -464,10 +464,10 @@ namespace TallaVio.MechanicsBuilder{
 						int		targetParamIndex	= m_ParamsDefinition.getParamIndex( param.TargetIdentifier ) ;
 						float		value			= Calculator.calculateSimple( param.ExpressionValue, new float[]{ status.Value } ) ;
 						float		calc			= Calculator.calculateSimple( targetParam.ExpressionOverlap, new float[]{ m_OverlapParamList[targetParamIndex], value } ) ;
-						float		init			= targetParam.OverlapMin ;
-						float		limit			= targetParam.OverlapMax ;
+						float		min			= targetParam.OverlapMin ;
+						float		max			= targetParam.OverlapMax ;
 						
-						m_OverlapParamList[targetParamIndex]	= (int)Mathf.Max( init, Mathf.Min(limit, calc ) ) ;
+						m_OverlapParamList[targetParamIndex]	= (int)Mathf.Max( min, Mathf.Min(max, calc ) ) ;
 					}
 				}
 				m_Updated = true;
