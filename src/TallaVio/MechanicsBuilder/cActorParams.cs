@@ -369,8 +369,7 @@ namespace TallaVio.MechanicsBuilder{
 
 		public bool containsParam( string identifier ){
 			cParamsDefinition.cParam param = m_ParamsDefinition.getParam( identifier ) ;
-			bool isContains = ! ( param == null ) ;
-			return isContains ;
+			return ! ( param == null ) ;
 		}
 		public int getBaseParam( int index ){
 			if(index < 0               ){ return 0 ; }
@@ -484,15 +483,13 @@ namespace TallaVio.MechanicsBuilder{
 			PropertyInfo prop = this.GetType( ).GetProperty( prop_name, BindingFlags.Instance|BindingFlags.Public ) ;
 			if( prop == null ){ return false ; }
 			MethodInfo setter	= prop.GetSetMethod( ) ;
-			bool isContains	= ! ( setter == null ) ;
-			return isContains ;
+			return ! ( setter == null ) ;
 		}
 		public bool ContainsGetProperty( string prop_name ){
 			PropertyInfo prop = this.GetType( ).GetProperty( prop_name, BindingFlags.Instance|BindingFlags.Public ) ;
 			if( prop == null ){ return false ; }
 			MethodInfo getter	= prop.GetGetMethod( ) ;
-			bool isContains	= ! ( getter == null ) ;
-			return isContains ;
+			return ! ( getter == null ) ;
 		}
 		/// <summary>
 		/// Only int, string and float properties are supported; other types, unknown names and
