@@ -451,7 +451,7 @@ namespace TallaVio.MechanicsBuilder
 			}
 			public void append(char[] _arr)
 			{
-				Array.ConstrainedCopy(_arr, 0, m_arr, (int)len, _arr.Length);
+				Array.ConstrainedCopy(_arr, 0, m_arr, len, _arr.Length);
 
 				len += (_arr.Length);
 
