@@ -1067,7 +1067,7 @@ namespace TallaVio.MechanicsBuilder
 				// what came before it, not by changes made while handling it.
 				bool token_logic_countinue_lock = token_logic_continue ? true : false;
 
-				var isDirectIndecent = 
+				var isDirectIdent = 
 					IsIdentParamaterCallback != null ? 
 						IsIdentParamaterCallback(stream) :
 						false;
@@ -1091,10 +1091,10 @@ namespace TallaVio.MechanicsBuilder
 					unsafe_func_lookahead = false;
 					continue;
 				}
-				else if( isIdent(_c) || unsafe_func_lookahead || isDirectIndecent)
+				else if( isIdent(_c) || unsafe_func_lookahead || isDirectIdent)
 				{//数値か
 
-					if(isDirectIndecent)
+					if(isDirectIdent)
 					{
 						unsafe_func_lookahead = true;
 					}
