@@ -1328,15 +1328,15 @@ namespace TallaVio.MechanicsBuilder
 
 			try{
 
-				bool logic_a = false;
+				bool rpn_ready = false;
 				// In RPN_Recycle mode the RPN is converted once and a copy is kept on the formula for
 				// reuse. In RPN_NoneRecycle mode it is converted again on every call.
 				if(formula.rpn == null || (formula.mode == eFormulaMode.RPN_NoneRecycle))
 				{
-					logic_a = convertRPN(formula.ToString(), out output_rpn);
+					rpn_ready = convertRPN(formula.ToString(), out output_rpn);
 
 					//cache = none でないとき（＝RPNリサイクル使用時）
-					if(logic_a && formula.mode == eFormulaMode.RPN_Recycle)
+					if(rpn_ready && formula.mode == eFormulaMode.RPN_Recycle)
 					{
 						//現在のＲＰＮをフォーミュラに記録しておく
 						formula.rpn = new cEvaluateCalculator.cRPN(output_rpn);
@@ -1344,13 +1344,13 @@ namespace TallaVio.MechanicsBuilder
 				}
 				else
 				{
-					logic_a = true;
+					rpn_ready = true;
 					// Evaluation works on a copy so that token changes made by AfterRPNCallback
 					// never reach the stored RPN.
 					output_rpn = new cRPN(formula.rpn);
 				}
 
-				if(logic_a && output_rpn.tokens.Length > 0)
+				if(rpn_ready && output_rpn.tokens.Length > 0)
 				{
 					int count = output_rpn.activeTokenCount;
 
@@ -1381,9 +1381,9 @@ namespace TallaVio.MechanicsBuilder
 
 						if(cc.type == TokenType_Function)
 						{
-							var sss = new string(tmp);
-							if(function(code, sss, floor_callback, stack_tmp, ref st) == false)
-								throw new ArgumentException ("cEvaluateCalculator[error]:関数計算の不備 = " + sss);
+							var func_name = new string(tmp);
+							if(function(code, func_name, floor_callback, stack_tmp, ref st) == false)
+								throw new ArgumentException ("cEvaluateCalculator[error]:関数計算の不備 = " + func_name);
 						}
 						else if(cc.type == TokenType_Operator)
 						{
