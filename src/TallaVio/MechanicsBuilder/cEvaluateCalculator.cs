@@ -1516,13 +1516,13 @@ namespace TallaVio.MechanicsBuilder
 
 			// Math.Floor is applied to every operand and intermediate result, not only to the
 			// final value, and the cast then truncates the already floored result.
-			int result2 = (int)_Evaluate(formula, Math.Floor);
+			int int_result = (int)_Evaluate(formula, Math.Floor);
 
 			if(can_enable_cache)
 			EvalIntCache[formula.ToString()] 
-				= new sAnswer<int>{awnser = result2, count = 1};
+				= new sAnswer<int>{awnser = int_result, count = 1};
 
-			return result2;
+			return int_result;
 		}
 	}
 }
