@@ -569,7 +569,7 @@ namespace TallaVio.MechanicsBuilder
 			}
 
 			/// <summary>
-			/// Changes and returns the left operand itself; `tmpansq += c` adds the character to
+			/// Changes and returns the left operand itself; `rpn += c` adds the character to
 			/// the current token.
 			/// </summary>
 			public static cRPN operator + (cRPN a, char b)
@@ -1039,13 +1039,13 @@ namespace TallaVio.MechanicsBuilder
 		private bool convertRPN(string input, out cRPN output)
 		{
 			output = null;
-			cInputStream tmp = new cInputStream(input);
-			cRPN tmpansq = new cRPN();
+			cInputStream reader = new cInputStream(input);
+			cRPN rpn = new cRPN();
 
 			//作業用機能
-			char[] tmpansi = new char[STACK_SIZE];
-			byte[] tmpansc = new byte[STACK_SIZE];
-			uint tmpansi_ = 0;
+			char[] op_stack = new char[STACK_SIZE];
+			byte[] op_codes = new byte[STACK_SIZE];
+			uint op_count = 0;
 			char[] buff = new char[BUFF_SIZE];
 			
 			char _c;
@@ -1059,9 +1059,9 @@ namespace TallaVio.MechanicsBuilder
 
 			bool unsafe_func_lookahead = false;
 
-			cReadonlyStream stream = IsIdentParamaterCallback != null ? new cReadonlyStream(tmp) : null;
+			cReadonlyStream stream = IsIdentParamaterCallback != null ? new cReadonlyStream(reader) : null;
 
-			while(tmp.end == false)
+			while(reader.end == false)
 			{
 				// Reflects the state before this character. A unary sign is therefore judged by
 				// what came before it, not by changes made while handling it.
@@ -1072,7 +1072,7 @@ namespace TallaVio.MechanicsBuilder
 						IsIdentParamaterCallback(stream) :
 						false;
 
-				_c = tmp.read();
+				_c = reader.read();
 				
 				// Once a direct-ident callback has matched, every following character goes into
 				// the same literal until a space, ',', operator or ')'.
@@ -1106,12 +1106,12 @@ namespace TallaVio.MechanicsBuilder
 						//代替的に符号演算している場合を記録しておく
 
 						func_logic_rev = false;
-						tmpansq.setCodeDirect(now_code);
+						rpn.setCodeDirect(now_code);
 						now_code = Code_None;
 					}
 
 					//（実際のＲＰＮはこちらです）
-					tmpansq += _c;
+					rpn += _c;
 				}
 				else if(isFunction(_c))
 				{//アルファベット＝関数として解釈できるか
@@ -1127,10 +1127,10 @@ namespace TallaVio.MechanicsBuilder
 					}
 
 					//何はともあれスタックに突っ込み
-					tmpansi[tmpansi_++] = _c;
+					op_stack[op_count++] = _c;
 
-					if(tmpansi_ >= tmpansi.Length)
-						throw new ArgumentOutOfRangeException("cEvaluateCalculator.convertRPN ... stack over flow ! sizemax=" + tmpansi.Length);
+					if(op_count >= op_stack.Length)
+						throw new ArgumentOutOfRangeException("cEvaluateCalculator.convertRPN ... stack over flow ! sizemax=" + op_stack.Length);
 				}
 				else if(_c == ',')
 				{//関数パラメータロードを意味するトークン
@@ -1138,14 +1138,14 @@ namespace TallaVio.MechanicsBuilder
 					token_logic_continue = true;
 					
 					// Ends any pending literal so each argument becomes its own token.
-					Next(tmpansq, ref now_code);
+					Next(rpn, ref now_code);
 					
 					bool left_bracket_exists = false;
 					// Operators are moved out down to the function's '(', which stays on the stack
 					// for the closing ')'.
-					while(tmpansi_ > 0)
+					while(op_count > 0)
 					{
-						_c = tmpansi[tmpansi_ - 1];
+						_c = op_stack[op_count - 1];
 						//左括弧リテラルを発見した場合は、それを超える必要はないのでそのまま帰着
 						if(_c == '(')
 						{
@@ -1154,13 +1154,13 @@ namespace TallaVio.MechanicsBuilder
 						}
 
 						//そうでなければスタックに積まれた演算記号を突っ込み、スタックを縮める
-						Next(tmpansq, ref now_code);
-							tmpansq += _c;
-						Next(tmpansq, ref now_code);
+						Next(rpn, ref now_code);
+							rpn += _c;
+						Next(rpn, ref now_code);
 
-						--tmpansi_;
-						if(tmpansi_ < 0)
-							throw new ArgumentOutOfRangeException("cEvaluateCalculator.convertRPN ... stack over run! sl=" + tmpansi_);
+						--op_count;
+						if(op_count < 0)
+							throw new ArgumentOutOfRangeException("cEvaluateCalculator.convertRPN ... stack over run! sl=" + op_count);
 					}
 
 					// A ',' outside any parentheses is rejected.
@@ -1170,7 +1170,7 @@ namespace TallaVio.MechanicsBuilder
 				else if(isOperator(_c))
 				{//演算記号かを解釈できるか
 
-					Next(tmpansq, ref now_code);
+					Next(rpn, ref now_code);
 				
 					if(isCode(_c) && token_logic_countinue_lock)
 					{
@@ -1186,9 +1186,9 @@ namespace TallaVio.MechanicsBuilder
 						token_logic_continue 
 							= !getOpSolo(_c);
 
-						while(tmpansi_ > 0)
+						while(op_count > 0)
 						{
-							stack_c = tmpansi[tmpansi_ - 1];
+							stack_c = op_stack[op_count - 1];
 							// Operators with equal or higher precedence are popped first, so
 							// same-level operators, including '^', group left to right: 2^3^2 is
 							// (2^3)^2 = 64. '(' and function letters have precedence 0 and stop
@@ -1197,24 +1197,24 @@ namespace TallaVio.MechanicsBuilder
 								(  isOperator(stack_c) && getOpPreced(_c) <= getOpPreced(stack_c)
 								|| getOpPreced(_c) < getOpPreced(stack_c))
 							{
-								Next(tmpansq, ref now_code);
-									tmpansq += stack_c;
-								Next(tmpansq, ref now_code);
+								Next(rpn, ref now_code);
+									rpn += stack_c;
+								Next(rpn, ref now_code);
 
 								//取り出し
-								--tmpansi_;
-								if(tmpansi_ < 0)
-									throw new ArgumentOutOfRangeException("cEvaluateCalculator.convertRPN ... stack over run! sl=" + tmpansi_);
+								--op_count;
+								if(op_count < 0)
+									throw new ArgumentOutOfRangeException("cEvaluateCalculator.convertRPN ... stack over run! sl=" + op_count);
 							}
 							else
 								break;
 						}
 						
 
-						tmpansi[tmpansi_++] = _c;
+						op_stack[op_count++] = _c;
 
-						if(tmpansi_ >= tmpansi.Length)
-							throw new ArgumentOutOfRangeException("cEvaluateCalculator.convertRPN ... stack over flow ! sizemax=" + tmpansi.Length);
+						if(op_count >= op_stack.Length)
+							throw new ArgumentOutOfRangeException("cEvaluateCalculator.convertRPN ... stack over flow ! sizemax=" + op_stack.Length);
 					}
 				}
 				else if(_c == '(')
@@ -1222,71 +1222,71 @@ namespace TallaVio.MechanicsBuilder
 
 					token_logic_continue = true;
 
-					Next(tmpansq, ref now_code);
+					Next(rpn, ref now_code);
 
 					// A sign held for a function name, or written right before a bare '(', waits
 					// beside the '(' until its ')' puts it on the whole call or group.
-					tmpansc[tmpansi_] = now_code != Code_None ? now_code : next_code;
+					op_codes[op_count] = now_code != Code_None ? now_code : next_code;
 					now_code = next_code = Code_None;
-					tmpansi[tmpansi_++] = _c;
+					op_stack[op_count++] = _c;
 					
-					if(tmpansi_ >= tmpansi.Length)
-						throw new ArgumentOutOfRangeException("cEvaluateCalculator.convertRPN ... stack over flow ! sizemax=" + tmpansi.Length);
+					if(op_count >= op_stack.Length)
+						throw new ArgumentOutOfRangeException("cEvaluateCalculator.convertRPN ... stack over flow ! sizemax=" + op_stack.Length);
 				}
 				else if(_c == ')') 
 				{//右括弧（ある種のセパレータ）が来たら、報告
 
 					token_logic_continue = false;
 
-					Next(tmpansq, ref now_code);
+					Next(rpn, ref now_code);
 
 					//右括弧には色々付着しているので、展開対象を番地取り出しして
 					bool left_bracket_exists = false;
-					while(tmpansi_ > 0)
+					while(op_count > 0)
 					{
-						_c = tmpansi[--tmpansi_];
+						_c = op_stack[--op_count];
 						if(_c == '(')
 						{
 							left_bracket_exists = true;
 							break;
 						}
-						Next(tmpansq, ref now_code);
-							tmpansq += _c;
-						Next(tmpansq, ref now_code);
+						Next(rpn, ref now_code);
+							rpn += _c;
+						Next(rpn, ref now_code);
 					}
 					if(left_bracket_exists == false)
 						throw new ArgumentException("cEvaluateCalculator[error]:括弧の不一致");
-					byte group_code = tmpansc[tmpansi_];
-					if(tmpansi_ == 0 || !isFunction(tmpansi[tmpansi_ - 1]))
-						tmpansq.setCodeLast(group_code);
+					byte group_code = op_codes[op_count];
+					if(op_count == 0 || !isFunction(op_stack[op_count - 1]))
+						rpn.setCodeLast(group_code);
 
 					// If a function name sits just under the '(' just removed, this ')' closes a
 					// call. The name is popped and emitted after its arguments.
-					if(tmpansi_ > 0)
+					if(op_count > 0)
 					{
-						_c = tmpansi[tmpansi_ - 1];
+						_c = op_stack[op_count - 1];
 						if(isFunction(_c))
 						{
 							int index = 0;
 							while(isFunction(_c))
 							{
 								buff[index++] = _c;
-								--tmpansi_;
-								if(tmpansi_ <= 0)
+								--op_count;
+								if(op_count <= 0)
 									break;
 
-								_c = tmpansi[tmpansi_ - 1];
+								_c = op_stack[op_count - 1];
 							}
 
-							Next(tmpansq, ref now_code);
+							Next(rpn, ref now_code);
 
 							//カッコ前の項目はコードを直接与える
-							tmpansq.setCodeDirect(group_code);
+							rpn.setCodeDirect(group_code);
 							next_code = Code_None;
 
-							tmpansq.append_array(buff, index);
+							rpn.append_array(buff, index);
 							
-							Next(tmpansq, ref now_code);
+							Next(rpn, ref now_code);
 						}
 					}
 				}
@@ -1298,18 +1298,18 @@ namespace TallaVio.MechanicsBuilder
 
 			// Leftover operators are emitted in stack order. An unclosed '(' left here is an
 			// error.
-			while(tmpansi_ > 0)
+			while(op_count > 0)
 			{
-				_c = tmpansi[--tmpansi_];
+				_c = op_stack[--op_count];
 				if(_c == '(' || _c == ')')
 					throw new ArgumentException("cEvaluateCalculator[error]:括弧の不一致");
 
-				Next(tmpansq, ref now_code);
-					tmpansq += _c;
-				Next(tmpansq, ref now_code);
+				Next(rpn, ref now_code);
+					rpn += _c;
+				Next(rpn, ref now_code);
 			}
 
-			output = tmpansq;
+			output = rpn;
 			return true;
 		}
 
