@@ -298,7 +298,7 @@ namespace TallaVio.MechanicsBuilder{
 					int lifespan	= (int)Calculator.calculateSimple( param.ExpressionLifespan, this, target, p ) ;
 					// Hit rate is compared with UnityEngine.Random.value in [0,1]: 0.25 hits about
 					// a quarter of the time, 1 or more always hits.
-					float hitrate	= (float)Calculator.calculateSimple( param.ExpressionHitRate , this, target, p ) ;
+					float hitrate	= Calculator.calculateSimple( param.ExpressionHitRate , this, target, p ) ;
 
 					bool isHit = false ;
 
@@ -369,8 +369,7 @@ namespace TallaVio.MechanicsBuilder{
 
 		public bool containsParam( string identifier ){
 			cParamsDefinition.cParam param = m_ParamsDefinition.getParam( identifier ) ;
-			bool isContains = ! ( param == null ) ;
-			return isContains ;
+			return ! ( param == null ) ;
 		}
 		public int getBaseParam( int index ){
 			if(index < 0               ){ return 0 ; }
@@ -412,9 +411,9 @@ namespace TallaVio.MechanicsBuilder{
 				// that long.
 				cMathExpressionCalculatorParams calculatorParams = new cMathExpressionCalculatorParams( this, null, new float[]{ m_BaseParamList[index ], m_OverlapParamList[index] } ) ;
 				float calc = Calculator.calculate( new cFormula( param.ExpressionEffect, eFormulaMode.RPN_NoneRecycle ), calculatorParams ) ;
-				float ini = param.EffectMin ;
-				float lmt = param.EffectMax ;
-				m_Param[ param.Identifier ] = Mathf.Max( ini, Mathf.Min( lmt, calc ) ) ;
+				float min = param.EffectMin ;
+				float max = param.EffectMax ;
+				m_Param[ param.Identifier ] = Mathf.Max( min, Mathf.Min( max, calc ) ) ;
 			}
 			return m_Param[ param.Identifier ] ;
 		}
@@ -464,10 +463,10 @@ namespace TallaVio.MechanicsBuilder{
 						int		targetParamIndex	= m_ParamsDefinition.getParamIndex( param.TargetIdentifier ) ;
 						float		value			= Calculator.calculateSimple( param.ExpressionValue, new float[]{ status.Value } ) ;
 						float		calc			= Calculator.calculateSimple( targetParam.ExpressionOverlap, new float[]{ m_OverlapParamList[targetParamIndex], value } ) ;
-						float		init			= targetParam.OverlapMin ;
-						float		limit			= targetParam.OverlapMax ;
+						float		min			= targetParam.OverlapMin ;
+						float		max			= targetParam.OverlapMax ;
 						
-						m_OverlapParamList[targetParamIndex]	= (int)Mathf.Max( init, Mathf.Min(limit, calc ) ) ;
+						m_OverlapParamList[targetParamIndex]	= (int)Mathf.Max( min, Mathf.Min(max, calc ) ) ;
 					}
 				}
 				m_Updated = true;
@@ -484,15 +483,13 @@ namespace TallaVio.MechanicsBuilder{
 			PropertyInfo prop = this.GetType( ).GetProperty( prop_name, BindingFlags.Instance|BindingFlags.Public ) ;
 			if( prop == null ){ return false ; }
 			MethodInfo setter	= prop.GetSetMethod( ) ;
-			bool isContains	= ! ( setter == null ) ;
-			return isContains ;
+			return ! ( setter == null ) ;
 		}
 		public bool ContainsGetProperty( string prop_name ){
 			PropertyInfo prop = this.GetType( ).GetProperty( prop_name, BindingFlags.Instance|BindingFlags.Public ) ;
 			if( prop == null ){ return false ; }
 			MethodInfo getter	= prop.GetGetMethod( ) ;
-			bool isContains	= ! ( getter == null ) ;
-			return isContains ;
+			return ! ( getter == null ) ;
 		}
 		/// <summary>
 		/// Only int, string and float properties are supported; other types, unknown names and
